@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using GRFON;
+using UnityEngine;
+
+public class AchievementWatcher : ActionWatcher
+{
+	private static List<Achievement> _achievements;
+	private static Dictionary<string, Achievement> keyAchievementMap;
+	private static AchievementWatcher _instance;
+
+	public static AchievementWatcher instance {
+		get { 
+			if (_instance == null) {
+				_instance = Host.GetComponent<AchievementWatcher>();
+			}
+			return _instance;
+		}
+	}
+
+	public static List<Achievement> achievements { 
+		get { 
+			if (_achievements == null) {
+				LoadAchievements();
+			}
+			return _achievements;
+		}
+	}
+
+	protected override void NoteAction(Action.Base action) {
+		if (_achievements == null) {
+			LoadAchievements();
+		}
+		foreach (Achievement a in _achievements) {
+			if (a.Achieve(action)) {
+				GlobalEventRelay.instance.TriggerAchivementUnlocked(a);
+				GlobalGameState.unspentXP += a.xp;
+				SaveDates();
+				GlobalGameState.Save();
+				UseLogger.Log("Achievement", "ach_key", a.key);
+			}
+		}
+	}
+
+	protected override void CleanUp() {
+		if (_instance == this) _instance = null;
+	}
+
+	void Update() {
+	}
+
+	public static Achievement GetByKey(string key) {
+		LoadAchievements();
+		return keyAchievementMap[key];
+	}
+
+	public static bool IsAchieved(string key) {
+		LoadAchievements();
+		Achievement ach = keyAchievementMap[key];
+		return ach != null && ach.achieved;
+	}
+
+	private static void LoadAchievements() {
+		if (_achievements != null) return;
+
+		_achievements = new List<Achievement>();
+		keyAchievementMap = new Dictionary<string, Achievement>();
+		TextAsset f = Resources.Load<TextAsset>("achievements");
+		GrfonDeserializer deserializer = new GrfonDeserializer(new GrfonStringInput(f.text));
+		GrfonCollection allAch = deserializer.Parse() as GrfonCollection;
+		foreach (GrfonNode item in allAch) {
+			if (item is GrfonCollection) {
+				var ach = LoadOne(item as GrfonCollection);
+				if (ach != null) { 
+					_achievements.Add(ach);
+					keyAchievementMap[ach.key] = ach;
+				}
+			}
+		}
+		LoadDates();
+	}
+
+	private static Achievement LoadOne(GrfonCollection item)
+	{
+		var ach = Achievement.Load(item);
+		return ach;
+	}
+
+	static string DatesFile() {
+		return FileUtils.PathCombine(FileUtils.GameDataFolder(), "Achievements.grfon");
+	}
+
+	static void LoadDates() {
+		var file = FileUtils.ReadStreamForPath(DatesFile());
+		GrfonDeserializer deserializer = new GrfonDeserializer(new GrfonStringInput(file));
+		GrfonCollection data = deserializer.Parse() as GrfonCollection;
+		if (data == null) data = new GrfonCollection();
+		foreach (var ach in achievements) {
+			string val = data.GetString(ach.key, string.Empty);
+			if (string.IsNullOrEmpty(val)) continue;
+			DateTime date;
+			if (DateTime.TryParseExact(val, "s", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out date)) {
+				ach.achieved = true;
+				ach.date = date;
+			} else {
+				Debug.LogWarning("Unable to parse date: " + val + " (for " + ach + ")");
+			}
+		}
+	}
+
+	static void SaveDates() {
+		var data = new GrfonCollection();
+		foreach (var ach in achievements) {
+			if (!ach.achieved) continue;
+			data[ach.key] = ach.date.ToString("s");
+		}
+		FileUtils.WriteToFile(data, DatesFile());
+	}
+
+}
