@@ -12,7 +12,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using Action = HabDesigner.Action;
 
 public class Achievement {
     /// <summary>

@@ -9,7 +9,7 @@ public class AnnounceOnCollide : MonoBehaviour {
         GameObject go = collision.gameObject;
         if (verbose) this.Log("Collided with: "+go);
         this.Announce(message, announcementScope, go);
-        if (announcementScope != AnnouncementScope.Self) go.Announce(message, announcementScope, this);
+        if (announcementScope != AnnouncementScope.LocalOnly) go.Announce(message, announcementScope, this);
     }
 
     void OnTriggerEnter (Collider collider) {
@@ -19,6 +19,6 @@ public class AnnounceOnCollide : MonoBehaviour {
         }
         if (verbose) this.Log("Triggered with: "+go);
         this.Announce(message, announcementScope, go);
-        if (announcementScope != AnnouncementScope.Self) go.Announce(message, announcementScope, this);
+        if (announcementScope != AnnouncementScope.LocalOnly) go.Announce(message, announcementScope, this);
     }
 }

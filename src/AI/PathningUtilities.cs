@@ -235,9 +235,6 @@ public abstract class AbstractPathFinder
 	}
 }
 
-public delegate List<Vector2> NeighborsDelegate(PathFinderDelegator  pathFinder, Vector2 mapPos);
-public delegate float StepCostDelegate(PathFinderDelegator  pathFinder, Vector2 fromPos, Vector2 toPos);
-public delegate float EstRemainingCostDelegate(PathFinderDelegator  pathFinder, Vector2 fromPos, Vector2 goalPos);
 
 // N.B. - hook up method as delegate's targets here
 public class PathFinderDelegator : AbstractPathFinder

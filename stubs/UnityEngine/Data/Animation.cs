@@ -1,0 +1,126 @@
+// Stand-in for the Unity engine's animation (the engine is not available here): Animation and Animator record what is played and the parameters set; nothing moves.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+	public sealed class AnimationClip : Object {
+		[SerializeField] float seconds = 1f;
+		public WrapMode wrapMode;
+
+		public AnimationClip() { }
+		// Settable here, as there are no curves to measure: 1 second unless set.
+		public float length { get { return seconds; } set { seconds = value; } }
+	}
+
+	[Serializable]
+	public sealed class AnimationState {
+		public string name;
+		public AnimationClip clip;
+		public float speed = 1f;
+		public float time;
+		public float weight;
+		public bool enabled;
+		public int layer;
+		public WrapMode wrapMode;
+
+		public float length { get { return clip != null ? clip.length : 0f; } }
+		public float normalizedTime {
+			get { return length > 0f ? time / length : 0f; }
+			set { time = value * length; }
+		}
+	}
+
+	// Legacy animation: a state per clip name (an unknown name gets a state with a 1-second clip of
+	// that name); playing a state stops the others; queued states start when the others stop.
+	public sealed class Animation : Behaviour {
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+		public WrapMode wrapMode;
+		[SerializeField] List<AnimationState> states = new List<AnimationState>();
+		[NonSerialized] List<AnimationState> queued = new List<AnimationState>();
+
+		public AnimationState this[string name] {
+			get {
+				foreach (var s in states) if (s.name == name) return s;
+				var c = new AnimationClip { name = name, wrapMode = wrapMode };
+				return AddState(c, name);
+			}
+		}
+		AnimationState AddState(AnimationClip c, string name) {
+			var s = new AnimationState { name = name, clip = c, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode };
+			states.RemoveAll(o => o.name == name);
+			states.Add(s);
+			return s;
+		}
+		public void AddClip(AnimationClip clip, string newName) { AddState(clip, newName); }
+
+		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
+		public bool IsPlaying(string name) { return states.Exists(s => s.name == name && s.enabled); }
+
+		public bool Play() {
+			if (clip == null) return false;
+			if (!states.Exists(s => s.clip == clip)) AddState(clip, clip.name);
+			return Play(clip.name);
+		}
+		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer) {
+			AnimationState target = this[animation];
+			foreach (var s in states) if (s != target && (mode == PlayMode.StopAll || s.layer == target.layer)) Stop(s);
+			if (!target.enabled) target.time = 0f;
+			target.enabled = true;
+			target.weight = 1f;
+			return true;
+		}
+		public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
+		public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) {
+			AnimationState target = this[animation];
+			if (queue == QueueMode.PlayNow || !isPlaying) Play(animation, mode);
+			else if (!queued.Contains(target)) queued.Add(target);
+			return target;
+		}
+
+		public void Stop() {
+			foreach (var s in states) Stop(s);
+			StartQueued();
+		}
+		public void Stop(string name) {
+			foreach (var s in states) if (s.name == name) Stop(s);
+			if (!isPlaying) StartQueued();
+		}
+		static void Stop(AnimationState s) { s.enabled = false; s.time = 0f; s.weight = 0f; }
+		void StartQueued() {
+			if (queued.Count == 0) return;
+			AnimationState next = queued[0];
+			queued.RemoveAt(0);
+			Play(next.name);
+		}
+
+		// Play Automatically: the default clip starts when the component becomes active.
+		internal override void OnObjectActivated() { if (playAutomatically && enabled && clip != null && !isPlaying) Play(); }
+	}
+
+	// Parameters are kept by name so that the getters return what was set; Play and CrossFade
+	// record the state asked for.
+	public sealed class Animator : Behaviour {
+		public float speed = 1f;
+		[NonSerialized] Dictionary<string, object> parameters = new Dictionary<string, object>();
+		[NonSerialized] internal string currentState = "";
+
+		object Get(string name) { return parameters.TryGetValue(name, out object v) ? v : null; }
+
+		public void SetTrigger(string name) { parameters[name] = true; }
+		public void ResetTrigger(string name) { parameters[name] = false; }
+		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public bool GetBool(string name) { return Get(name) is bool b && b; }
+		public void SetFloat(string name, float value) { parameters[name] = value; }
+		public float GetFloat(string name) { return Get(name) is float f ? f : 0f; }
+		public void SetInteger(string name, int value) { parameters[name] = value; }
+		public int GetInteger(string name) { return Get(name) is int i ? i : 0; }
+
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { currentState = stateName; }
+		public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) { currentState = stateName; }
+	}
+}
