@@ -8,6 +8,7 @@ public class AchievementWatcher : ActionWatcher
 {
 	private static List<Achievement> _achievements;
 	private static Dictionary<string, Achievement> keyAchievementMap;
+	private static string achievementsGame;		// the game whose dates were loaded
 	private static AchievementWatcher _instance;
 
 	public static AchievementWatcher instance {
@@ -21,17 +22,13 @@ public class AchievementWatcher : ActionWatcher
 
 	public static List<Achievement> achievements { 
 		get { 
-			if (_achievements == null) {
-				LoadAchievements();
-			}
+			LoadAchievements();
 			return _achievements;
 		}
 	}
 
 	protected override void NoteAction(Action.Base action) {
-		if (_achievements == null) {
-			LoadAchievements();
-		}
+		LoadAchievements();
 		foreach (Achievement a in _achievements) {
 			if (a.Achieve(action)) {
 				GlobalEventRelay.instance.TriggerAchivementUnlocked(a);
@@ -50,19 +47,23 @@ public class AchievementWatcher : ActionWatcher
 	void Update() {
 	}
 
+	// Null for an unknown key
 	public static Achievement GetByKey(string key) {
 		LoadAchievements();
-		return keyAchievementMap[key];
+		Achievement ach;
+		keyAchievementMap.TryGetValue(key, out ach);
+		return ach;
 	}
 
 	public static bool IsAchieved(string key) {
-		LoadAchievements();
-		Achievement ach = keyAchievementMap[key];
+		Achievement ach = GetByKey(key);
 		return ach != null && ach.achieved;
 	}
 
 	private static void LoadAchievements() {
-		if (_achievements != null) return;
+		// Each game keeps its own dates, so switching games loads them again
+		if (_achievements != null && achievementsGame == GameFiles.current) return;
+		achievementsGame = GameFiles.current;
 
 		_achievements = new List<Achievement>();
 		keyAchievementMap = new Dictionary<string, Achievement>();
@@ -94,6 +95,7 @@ public class AchievementWatcher : ActionWatcher
 	static void LoadDates() {
 		var file = FileUtils.ReadStreamForPath(DatesFile());
 		GrfonDeserializer deserializer = new GrfonDeserializer(new GrfonStringInput(file));
+		if (file != null) FileUtils.Dispose(file);	// an open read stream would block SaveDates
 		GrfonCollection data = deserializer.Parse() as GrfonCollection;
 		if (data == null) data = new GrfonCollection();
 		foreach (var ach in achievements) {

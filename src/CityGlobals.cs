@@ -62,7 +62,7 @@ public class CityGlobals : MonoBehaviour {
     /// HandleMouseOver creates the ghost from it; PlaceObject sets it in that order.
     /// </summary>
     public BuildingMod buildModToAdd;
-    public CityPartPath.PathType pathType = CityPartPath.PathType.Standard;
+    public CityPartPath.PathType pathType = CityPartPath.PathType.Medium;
     public Light mainLight;
 
     /// <summary>
@@ -826,6 +826,7 @@ public class CityGlobals : MonoBehaviour {
             overlayTexture = new Texture2D(zonesTex.width/2, zonesTex.height/2, TextureFormat.ARGB32, false);
             OverlayCalculator calc = new OverlayCalculator(type, overlayTexture, dimensionMap);
             calc.Recalculate(internalDetail);
+            overlayCalc[type] = calc;
             overlayTextures[type] = overlayTexture;
         }
         rend.material.mainTexture = overlayTexture;
@@ -1701,7 +1702,7 @@ public class CityGlobals : MonoBehaviour {
         if (overlayMesh == null) {
             return null;
         }
-        Texture2D tex = overlayMesh.GetComponent<Renderer>().material.mainTexture as Texture2D;
+        Texture2D tex = overlayTextures[OverlayType.Zones];
         if (tex == null) {
             return null;
         }
@@ -1738,7 +1739,7 @@ public class CityGlobals : MonoBehaviour {
             c.a = 0;
         }
 
-        Texture2D tex = overlayMesh.GetComponent<Renderer>().material.mainTexture as Texture2D;
+        Texture2D tex = overlayTextures[OverlayType.Zones];
 
         // Texture width spans the map's y extent and height its x extent. For a 512×1024 texture
         // on a map 2000 long in x and 1000 in y this is 0.512 pixels per metre both ways, so a 10
@@ -2093,7 +2094,7 @@ public class CityGlobals : MonoBehaviour {
         if (overlayMesh == null) {
             CreateOverlayMesh();
         }
-        Texture2D tex = overlayMesh.GetComponent<Renderer>().material.mainTexture as Texture2D;
+        Texture2D tex = overlayTextures[OverlayType.Zones];
         tex.LoadImage(pngData);
         return true;
     }
@@ -2362,7 +2363,7 @@ public class CityGlobals : MonoBehaviour {
 
 
     /// <summary>
-    /// Reads the zone and density from the overlay texture. The strongest colour channel picks the
+    /// Reads the zone and density from the Zones texture. The strongest colour channel picks the
     /// zone, which must exceed 0.1 to count; a clear pixel has all channels 0 and reads as None.
     /// </summary>
     ZoneType ZoneTypeAt(Vector3 worldPos, out int density) {
@@ -2377,7 +2378,7 @@ public class CityGlobals : MonoBehaviour {
             return ZoneType.None;
         }
 
-        Texture2D tex = overlayMesh.GetComponent<Renderer>().material.mainTexture as Texture2D;
+        Texture2D tex = overlayTextures[OverlayType.Zones];
         Color zone = tex.GetPixel((int)(uv.x * tex.width), (int)(uv.y * tex.height));
         // Alpha 0.667 gives (int)2.47 = 2, alpha 1.0 gives 3.
         density = (int)(zone.a / 0.27f);

@@ -351,7 +351,7 @@ public class Colony : HabDesign {
                 dailyIncome.food += Mathf.RoundToInt(surplus * x);
             }
             dailyIncome.incomeTax += residents * 100;
-            float rcRatio = (float)services.municipalJobs / (float)services.totalJobs;
+            float rcRatio = services.totalJobs > 0 ? (float)services.municipalJobs / (float)services.totalJobs : 0f;
             int totalEmployed = Mathf.RoundToInt(residents * rcRatio);
             dailyIncome.payroll = -totalEmployed * 400;
             dailyIncome.tourism += visitors * 200;

@@ -25,6 +25,7 @@ public class Control : Readout
 
     public override void Draw(Rect bounds)
     {
+        if (!hadFocus) DoUpdate();  // not while the value is being typed
         if (!string.IsNullOrEmpty(backgroundStyle))
             GUI.Box(bounds, string.Empty, GUI.skin.GetStyle(backgroundStyle));
         
@@ -83,7 +84,8 @@ public class Control : Readout
 
     private void Commit()
     {
-        float.TryParse(value, out curValue);
+        float typed;
+        if (float.TryParse(value, out typed)) curValue = typed;  // unreadable text keeps the old value
         valueChanged = true;
         UpdateValueString();
         OnChanged(EventArgs.Empty);

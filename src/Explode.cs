@@ -53,6 +53,7 @@ public class Explode : MonoBehaviour {
 		
 		if (ratio > 1f && !condemned)
 		{
+			condemned = true;
 			Invoke ("Destroy", destructionDelay);
 		}
 		else 

@@ -23,10 +23,10 @@ public static class FileUtils {
 	static Dictionary<string, Stream> memoryStreams = new Dictionary<string, Stream>();
 
 	/// <summary>
-	/// As written this returns false, so every method takes its in-memory branch.
+	/// The desktop game keeps its data on disk, so the in-memory branches are not taken.
 	/// </summary>
 	public static bool Available() {
-		return false;
+		return true;
 	}
 
 	public static string RootDataFolder() {
@@ -38,7 +38,7 @@ public static class FileUtils {
 		if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor) {
 			folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 		} else {
-			folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+			folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify);
 			// Personal may resolve to the Documents folder; stepping up one level puts
 			// Library/Application Support under the home folder.
 			if (Path.GetFileName(folder) == "Documents") {
@@ -210,7 +210,7 @@ public static class FileUtils {
 		Stream stream;
 		if (memoryStreams.ContainsKey(path)) {
 			stream = memoryStreams[path];
-			stream.Seek(0L, SeekOrigin.Begin);
+			stream.SetLength(0L);
 		} else {
 			stream = new MemoryStream();
 			memoryStreams[path] = stream;

@@ -53,6 +53,7 @@ public static class GlobalGameState {
 		var path = FilePath();
 		var stream = FileUtils.ReadStreamForPath(path);
 		var deserializer = new GRFON.GrfonDeserializer( new GrfonStreamInput(stream) );
+		if (stream != null) FileUtils.Dispose(stream);	// an open read stream would block Save
 		var root = deserializer.Parse() as GrfonCollection;
 		if (root == null) {
 			root = new GrfonCollection();

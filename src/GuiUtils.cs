@@ -28,7 +28,7 @@ public static class GUIUtils
 	/// <summary>
 	/// Falls back to the skin's Label style; reading GUI.skin requires being inside OnGUI.
 	/// </summary>
-	public static Vector2 StringSize(string s, GUIStyle style = null)
+	public static Vector2 StringSize(this string s, GUIStyle style = null)
 	{
 		if(style == null)
 			style = GUI.skin.GetStyle("Label");

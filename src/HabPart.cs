@@ -498,7 +498,7 @@ public abstract class HabPart: MonoBehaviour {
             ctl = new Control("ctl/use", "Spin (RPM)", spinRPM);
             ctl.minValue = -10;
             ctl.maxValue = 10;
-            ctl.update += delegate(object sender, EventArgs e) { ctl.value = TextUtils.Format(spinRPM); };
+            ctl.update += delegate(object sender, EventArgs e) { (sender as Readout).value = TextUtils.Format(spinRPM); };
             ctl.Changed += delegate(object sender, EventArgs e) { spinRPM = (sender as Control).curValue; SpreadSpinToOtherParts(); Advisor.Demonstrated("designSpinForGravity"); };
             ctl.mouseEnter += delegate(object sender, EventArgs e) { List < HabPart > neighbors = new List < HabPart >(); FindSameSpinNeighbors(neighbors); foreach (var p in neighbors) designer.TintPart(p, true); };
             ctl.mouseExit += delegate(object sender, EventArgs e) { List < HabPart > neighbors = new List < HabPart >(); FindSameSpinNeighbors(neighbors); foreach (var p in neighbors) designer.TintPart(p, p == this); };
@@ -507,7 +507,7 @@ public abstract class HabPart: MonoBehaviour {
             ctl = new Control("ctl/use", "Soil Depth (m)", soilDepth);
             ctl.minValue = 0f;
             ctl.maxValue = 10f;
-            ctl.update += delegate(object sender, EventArgs e) { ctl.value = TextUtils.Length(soilDepth); };
+            ctl.update += delegate(object sender, EventArgs e) { (sender as Readout).value = TextUtils.Format(soilDepth); };
             ctl.Changed += delegate(object sender, EventArgs e) { soilDepth = (sender as Control).curValue; };
             readouts.Add(ctl);
         }
@@ -527,7 +527,9 @@ public abstract class HabPart: MonoBehaviour {
             ctl.Changed += delegate(object sender, EventArgs e) { atmospheres = (sender as Control).curValue; };
             readouts.Add(ctl);
 
-            PopupReadout pop = new PopupReadout("ctl/use", "Shell", Materials.Tensile.Select(x => x.name).ToArray(), Array.FindIndex(Materials.Tensile, x => x.id == shellMaterial));
+            int shellIndex = Array.FindIndex(Materials.Tensile, x => x.id == shellMaterial);
+            PopupReadout pop = new PopupReadout("ctl/use", "Shell", Materials.Tensile.Select(x => x.name).ToArray(), Mathf.Max(shellIndex, 0));
+            pop.selectedItemIndex = shellIndex;  // -1, shown as "Select...", for a shell that is not a tensile material
             pop.Changed += delegate(object sender, EventArgs e) { shellMaterial = Materials.Tensile[(sender as PopupReadout).selectedItemIndex].id; UpdateGeometry(); AnnounceExtensions.Announce(this, "UpdatePalettes", AnnouncementScope.Global, this); };
             readouts.Add(pop);
 

@@ -343,7 +343,8 @@ public class HabPartBarbell : HabPart {
         if ( minX > end ) {
             return 0;
         }
-        float bellArea = Geometry.SphereZoneArea(innerR, end - minX);
+        // end and minX are distances from the bell's axis; the zone's height runs along that axis
+        float bellArea = Geometry.SphereZoneArea(innerR, Geometry.XAtSphereRadius(innerR, minX) - Geometry.XAtSphereRadius(innerR, end));
         return bellArea * numBells;
     }
 
@@ -377,7 +378,7 @@ public class HabPartBarbell : HabPart {
         float shieldDensity = TotalShieldDensity();
         Vector3 hollowI = Geometry.SpheroidShellI(bellRadius, shieldThickness, bellRadius, shieldDensity, AirDensity());
         // add shell mass to final I values
-        float shellDensity = (Geometry.SphereVolume(bellRadius) * shieldDensity + Geometry.SphereVolume(bellRadius - shieldThickness) * AirDensity());
+        float shellDensity = Geometry.SphereVolume(bellRadius) * shieldDensity - Geometry.SphereVolume(bellRadius - shieldThickness) * (shieldDensity - AirDensity()); // a bell's mass: shell plus air
 
         Vector3 totalI = Vector3.zero;
         for ( int i = 0; i < numBells; ++i ) {

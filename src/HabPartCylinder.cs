@@ -247,14 +247,14 @@ public class HabPartCylinder : HabPart {
 		float sa = Geometry.CylinderArea(cylinder.radius, cylinder.length);
 		float ePolarRad;
 		if (endcapScale > -0.01 && endcapScale < 0.01)
-			ePolarRad = Geometry.CircleArea(cylinder.radius);	// no endcap
+			ePolarRad = 2f * Geometry.CircleArea(cylinder.radius);	// no endcap: two flat ends
 		else
 			ePolarRad = Geometry.SpheroidArea(cylinder.radius, Mathf.Abs(cylinder.radius * endcapScale));		
 		return sa + ePolarRad;
 	}
 
 	public override float PressureShellThickness () {
-		Materials.Material mat = Materials.Get(shellMaterial);
+		Materials.Info mat = Materials.Get(shellMaterial);
 		return mat.PressureShellThickness(atmospheres, cylinder.radius);
 	}
 
@@ -274,7 +274,7 @@ public class HabPartCylinder : HabPart {
 	}
 
 	public override void GetLivableGRange (out float minG, out float maxG, float maxSlope = 45) {
-		minG = maxG = GAtRadius(cylinder.radius);
+		minG = maxG = GAtRadius(cylinder.radius - soilDepth);	// at the soil surface, as LivableArea
 	}
 
 	public override float Volume () {
@@ -296,7 +296,7 @@ public class HabPartCylinder : HabPart {
 		ehalf.x += ishft;
 		ehalf.z += ishft;
 
-		return imat + 2f * ehalf;
+		return imat + ehalf;	// ehalf already holds both ends: a whole spheroid shell, and its whole mass shifted
 	}
 
 	public override void UpdateLightLevel (HabDesign design, Orbit orbit) {

@@ -38,7 +38,7 @@ public class HabPartDocks : HabExternalPart {
 	}
 	
 	public override float PressureShellThickness () {
-		Materials.Material mat = Materials.Get(shellMaterial);
+		Materials.Info mat = Materials.Get(shellMaterial);
 		return mat.PressureShellThickness(atmospheres, radius);
 	}
 

@@ -34,7 +34,7 @@ public class HabPartFusionPlant : HabExternalPart {
 	}
 	
 	public override float PressureShellThickness () {
-		Materials.Material mat = Materials.Get(shellMaterial);
+		Materials.Info mat = Materials.Get(shellMaterial);
 		return mat.PressureShellThickness(atmospheres, radius);
 	}
 

@@ -245,6 +245,7 @@ public class HabPartSphere : HabPart
         lightLevel = 0.4f * sunP;
         lightLevel += 0.3f * sunP * HabPartUtils.LightAtWindows(this, design, true);
         lightLevel += 0.3f * sunP * HabPartUtils.LightAtWindows(this, design, false);
+        lightLevel = Mathf.Min(lightLevel, 1f);  // a share of full light, capped as the other parts cap it
     }
 
     public override bool GetWindowRadii (out float minRadius, out float maxRadius)

@@ -269,7 +269,7 @@ public class HabPartTorus : HabPart
 		r.Changed += (sender, e) => {
 			
 			spokeRadius = (sender as Control).curValue;
-			(sender as Control).title = "Spoke Rad. (" + TextUtils.LengthUnits(majorRadius) + ")";
+			(sender as Control).title = "Spoke Rad. (" + TextUtils.LengthUnits(spokeRadius) + ")";
 			(sender as Control).value = TextUtils.Length(spokeRadius);
 			UpdateGeometry();
 			this.Announce("UpdatePalettes", AnnouncementScope.Global, this);
@@ -424,7 +424,7 @@ public class HabPartTorus : HabPart
 	public override float SurfaceArea()
 	{
 		float area = Geometry.TorusArea(majorRadius, minorRadius);
-		area += Geometry.CylinderArea(hubRadius, minorRadius) + 2 * Geometry.CircleArea(hubRadius);
+		area += Geometry.CylinderArea(hubRadius, minorRadius * 2) + 2 * Geometry.CircleArea(hubRadius);	// the hub is 2 * minorRadius long
 		float spokeLen = majorRadius - minorRadius - hubRadius; // between outer and hub
 		area += numSpokes * Geometry.CylinderArea(spokeRadius, spokeLen);
 		return area;
@@ -519,7 +519,7 @@ public class HabPartTorus : HabPart
 	public override float Volume()
 	{
 		float volume = Geometry.TorusVolume(majorRadius, minorRadius);
-		volume += Geometry.CylinderVolume(hubRadius, minorRadius);
+		volume += Geometry.CylinderVolume(hubRadius, minorRadius * 2);
 		float spokeLen = majorRadius - minorRadius - hubRadius; // between outer and hub
 		volume += numSpokes * Geometry.CylinderVolume(spokeRadius, spokeLen);
 		return volume;

@@ -158,7 +158,11 @@ public class HabPartTube : HabPart
 	{
 		float shieldThickness = TotalShieldThickness();
 		float shieldDensity = TotalShieldDensity();
-		return Geometry.CylinderShellI(radius, shieldThickness, length, shieldDensity, AirDensity());
+		Vector3 i = Geometry.CylinderShellI(radius, shieldThickness, length, shieldDensity, AirDensity());
+		// the tube's own axis is y; laid along x or z, that moment moves to that axis
+		if (axis == 0) return new Vector3(i.y, i.x, i.z);
+		if (axis == 2) return new Vector3(i.x, i.z, i.y);
+		return i;
 	}
 
 	// save data

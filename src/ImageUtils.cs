@@ -38,7 +38,7 @@ public static class ImageUtils {
 	}
 
 	// Wipes the entire texture clear.
-	public static void Clear(Texture2D texture, Color newColor)
+	public static void Clear(this Texture2D texture, Color newColor)
 	{
 		for(int p=0; p < texture.mipmapCount; p++)
 		{

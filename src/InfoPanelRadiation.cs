@@ -36,6 +36,7 @@ public class InfoPanelRadiation : InfoPanelBase
 		else
 		{
 			// Find the least-shielded habitat that houses people.
+			HabPart least = null;
 			foreach(HabPart h in GetDesign().parts)
 			{
 				if(!h.IsHabModule())
@@ -43,14 +44,14 @@ public class InfoPanelRadiation : InfoPanelBase
 					continue;
 				}
 				float habShield = h.TotalShieldPerM2();
-				if(habPart == null || habShield < shield)
+				if(least == null || habShield < shield)
 				{
-					habPart = h;
+					least = h;
 					shield = habShield;
 				}
 			}
 
-			if(habPart == null)
+			if(least == null)
 			{
 				postScript = "(Figures above assume 1 ton of shielding per m².)";
 				shield = 1000;

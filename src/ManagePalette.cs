@@ -119,8 +119,7 @@ public class ManagePalette : PaletteContent {
 	// Switch to the default scene that shows the whole colony from the outside
 	void SwitchToExternalView() {
 		string nextScene = "ManageScene";
-		SendMessage("SceneChange", nextScene, SendMessageOptions.DontRequireReceiver);		// We don't appear to use this OnSceneChange() quite right.  But OK.
-		SendMessageUpwards("SceneChange", nextScene, SendMessageOptions.DontRequireReceiver);		// why doesn't this notify the GUI container? can anyone tell me?
+		manageSceneGlobals.SceneChange();		// save the colony before leaving
 		SceneChangeData.Find().partIndex = -1;
 		Application.LoadLevel(nextScene);
 	}
@@ -131,8 +130,7 @@ public class ManagePalette : PaletteContent {
 		Advisor.Demonstrated("manageGoIn");
 
 		string nextScene = "CityScene";
-		SendMessage("SceneChange", nextScene, SendMessageOptions.DontRequireReceiver);		// We don't appear to use this OnSceneChange() quite right.  But OK.
-		SendMessageUpwards("SceneChange", nextScene, SendMessageOptions.DontRequireReceiver);		// why doesn't this notify the GUI container? can anyone tell me?
+		manageSceneGlobals.SceneChange();		// save the colony before leaving
 		SceneChangeData.Find().partIndex = viewButtons[buttonIdx].partIndex;
 		SceneChangeData.Find().partSubpart = viewButtons[buttonIdx].subpartIndex;
 		Application.LoadLevel(nextScene);

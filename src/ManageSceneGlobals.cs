@@ -66,7 +66,7 @@ public class ManageSceneGlobals : MonoBehaviour
 		// Overlay choices (only in game mode)
 		if (!externalMode)
 		{
-			var mapRo = new PopupReadout("stats/econ/map", "Overlay", new string[]{"None", "Land Value", "Crime Rate", "Fire Hazard"});
+			var mapRo = new PopupReadout("stats/econ/map", "Overlay", new string[]{"None", "Land Value", "Crime Rate", "Fire Hazard"}, 0);
 			econList.readouts.Add(mapRo);
 			mapRo.Changed += (sender, e) =>
 			{

@@ -27,7 +27,7 @@ public class NewGameDialog : MonoBehaviour {
         if (!GameFiles.IsValidGameName(name))
             return;
         SceneChangeData.Clear();
-        GlobalGameState.GameMode sandboxOrPlay = sandboxModeToggle.isOn ? GlobalGameState.GameMode.Sandbox : GlobalGameState.GameMode.PlayGame;
+        GlobalGameState.GameMode sandboxOrPlay = sandboxModeToggle.isOn ? GlobalGameState.GameMode.Sandbox : GlobalGameState.GameMode.Standard;
         GameFiles.CreateGame(name, sandboxOrPlay);
         Application.LoadLevel("ModeSelectScene");
     }

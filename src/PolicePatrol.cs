@@ -140,6 +140,7 @@ public class PolicePatrol : MonoBehaviour {
             p = cg.GroundAtPosition(p, 20);
             driver.waypoints[i] = new PoliceCarDriver.Waypoint(p, 0, false);
         }
+        driver.FollowWaypoints();
 
         state = State.Responding;
         stateStartTime = Time.time;

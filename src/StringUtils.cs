@@ -45,7 +45,7 @@ public static class StringUtils {
 		return result;
 	}
 
-	public static string ByteArrayToHex(byte[] bytes) {
+	public static string ByteArrayToHex(this byte[] bytes) {
 		char[] nibbles = _hexNibbles;
 
 		int count = bytes.Length;
@@ -76,7 +76,7 @@ public static class StringUtils {
 		return 0;       // Play nice, don't throw! We'll never know it was there.
 	}
 
-	public static byte[] HexToByteArray(string hex) {
+	public static byte[] HexToByteArray(this string hex) {
 		int count = hex.Length;
 		int byteCount = count / 2;
 

@@ -7,7 +7,7 @@ using Xunit;
 public class AnnouncementTests {
 	[Fact]
 	public void ChildReadsParentsAnnouncementOnceAndOldOnesArePurged() {
-		Engine.Reset();
+		TestGame.Start();
 		var parent = new GameObject("Sender");
 		var sender = parent.AddComponent<AnnounceOnTrigger>();
 		sender.messageKey = "Hello";

@@ -143,7 +143,7 @@ namespace UnityEngine {
 			if (v is Delegate d) {
 				if (d.Target is Object t && map.TryGetValue(t, out var nt))
 					return Delegate.CreateDelegate(d.GetType(), nt, d.Method);
-				return d.Target is Object || d.Target == null ? d : null;
+				return d;
 			}
 			Type type = v.GetType();
 			if (v is Array a) {

@@ -181,10 +181,12 @@ namespace UnityEngine {
 	// PlayerPrefs kept as "key<TAB>value" lines in a file in the data folder.
 	public static class PlayerPrefs {
 		static Dictionary<string, string> prefs;
+		static string loadedFrom;
 		static string File() { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); }
 		static Dictionary<string, string> Prefs() {
-			if (prefs != null) return prefs;
+			if (prefs != null && loadedFrom == File()) return prefs;
 			prefs = new Dictionary<string, string>();
+			loadedFrom = File();
 			if (System.IO.File.Exists(File()))
 				foreach (var line in System.IO.File.ReadAllLines(File())) {
 					int tab = line.IndexOf('\t');
@@ -192,7 +194,6 @@ namespace UnityEngine {
 				}
 			return prefs;
 		}
-		internal static void Reload() { prefs = null; }
 		public static bool HasKey(string key) { return Prefs().ContainsKey(key); }
 		public static string GetString(string key, string def = "") { return Prefs().TryGetValue(key, out var v) ? v : def; }
 		public static void SetString(string key, string value) { Prefs()[key] = value; }

@@ -133,6 +133,7 @@ namespace UnityEngine {
 			return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
 		}
 
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
 		internal static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t) {
 			a = Normalize(a); b = Normalize(b);
 			float cos = Dot(a, b);
