@@ -2,8 +2,33 @@
 // fields, built outside the scene as Unity's prefab assets are. Models are blank placeholders.
 using UnityEngine;
 
-public static class Prefabs {
+public static partial class Prefabs {
 	public static void Register() {
+		Model("Prefabs/Mirror", PrimitiveType.Cylinder, new Vector3(100, 1, 100));
+		Model("Prefabs/CommDish", PrimitiveType.Sphere, new Vector3(10, 10, 2));
+		Model("Prefabs/DockingPorts", PrimitiveType.Cylinder, new Vector3(30, 10, 30));
+		Model("Prefabs/FusionPlant", PrimitiveType.Cylinder, new Vector3(20, 5, 20));
+		Model("Prefabs/NukePlant", PrimitiveType.Cylinder, new Vector3(20, 17.5f, 20));
+		Engine.RegisterAsset("Prefabs/SecondaryMirrors", () => {
+			var go = new GameObject("SecondaryMirrors");
+			var mirror = go.AddComponent<SecondaryMirror>();
+			mirror.radius = 50f;
+			mirror.height = 20f;
+			return go;
+		});
+		RegisterColony();
+		RegisterCity();
+	}
+
+	// A blank model: one primitive of the model's rough size under an empty root.
+	static void Model(string path, PrimitiveType shape, Vector3 size) {
+		Engine.RegisterAsset(path, () => {
+			var root = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+			var body = GameObject.CreatePrimitive(shape);
+			body.transform.SetParent(root.transform, false);
+			body.transform.localScale = size;
+			return root;
+		});
 	}
 
 	public static GameObject AchievementEntry() {

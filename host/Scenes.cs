@@ -5,13 +5,18 @@ using UnityEngine.UI;
 
 public static partial class Scenes {
 	public static void Register() {
-		Engine.RegisterScene("TitleScene", Title);
-		Engine.RegisterScene("MenuScene", Menu);
-		Engine.RegisterScene("ModeSelectScene", ModeSelect);
+		Engine.RegisterScene("TitleScene", TitleScene);
+		Engine.RegisterScene("MenuScene", MenuScene);
+		Engine.RegisterScene("ModeSelectScene", ModeSelectScene);
+		Engine.RegisterScene("ProjectScene", ProjectScene);
+		Engine.RegisterScene("DesignScene", DesignScene);
+		Engine.RegisterScene("OrbitScene", OrbitScene);
+		Engine.RegisterScene("ManageScene", ManageScene);
+		Engine.RegisterScene("CityScene", CityScene);
 		Prefabs.Register();
 	}
 
-	static void Title() {
+	static void TitleScene() {
 		var theme = UI.Obj("Theme Song");
 		var audio = theme.AddComponent<AudioSource>();
 		audio.loop = true;
@@ -26,7 +31,7 @@ public static partial class Scenes {
 		go.SetActive(true);
 	}
 
-	static void Menu() {
+	static void MenuScene() {
 		UI.Common();
 		var menuGo = UI.Obj("GameMenu");
 		menuGo.SetActive(false);
@@ -57,7 +62,7 @@ public static partial class Scenes {
 		menuGo.SetActive(true);
 	}
 
-	static void ModeSelect() {
+	static void ModeSelectScene() {
 		UI.Common();
 		var go = UI.Obj("ModeSelect");
 		var loader = go.AddComponent<LoadScene>();

@@ -1,0 +1,7 @@
+// Prefabs the colony scenes load.
+using UnityEngine;
+
+public static partial class Prefabs {
+	static void RegisterColony() {
+	}
+}
