@@ -35,6 +35,11 @@ public class QActionMoveTo : QActionBase {
 	public override void Continue(ActionQueue queue, float t) {
 		queue.transform.position = Vector3.Lerp(from, Destination(), t);
 	}
+
+	// Set outright: the lerp at t = 1 can miss the target by a rounding step.
+	public override void Finish(ActionQueue queue) {
+		queue.transform.position = Destination();
+	}
 }
 
 public class QActionMoveRelative : QActionMoveTo {
@@ -64,6 +69,10 @@ public class QActionRotateTo : QActionBase {
 
 	public override void Continue(ActionQueue queue, float t) {
 		queue.transform.rotation = Quaternion.Slerp(from, Destination(), t);
+	}
+
+	public override void Finish(ActionQueue queue) {
+		queue.transform.rotation = Destination();
 	}
 }
 
