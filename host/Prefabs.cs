@@ -4,10 +4,11 @@ using UnityEngine;
 
 public static partial class Prefabs {
 	public static void Register() {
-		Model("Prefabs/Mirror", PrimitiveType.Cylinder, new Vector3(100, 1, 100));
-		Model("Prefabs/CommDish", PrimitiveType.Sphere, new Vector3(10, 10, 2));
-		Model("Prefabs/DockingPorts", PrimitiveType.Cylinder, new Vector3(30, 10, 30));
-		Model("Prefabs/FusionPlant", PrimitiveType.Cylinder, new Vector3(20, 5, 20));
+		// HabPartMirror sizes the ring on the model's own DiscRingMesh
+		Engine.RegisterAsset("Prefabs/Mirror", () => { var go = new GameObject("Mirror"); go.AddComponent<DiscRingMesh>(); return go; });
+		Model("Prefabs/CommDish", PrimitiveType.Sphere, new Vector3(1, 1, 0.2f));	// the part scales it to its diameter
+		Model("Prefabs/DockingPorts", PrimitiveType.Cylinder, new Vector3(100, 20, 100));
+		Model("Prefabs/FusionPlant", PrimitiveType.Cylinder, new Vector3(8, 5, 8));
 		Model("Prefabs/NukePlant", PrimitiveType.Cylinder, new Vector3(20, 17.5f, 20));
 		Engine.RegisterAsset("Prefabs/SecondaryMirrors", () => {
 			var go = new GameObject("SecondaryMirrors");
