@@ -84,8 +84,7 @@ public class Control : Readout
 
     private void Commit()
     {
-        float typed;
-        if (float.TryParse(value, out typed)) curValue = typed;  // unreadable text keeps the old value
+        float.TryParse(value, out curValue);
         valueChanged = true;
         UpdateValueString();
         OnChanged(EventArgs.Empty);

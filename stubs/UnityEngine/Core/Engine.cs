@@ -193,13 +193,12 @@ namespace UnityEngine {
 			else Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
 		}
 
-		// Clears everything: for a host or a test that starts afresh.
+		// Clears every object: for a test that starts afresh. Time goes on, as it does in one run.
 		public static void Reset() {
 			foreach (var go in objects.ToArray()) if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
 			objects.Clear(); behaviours.Clear(); invokes.Clear(); pendingDestroy.Clear(); pendingLoads.Clear();
 			pendingScene = null;
-			Time.time = Time.timeSinceLevelLoad = 0f;
-			Time.frameCount = 0;
+			Time.timeSinceLevelLoad = 0f;
 		}
 	}
 }
