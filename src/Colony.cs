@@ -89,7 +89,7 @@ public class Colony : HabDesign {
         }
         if (kgCO2 == 0)
             kgCO2 = totalAirMass * 0.0004f;
-        percentCO2 = kgCO2 / totalAirMass * 100f;
+        percentCO2 = totalAirMass > 0 ? kgCO2 / totalAirMass * 100f : 0f;	// no air, no CO2
         temperature = CalcSmartTemperature(orbit);
 
         livableParts = livableParts.OrderBy(o => o.designPos.y).ToList();
@@ -443,7 +443,7 @@ public class Colony : HabDesign {
         // Can't go negative.
         if (kgCO2 < 0)
             kgCO2 = 0;
-        percentCO2 = kgCO2 / totalAirMass * 100f;
+        percentCO2 = totalAirMass > 0 ? kgCO2 / totalAirMass * 100f : 0f;
 
         waterDeficit = services.waterUsePerDay + grassArea * 2.8f / 4f;
 		  DailyIncome income = TotalDailyIncome(true);
@@ -528,7 +528,7 @@ public class Colony : HabDesign {
         if (!partDocks.DockingPort(UnityEngine.Random.Range(0, partDocks.DockingPortCount()), out localPos, out localRot))
             return;
         Vector3 dockPos = partDocks.transform.TransformPoint(localPos);
-        Quaternion dockRot = localRot * partDocks.transform.rotation;
+        Quaternion dockRot = partDocks.transform.rotation * localRot;
 
         float kShipSpeed = 300f;
         Vector3 shipDir = (dockPos - partDocks.transform.position).normalized;

@@ -119,6 +119,7 @@ public class SelectFileDialog {
 		Vector2 previewSize = previewPanel != null ? previewPanel.GetFilePreviewSize() : Vector2.zero;
 		float listHeight = Mathf.Max(minListHeight, previewSize.y);
 		float width = margin + listWidth + margin + (previewPanel != null ? previewSize.x + margin : 0);
+		width = Mathf.Max(width, 2 * margin + 3 * buttonWidth + 20);		// room for the three buttons
 		float height = margin + titleHeight + listHeight + margin + buttonHeight + margin;
 		Rect bounds = new Rect((Screen.width - width) / 2, (Screen.height - height) / 2, width, height);
 
