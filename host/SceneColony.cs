@@ -1,10 +1,145 @@
-// The Orbit, Manage scene builder(s).
+// The Orbit and Manage scene builders: the orbit map with the build dialog, and the manage screen.
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 public static partial class Scenes {
 	static void OrbitScene() {
+		UI.Common();
+		var cam = ColonyCamera();
+		cam.orthographic = true;
+
+		// The map: the solar system, zooming in on each planet's orbits
+		var mapGo = UI.Obj("MapManager", null, false);
+		var map = mapGo.AddComponent<MapManager>();
+		map.OnChangedState = new StringEvent();
+		map.OnCanZoomOut = new BoolEvent();
+		var mapTitle = UI.Label("MapTitle", null);
+		map.OnChangedState.AddListener(s => mapTitle.text = s);
+		var zoomOut = UI.Button("ZoomOutButton", null, "Zoom Out", map.ZoomOut);
+		map.OnCanZoomOut.AddListener(zoomOut.gameObject.SetActive);
+		var sol = NewMapState("Solar System", mapGo.transform, 50);
+		sol.state = MapState.State.On;
+		var systems = new[] {
+			new[] { Orbit.ID.LEO, Orbit.ID.HEO, Orbit.ID.L1, Orbit.ID.L4, Orbit.ID.L5, Orbit.ID.LLO },
+			new[] { Orbit.ID.MercuryLow, Orbit.ID.MercuryHigh },
+			new[] { Orbit.ID.VenusLow, Orbit.ID.VenusHigh },
+		};
+		string[] planets = { "Earth", "Mercury", "Venus" };
+		sol.objectsVisible = new GameObject[planets.Length];
+		for (int i = 0; i < planets.Length; i++) {
+			var sys = NewMapState(planets[i] + " System", sol.transform, 5);
+			sys.cameraPosition = new Vector3(20 * i, 0, -10);
+			sol.objectsVisible[i] = UI.Button(planets[i] + "Button", null, planets[i], sys.Begin).gameObject;
+			sys.objectsVisible = new GameObject[systems[i].Length];
+			for (int j = 0; j < systems[i].Length; j++) {
+				var b = UI.Button(systems[i][j] + "Button", null, Orbit.Get(systems[i][j]).longName, null);
+				b.gameObject.AddComponent<OrbitButton>().orbit = systems[i][j];
+				sys.objectsVisible[j] = b.gameObject;
+			}
+		}
+		mapGo.SetActive(true);
+
+		// The build dialog: hides itself in Awake, shown by an OrbitButton
+		var go = UI.Obj("BuildDialog", null, false);
+		var dialog = go.AddComponent<BuildDialog>();
+		var t = go.transform;
+		dialog.designNameVal = UI.Label("DesignNameVal", t);
+		dialog.areaVal = UI.Label("AreaVal", t);
+		dialog.costVal = UI.Label("CostVal", t);
+		dialog.baseGrantVal = UI.Label("BaseGrantVal", t);
+		dialog.grantRateVal = UI.Label("GrantRateVal", t);
+		dialog.grantVal = UI.Label("GrantVal", t);
+		dialog.budgetVal = UI.Label("BudgetVal", t);
+		dialog.difficultyVal = UI.Label("DifficultyVal", t);
+		var group = go.AddComponent<ToggleGroup>();
+		string[] difficulties = { "Noob", "Easy", "Medium", "Hard", "Insane" };
+		for (int i = 0; i < difficulties.Length; i++) {
+			int level = i;
+			var toggle = UI.Toggle(difficulties[i] + "Toggle", t, difficulties[i], i == 2);
+			toggle.group = group;
+			toggle.onValueChanged.AddListener(on => { if (on) dialog.SetDifficulty(level); });
+		}
+		UI.Field("ColonyNameField", t).onEndEdit.AddListener(dialog.SetColonyName);
+		dialog.okButton = UI.Button("OKButton", t, "Build", dialog.DoBuild).gameObject;
+		UI.Button("CancelButton", t, "Cancel", () => go.SetActive(false));
+		go.SetActive(true);
 	}
 
 	static void ManageScene() {
+		UI.Common();
+		var skins = Skins.instance;
+		var globalsGo = UI.Obj("ManageSceneGlobals", null, false);
+		var globals = globalsGo.AddComponent<ManageSceneGlobals>();
+		globals.paletteSkin = skins.palette;
+		globals.readoutSkin = skins.readout;
+		globals.incomeInfoButtonClicked = new UnityEvent();
+		globalsGo.AddComponent<PhysicsSim>();
+		globalsGo.SetActive(true);
+
+		// The view strip and file button along the bottom; its content sends SceneChange to the globals
+		var palGo = UI.Obj("ManagePalette", null, false);
+		var pal = palGo.AddComponent<Palette>();
+		pal.title = "Manage";
+		pal.position = new Vector2(680, 720 - 90);		// right of the resident feed
+		pal.size = new Vector2(600, 90);
+		palGo.AddComponent<ManagePalette>();
+		palGo.SetActive(true);
+		var loader = palGo.AddComponent<LoadScene>();
+		UI.Button("BackButton", null, "Back", () => { globals.SceneChange(); loader.Load("ModeSelectScene"); });
+
+		var cam = ColonyCamera();
+		cam.fieldOfView = 40;
+		cam.gameObject.AddComponent<CameraControl>();
+
+		var squawker = UI.Obj("SquawkerUI").AddComponent<SquawkerUI>();
+		squawker.skin = skins.readout;
+
+		var advisorGo = UI.Obj("Advisor", null, false);
+		var advisorPal = advisorGo.AddComponent<Palette>();
+		advisorPal.title = "Advisor";
+		advisorPal.position = new Vector2(-300, 60);
+		advisorPal.size = new Vector2(300, 160);
+		advisorPal.dockOnRight = true;
+		advisorGo.AddComponent<Advisor>();
+		advisorGo.SetActive(true);
+
+		var musicGo = UI.Obj("Music Player", null, false);
+		musicGo.AddComponent<AudioSource>();
+		musicGo.AddComponent<CityMusic>().songs = new[] { AudioClip.Create("Song1", 0, 1, 44100, false) };
+		musicGo.SetActive(true);
+
+		UI.Obj("OldFileError").AddComponent<MessageBox>().message = "This colony's file names no orbit; it has been placed in Low Earth Orbit.";
+
+		// The sun and the bodies Orbit.PositionSolarSystemBodies places around the colony
+		var sunGo = UI.Obj("Sun", null, false);
+		sunGo.transform.position = new Vector3(1f, 0.2f, 0.4f).normalized * 5000f;
+		var sun = sunGo.AddComponent<SunDisplay>();
+		sunGo.AddComponent<CircleCollider2D>();
+		sunGo.AddComponent<LensFlare>();
+		sun.sunlight = sunGo.AddComponent<Light>();
+		sun.flareBrightnessCurve = AnimationCurve.Linear(0, 1, 1, 0);
+		sun.lightIntensityCurve = AnimationCurve.Linear(0, 1.2f, 1, 0.2f);
+		sunGo.SetActive(true);
+		foreach (string body in new[] { "Earth", "Moon", "Mercury", "Venus" }) {
+			var b = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+			b.name = body;
+			b.transform.position = new Vector3(0, -1, 0.3f).normalized * 5000f;
+		}
+	}
+
+	static Camera ColonyCamera() {
+		var go = UI.Obj("Main Camera");
+		go.tag = "MainCamera";
+		return go.AddComponent<Camera>();
+	}
+
+	static MapState NewMapState(string description, Transform parent, float cameraSize) {
+		var state = UI.Obj(description, parent).AddComponent<MapState>();
+		state.description = description;
+		state.cameraSize = cameraSize;
+		state.transitionTime = 1;
+		state.objectsVisible = new GameObject[0];
+		return state;
 	}
 }
