@@ -58,7 +58,7 @@ namespace UnityEngine {
 				awoken = true;
 				Engine.RegisterBehaviour(this);
 				Call("Awake");
-				if (destroyed) return;
+				if (destroyed || !go.activeInHierarchy) return;
 			}
 			if (enabled) Call("OnEnable");
 		}
