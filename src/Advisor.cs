@@ -172,6 +172,7 @@ public class Advisor: PaletteContent
 		if (f == null) return;
 		GrfonDeserializer deserializer = new GrfonDeserializer(new GrfonStringInput(f));
 		GrfonCollection data = deserializer.Parse() as GrfonCollection;
+		FileUtils.Dispose(f);	// closed, so SaveUrgencies can write the file again
 		if (data == null) return;
 		foreach (string key in data.Keys) {
 			if (!tips.ContainsKey(key)) continue;

@@ -160,14 +160,19 @@ public class BuildingMod : Mod {
 	// Adds the building's model to parent, which must have no children yet, so the model becomes
 	// child 0. A variant outside the mod's range (-1 for a new building) is picked at random and
 	// handed back. Models are art, so this is a plain box of the building's size, standing on the
-	// parent's origin with local y up.
+	// parent's origin with local y up, unless there is a model prefab "Prefabs/Buildings/<title>"
+	// (the police station's carries its patrol car).
 	public void LoadModelInto(Transform parent, ref int variant) {
 		if (variant < 0 || variant >= variants) {
 			variant = UnityEngine.Random.Range(0, variants);
 		}
-		GameObject model = GameObject.CreatePrimitive(PrimitiveType.Cube);
+		GameObject prefab = Resources.Load<GameObject>("Prefabs/Buildings/" + title);
+		GameObject model = prefab != null ? UnityEngine.Object.Instantiate(prefab) : GameObject.CreatePrimitive(PrimitiveType.Cube);
 		model.name = title + " " + variant;
 		model.transform.SetParent(parent, false);
+		if (prefab != null) {
+			return;
+		}
 		model.transform.localPosition = new Vector3(0, height / 2, 0);
 		model.transform.localRotation = Quaternion.identity;
 		model.transform.localScale = new Vector3(width, height, depth);

@@ -276,8 +276,9 @@ public class CityGlobals : MonoBehaviour {
         // samples exist.
         UpdateGrassFraction();
         // Day and night cycling only for window-lit parts whose orbit occlusion exceeds 0.1;
-        // otherwise the light stays at the level last passed to SetLight.
-        if (habPart.lighting == HabPart.Lighting.Windows && manageSceneGlobals.colony.orbit.occlusion > 0.1f) {
+        // otherwise the light stays at the level last passed to SetLight. There is no part until
+        // a colony loads.
+        if (habPart != null && habPart.lighting == HabPart.Lighting.Windows && manageSceneGlobals.colony.orbit.occlusion > 0.1f) {
             UpdateDayNightCycle();
         }
 

@@ -157,7 +157,9 @@ namespace UnityEngine {
 				return nl;
 			}
 			if (type.IsDefined(typeof(SerializableAttribute), false)) {
-				var copy = Activator.CreateInstance(type, true);
+				// Made as Unity's serializer makes it: without a constructor if it has no parameterless one.
+				var copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+					? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 				CopyFields(v, copy, map);
 				return copy;
 			}
