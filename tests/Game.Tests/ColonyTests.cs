@@ -11,14 +11,7 @@ using Xunit;
 public class ColonyTests {
 	static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
 	static ManageSceneGlobals Globals() { return Object.FindObjectOfType<ManageSceneGlobals>(); }
-
-	static void Click(float x, float y) {
-		Input.SetMousePosition(x, y);
-		Input.SetMouseButton(0, true);
-		TestGame.Frames(1);
-		Input.SetMouseButton(0, false);
-		TestGame.Frames(1);
-	}
+	static void Click(float x, float y) { TestGame.Click(x, y); }
 
 	// Clicks the IMGUI control the last frame drew with this text
 	static void Click(string text) {

@@ -24,14 +24,7 @@ public class DesignerTests {
 		TestGame.Frames(3);
 		Assert.Equal("DesignScene", Application.loadedLevelName);
 	}
-
-	static void Click(float x, float y) {
-		Input.SetMousePosition(x, y);
-		Input.SetMouseButton(0, true);
-		TestGame.Frames(1);
-		Input.SetMouseButton(0, false);
-		TestGame.Frames(1);
-	}
+	static void Click(float x, float y) { TestGame.Click(x, y); }
 	static void Click(DrawnControl c) { Click(c.rect.center.x, c.rect.center.y); }
 	static DrawnControl Control(string kind, string text) { return ScreenRecord.controls.Last(c => c.kind == kind && c.text == text); }
 	static void Click(string kind, string text) { Click(Control(kind, text)); }

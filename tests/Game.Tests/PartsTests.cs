@@ -66,13 +66,7 @@ public class PartsTests {
 		return x;
 	}
 
-	static void Click(Vector2 p) {
-		Input.SetMousePosition(p.x, p.y);
-		Input.SetMouseButton(0, true);
-		TestGame.Frames(1);
-		Input.SetMouseButton(0, false);
-		TestGame.Frames(1);
-	}
+	static void Click(Vector2 p) { TestGame.Click(p.x, p.y); }
 
 	// The drawn control of the given kind in the Controls palette's row whose title box reads title
 	static DrawnControl InRow(string title, string kind) {

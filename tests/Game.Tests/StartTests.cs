@@ -93,12 +93,5 @@ public class StartTests {
 		Assert.True(Application.quitRequested);
 		Application.quitRequested = false;
 	}
-
-	static void Click(float x, float y) {
-		Input.SetMousePosition(x, y);
-		Input.SetMouseButton(0, true);
-		TestGame.Frames(1);
-		Input.SetMouseButton(0, false);
-		TestGame.Frames(1);
-	}
+	static void Click(float x, float y) { TestGame.Click(x, y); }
 }

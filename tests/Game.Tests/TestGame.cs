@@ -36,5 +36,14 @@ public static class TestGame {
 		for (int i = 0; i < n; i++) Engine.Step();
 	}
 
+	// A left click at a screen point, pixels from the top left, as the host's `click` does.
+	public static void Click(float x, float y) {
+		Input.SetMousePosition(x, y);
+		Input.SetMouseButton(0, true);
+		Frames(1);
+		Input.SetMouseButton(0, false);
+		Frames(1);
+	}
+
 	public static List<string> Errors() { return log.FindAll(l => l.StartsWith("Error") || l.StartsWith("Exception")); }
 }
