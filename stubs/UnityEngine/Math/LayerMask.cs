@@ -29,11 +29,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public static string LayerToName(int layer) {
-			if (layer < 0 || layer > 31) return "";
-			lock (sync) return table[layer] ?? "";
-		}
-
 		public static int GetMask(params string[] layerNames) {
 			if (layerNames == null) return 0;
 			int mask = 0;

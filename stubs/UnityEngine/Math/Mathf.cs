@@ -22,7 +22,6 @@ namespace UnityEngine {
 		public static float Exp(float power) => (float)Math.Exp(power);
 		public static float Log(float f) => (float)Math.Log(f);
 		public static float Log(float f, float p) => (float)Math.Log(f, p);
-		public static float Log10(float f) => (float)Math.Log10(f);
 
 		public static float Abs(float f) => Math.Abs(f);
 		public static int Abs(int value) => Math.Abs(value);
@@ -140,11 +139,6 @@ namespace UnityEngine {
 		}
 
 		public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-
-		public static float PingPong(float t, float length) {
-			t = Repeat(t, length * 2f);
-			return length - Math.Abs(t - length);
-		}
 
 		// 2D gradient (Perlin) noise, mapped into 0..1; 0.5 on the integer lattice.
 		public static float PerlinNoise(float x, float y) {

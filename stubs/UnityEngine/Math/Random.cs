@@ -57,7 +57,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0);
 
 		public static Vector2 insideUnitCircle {
 			get {

@@ -85,8 +85,6 @@ namespace UnityEngine {
 			Rect p = PixelRect;
 			return new Vector3((position.x - p.x) / p.width, (position.y - p.y) / p.height, position.z);
 		}
-		// The point at depth position.z in front of the camera.
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorld(ScreenToViewportPoint(position), position.z); }
 		Vector3 ViewportToScreen(Vector3 v) {
 			Rect p = PixelRect;
 			return new Vector3(p.x + v.x * p.width, p.y + v.y * p.height, v.z);
