@@ -29,10 +29,12 @@ namespace UnityEngine.Events {
 
 		public override string ToString() { return base.ToString() + " " + GetType().FullName; }
 
-		// Unity's serializer gives a component's serialized event fields an empty event at creation.
+		// Unity's serializer gives a component's serialized event fields an empty event, and its
+		// strings an empty string, at creation.
 		internal static void InitNullEvents(Component c) {
 			foreach (FieldInfo f in Object.SerializedFields(c.GetType())) {
 				Type t = f.FieldType;
+				if (t == typeof(string) && f.GetValue(c) == null) f.SetValue(c, "");
 				if (!typeof(UnityEventBase).IsAssignableFrom(t) || t.IsAbstract || t.ContainsGenericParameters) continue;
 				if (!t.IsDefined(typeof(SerializableAttribute), false) || t.GetConstructor(Type.EmptyTypes) == null) continue;
 				if (f.GetValue(c) == null) f.SetValue(c, Activator.CreateInstance(t));
