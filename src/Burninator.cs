@@ -35,7 +35,7 @@ public class Burninator : MonoBehaviour
 			Tint();
 			return;
 		}
-		foreach (Renderer rend in PartRenderers()) {
+		foreach (Renderer rend in PartRenderers(transform)) {
 			Material[] mats = new Material[rend.sharedMaterials.Length];
 			for (int i = 0; i < mats.Length; i++) {
 				mats[i] = burned;
@@ -57,7 +57,7 @@ public class Burninator : MonoBehaviour
 		if (materials == null) {
 			materials = new List<Material>();
 			startColors = new List<Color>();
-			foreach (Renderer rend in PartRenderers()) {
+			foreach (Renderer rend in PartRenderers(transform)) {
 				foreach (Material mat in rend.materials) {
 					materials.Add(mat);
 					startColors.Add(mat.color);
@@ -72,10 +72,10 @@ public class Burninator : MonoBehaviour
 	}
 
 	// renderers of the part, not walking into children named "Collider"
-	List<Renderer> PartRenderers() {
+	public static List<Renderer> PartRenderers(Transform part) {
 		List<Renderer> result = new List<Renderer>();
 		Stack<Transform> stack = new Stack<Transform>();
-		stack.Push(transform);
+		stack.Push(part);
 		while (stack.Count > 0) {
 			Transform t = stack.Pop();
 			Renderer rend = t.GetComponent<Renderer>();

@@ -3,7 +3,6 @@
  * darkness times its colour and turns self-lit ones (lit windows) off. Children named "Collider"
  * are left alone.
  */
-using System.Collections.Generic;
 using UnityEngine;
 
 public class Darkener : MonoBehaviour
@@ -12,22 +11,11 @@ public class Darkener : MonoBehaviour
 	public float darkness = 0.4f;
 
 	public void FullyDarkenNow() {
-		Stack<Transform> stack = new Stack<Transform>();
-		stack.Push(transform);
-		while (stack.Count > 0) {
-			Transform t = stack.Pop();
-			Renderer rend = t.GetComponent<Renderer>();
-			if (rend != null) {
-				foreach (Material mat in rend.materials) {
-					Color c = mat.color;
-					float keep = mat.name.StartsWith("SelfLit") ? 0 : darkness;
-					mat.color = new Color(c.r * keep, c.g * keep, c.b * keep, c.a);
-				}
-			}
-			for (int i = 0; i < t.childCount; i++) {
-				if (t.GetChild(i).name != "Collider") {
-					stack.Push(t.GetChild(i));
-				}
+		foreach (Renderer rend in Burninator.PartRenderers(transform)) {
+			foreach (Material mat in rend.materials) {
+				Color c = mat.color;
+				float keep = mat.name.StartsWith("SelfLit") ? 0 : darkness;
+				mat.color = new Color(c.r * keep, c.g * keep, c.b * keep, c.a);
 			}
 		}
 	}

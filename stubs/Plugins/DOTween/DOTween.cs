@@ -163,14 +163,7 @@ namespace DG.Tweening {
 	// The transform shortcuts: each creates a playing tween.
 	public static class ShortcutExtensions {
 		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration) {
-			Tweener tw = null;
-			tw = new Tweener(target, duration, tr => tr.localPosition, (tr, s, f) => {
-				Vector3 from = (Vector3)s;
-				Vector3 to = tw.relative ? from + endValue : endValue;
-				tr.localPosition = Vector3.Lerp(from, to, f);
-			});
-			DOTween.Add(tw);
-			return tw;
+			return VectorTween(target, endValue, duration, tr => tr.localPosition, (tr, v) => tr.localPosition = v);
 		}
 
 		// Rotates through Euler angles: relative adds endValue to the start angles, otherwise each
@@ -187,11 +180,16 @@ namespace DG.Tweening {
 		}
 
 		public static Tweener DOScale(this Transform target, Vector3 endValue, float duration) {
+			return VectorTween(target, endValue, duration, tr => tr.localScale, (tr, v) => tr.localScale = v);
+		}
+
+		// A straight-line tween of one vector property of the transform to endValue (or by it, when relative).
+		static Tweener VectorTween(Transform target, Vector3 endValue, float duration, Func<Transform, Vector3> get, Action<Transform, Vector3> set) {
 			Tweener tw = null;
-			tw = new Tweener(target, duration, tr => tr.localScale, (tr, s, f) => {
+			tw = new Tweener(target, duration, tr => get(tr), (tr, s, f) => {
 				Vector3 from = (Vector3)s;
 				Vector3 to = tw.relative ? from + endValue : endValue;
-				tr.localScale = Vector3.Lerp(from, to, f);
+				set(tr, Vector3.Lerp(from, to, f));
 			});
 			DOTween.Add(tw);
 			return tw;

@@ -17,7 +17,7 @@ namespace UnityEngine {
 		static readonly List<(Object obj, float time)> pendingDestroy = new List<(Object, float)>();
 		class Invocation { public MonoBehaviour target; public string method; public float time, repeat; }
 		static readonly List<Invocation> invokes = new List<Invocation>();
-		static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
 		internal static bool buildingAsset;
 		internal static string pendingScene;
 		internal static readonly List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
@@ -67,7 +67,7 @@ namespace UnityEngine {
 			}
 		}
 		internal static MethodInfo FindMethod(Type type, string name, int argCount) {
-			var key = (type, name + "/" + argCount);
+			var key = (type, name, argCount);
 			if (methodCache.TryGetValue(key, out var mi)) return mi;
 			for (Type t = type; t != null && mi == null; t = t.BaseType)
 				mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
