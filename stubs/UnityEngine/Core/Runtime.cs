@@ -134,9 +134,11 @@ namespace UnityEngine {
 		public static Object Load(string path, Type type) {
 			Object a = Engine.LoadAsset(path);
 			if (a != null) return type.IsInstanceOfType(a) ? a : (a as GameObject)?.GetComponent(type);
-			if (loaded.TryGetValue(path + "|" + type.Name, out a) && a) return a;
+			string key = path + "|" + type.Name;
+			// A path found missing stays missing, so it is not looked up on disk again.
+			if (loaded.TryGetValue(key, out a) && (ReferenceEquals(a, null) || a)) return a;
 			a = LoadFile(path, type) ?? Placeholder(path, type);
-			if (a != null) loaded[path + "|" + type.Name] = a;
+			loaded[key] = a;
 			return a;
 		}
 
