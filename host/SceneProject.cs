@@ -6,6 +6,7 @@ using UnityEngine.UI;
 public static partial class Scenes {
 	static void ProjectScene() {
 		UI.Common();
+		ColonyCamera();
 		var mapGo = UI.Obj("ProjectMap", null, false);
 		UI.Rect(mapGo, 300, 200);
 		var map = mapGo.AddComponent<ProjectMap>();

@@ -22,6 +22,7 @@ public static partial class Scenes {
 		audio.loop = true;
 		theme.AddComponent<VolumeAdjuster>().soundType = VolumeAdjuster.SoundType.Music;
 		UI.Common();
+		ColonyCamera();
 		var go = UI.Obj("TitleScreen");
 		go.SetActive(false);
 		var title = go.AddComponent<TitleScreen>();
@@ -33,6 +34,7 @@ public static partial class Scenes {
 
 	static void MenuScene() {
 		UI.Common();
+		ColonyCamera();
 		var menuGo = UI.Obj("GameMenu");
 		menuGo.SetActive(false);
 		var menu = menuGo.AddComponent<GameMenu>();
@@ -64,6 +66,7 @@ public static partial class Scenes {
 
 	static void ModeSelectScene() {
 		UI.Common();
+		ColonyCamera();
 		var go = UI.Obj("ModeSelect");
 		var loader = go.AddComponent<LoadScene>();
 		UI.Button("DesignButton", go.transform, "Design", UI.Load(loader, "DesignScene"));

@@ -83,6 +83,21 @@ public class StartTests {
 	}
 
 	[Fact]
+	public void MenuConsoleShowsCollidersAndAnswersTheNextCommand() {
+		TestGame.Start("MenuScene");
+		Input.SetKey(KeyCode.F3, true);
+		TestGame.Frames(1);
+		Input.SetKey(KeyCode.F3, false);
+		foreach (string line in new[] { "show collisions\n", "version\n" }) {
+			Input.TypeText(line);
+			TestGame.Frames(2);
+		}
+		var output = Object.FindObjectOfType<CommandConsole>().output;
+		Assert.Contains("Building colliders shown", output);
+		Assert.Equal("High Frontier " + Constants.VersionString(), output.Last());
+	}
+
+	[Fact]
 	public void QuitAsksForConfirmation() {
 		TestGame.Start("MenuScene");
 		Click(30, 20);
