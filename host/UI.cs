@@ -56,6 +56,13 @@ public static class UI {
 		var s = go.AddComponent<Skins>();
 		s.dialog = new GUISkin { name = "dialog" };
 		s.palette = new GUISkin { name = "palette" };
+		// The info panels' text styles: explanations wrap to the panel's width
+		s.palette.customStyles = new[] {
+			new GUIStyle { name = "Info Panel Text", wordWrap = true, richText = true },
+			new GUIStyle { name = "Centered Text", alignment = TextAnchor.UpperCenter },
+			new GUIStyle { name = "Centered Underlined Text", alignment = TextAnchor.UpperCenter },
+			new GUIStyle { name = "Right-Aligned Text", alignment = TextAnchor.UpperRight },
+		};
 		s.readout = new GUISkin { name = "readout" };
 		s.cityOverlays = new GUISkin { name = "cityOverlays" };
 		s.metalMat = Mat("Metal"); s.metalStripesMat = Mat("MetalStripes"); s.radiatorMat = Mat("Radiator");

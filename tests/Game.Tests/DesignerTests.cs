@@ -174,6 +174,10 @@ public class DesignerTests {
 		AddPart("Living", "Cylinder");
 		Assert.IsType<InfoPanelCost>(OpenInfo("Habitat", "Total Cost"));
 		Assert.Equal("Total Cost", GameObject.Find("InfoPanel").GetComponent<InfoPanelBase>().title);
+		TestGame.Frames(1);		// the explanation wraps, so the figures stay inside the panel
+		Rect window = ScreenRecord.controls.Last(c => c.kind == "Window").rect;
+		string total = TextUtils.Dollars(Designer.design.TotalCost(Designer.analysisOrbit));
+		Assert.Contains(ScreenRecord.controls, c => c.text == total && window.Contains(c.rect.max));
 		Assert.IsType<InfoPanelTemperature>(OpenInfo("Habitat", "Temperature"));
 		Assert.IsType<InfoPanelMass>(OpenInfo("Cost", "Part Mass"));
 		Assert.Equal("Part Cost", OpenInfo("Cost", "Part Cost").title);
