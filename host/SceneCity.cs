@@ -64,10 +64,7 @@ public static partial class Scenes {
 		AddTab<ManagePalette>(manPal, 0, "Manage");
 		manPal.gameObject.SetActive(true);
 
-		var advisor = NewPalette("Advisor", new Rect(-300, 120, 300, 160));
-		advisor.dockOnRight = true;
-		AddTab<Advisor>(advisor, 0, "Advisor");
-		advisor.gameObject.SetActive(true);
+		AdvisorPalette(120);
 
 		var squawker = UI.Obj("SquawkerUI").AddComponent<SquawkerUI>();
 		squawker.skin = Skins.instance.palette;
@@ -89,6 +86,14 @@ public static partial class Scenes {
 		pal.size = bounds.size;
 		pal.skin = Skins.instance.palette;
 		return pal;
+	}
+
+	// The advisor, docked on the right at this height; it reads the tips when it wakes.
+	static void AdvisorPalette(float y) {
+		var advisor = NewPalette("Advisor", new Rect(-300, y, 300, 160));
+		advisor.dockOnRight = true;
+		AddTab<Advisor>(advisor, 0, "Advisor");
+		advisor.gameObject.SetActive(true);
 	}
 
 	static T AddTab<T>(Palette pal, int index, string name) where T : PaletteContent {

@@ -13,6 +13,7 @@ public static partial class Scenes {
 		camGo.transform.LookAt(new Vector3(0, 50, 0));
 
 		UI.Obj("HabDesigner").AddComponent<HabDesigner>();
+		AdvisorPalette(560);		// below the analysis palette
 
 		// The achievement pop-up, hidden until an achievement is unlocked
 		var popGo = UI.Obj("AchievementDisplay", null, false);

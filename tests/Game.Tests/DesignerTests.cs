@@ -148,6 +148,9 @@ public class DesignerTests {
 			"Radiation", "Lighting", "Consumption", "Net Power");
 		Assert.Contains("Lighting = 0%", after);
 		Assert.DoesNotContain(TestGame.Errors(), e => !e.Contains("Assertion failure"));	// Geometry's own float checks aside
+		UIDriver.Press("BackButton");		// the advisor noted the spin and saves its tips on the way out
+		TestGame.Frames(2);
+		Assert.True(File.Exists(FileUtils.PathCombine(FileUtils.GameDataFolder(), "tipinfo.grfon")));
 	}
 
 	[Fact]
