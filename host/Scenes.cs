@@ -13,6 +13,7 @@ public static partial class Scenes {
 		Engine.RegisterScene("OrbitScene", OrbitScene);
 		Engine.RegisterScene("ManageScene", ManageScene);
 		Engine.RegisterScene("CityScene", CityScene);
+		Engine.RegisterScene("KitExample", KitExample);
 		Prefabs.Register();
 	}
 
