@@ -616,4 +616,23 @@ public class KitTests {
 		Assert.Contains("Audit: counted\n: from nowhere", labels);
 		Assert.Empty(TestGame.Errors());
 	}
+
+	// 8. The example scene as a user plays it: two bolts from the turret kill the target, a
+	// listener hears of the death, and the blast pushes the crate into the fence.
+	[Fact]
+	public void KitExampleSceneKillsTheTargetAndTellsTheListener() {
+		Start();
+		TestGame.Load("KitExample");
+		for (int i = 0; i < 2; i++) {
+			Key(KeyCode.F, true);
+			Frames(1);
+			Key(KeyCode.F, false);
+			Frames(15);
+		}
+		Frames(30);
+		Assert.True(GameObject.Find("Target") == null);
+		Assert.Contains("Listener: broadcasts 'TargetDownHeard' with scope LocalOnly", TestGame.log);
+		Assert.Contains("Crate: Collided with: Fence (UnityEngine.GameObject)", TestGame.log);
+		Assert.Empty(TestGame.Errors());
+	}
 }
