@@ -64,6 +64,9 @@ public static partial class Scenes {
 		dialog.okButton = UI.Button("OKButton", t, "Build", dialog.DoBuild).gameObject;
 		UI.Button("CancelButton", t, "Cancel", () => go.SetActive(false));
 		go.SetActive(true);
+
+		var loader = UI.Obj("OrbitMenu").AddComponent<LoadScene>();
+		UI.Button("BackButton", loader.transform, "Back", UI.Load(loader, "ModeSelectScene"));
 	}
 
 	static void ManageScene() {
