@@ -112,6 +112,19 @@ public static partial class Scenes {
 		musicGo.AddComponent<CityMusic>().songs = new[] { AudioClip.Create("Song1", 0, 1, 44100, false) };
 		musicGo.SetActive(true);
 
+		// The income panel, shown by the Annual Income readout's info button. It finds the globals
+		// in Start, so it stays active and hides by its CanvasGroup.
+		var incomeGo = UI.Obj("InfoPanelIncome", null, false);
+		var incomeGroup = incomeGo.AddComponent<CanvasGroup>();
+		ShowPanel(incomeGroup, false);
+		foreach (string text in new[] { "PropertyTaxValue", "IncomeTaxValue", "TourismValue", "SavingsInterestValue", "ExportsLabel", "ExportsValue",
+				"UpkeepValue", "PayrollValue", "DebtInterestValue", "ImportsLabel", "ImportsValue", "TotalValue" })
+			UI.Label(text, incomeGo.transform);
+		var income = incomeGo.AddComponent<InfoPanelIncome>();
+		UI.Button("CloseButton", incomeGo.transform, "Close", () => ShowPanel(incomeGroup, false));
+		globals.incomeInfoButtonClicked.AddListener(() => { income.UpdateValues(); ShowPanel(incomeGroup, true); });
+		incomeGo.SetActive(true);
+
 		UI.Obj("OldFileError").AddComponent<MessageBox>().message = "This colony's file names no orbit; it has been placed in Low Earth Orbit.";
 
 		// The sun and the bodies Orbit.PositionSolarSystemBodies places around the colony
@@ -129,6 +142,11 @@ public static partial class Scenes {
 			b.name = body;
 			b.transform.position = new Vector3(0, -1, 0.3f).normalized * 5000f;
 		}
+	}
+
+	static void ShowPanel(CanvasGroup group, bool show) {
+		group.alpha = show ? 1 : 0;
+		group.interactable = group.blocksRaycasts = show;
 	}
 
 	static Camera ColonyCamera() {

@@ -160,6 +160,20 @@ public class ColonyTests {
 	}
 
 	[Fact]
+	public void IncomeInfoButtonShowsTheYearsFigures() {
+		var colony = Build();
+		Click(100, 310);		// the Econ tab
+		Input.SetMousePosition(100, 220);		// over Annual Income, which then draws its info button
+		TestGame.Frames(1);
+		Click(170, 220);
+		var income = colony.TotalDailyIncome(false);
+		int interest = (int)income.Interest(colony.cash);
+		Assert.Equal(1f, GameObject.Find("InfoPanelIncome").GetComponent<CanvasGroup>().alpha);
+		Assert.Equal(TextUtils.Dollars(interest * 365), Text("SavingsInterestValue"));
+		Assert.Equal(TextUtils.Dollars((income.Total() + interest) * 365), Text("TotalValue"));
+	}
+
+	[Fact]
 	public void ViewStripSavesAndOpensTheCityViewOfEachLivablePart() {
 		var colony = Build();
 		Assert.Single(colony.LivableParts());
