@@ -142,6 +142,20 @@ public static partial class Scenes {
 			b.name = body;
 			b.transform.position = new Vector3(0, -1, 0.3f).normalized * 5000f;
 		}
+		// Small bodies drifting nearby, each given its look and spin from the colony's seed. Each
+		// has meshes of its own: Unity deforms a copy per object, the stand-in the mesh it is given.
+		Vector3[] places = { new Vector3(-900, 150, 1400), new Vector3(1200, -300, 1800), new Vector3(400, 500, -1600) };
+		for (int i = 0; i < places.Length; i++) {
+			var rock = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+			rock.name = "SmallBody" + (i + 1);
+			rock.transform.position = places[i];
+			rock.transform.localScale = Vector3.one * 40;
+			rock.AddComponent<RotateSteady>();
+			var builder = rock.AddComponent<SmallBodyBuilder>();
+			builder.materials = new[] { UI.Mat("Rocky"), UI.Mat("Icy"), UI.Mat("Metallic") };
+			var sphere = rock.GetComponent<MeshFilter>().sharedMesh;
+			builder.meshes = new[] { sphere, Object.Instantiate(sphere), Object.Instantiate(sphere) };
+		}
 	}
 
 	static void ShowPanel(CanvasGroup group, bool show) {
