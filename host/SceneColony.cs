@@ -91,6 +91,16 @@ public static partial class Scenes {
 		var loader = palGo.AddComponent<LoadScene>();
 		UI.Button("BackButton", null, "Back", () => { globals.SceneChange(); loader.Load("ModeSelectScene"); });
 
+		// The saved colonies, in a palette of their own below the statistics; picking one
+		// announces FilePathChange, which the globals load
+		var filesGo = UI.Obj("Colonies", null, false);
+		var filesPal = filesGo.AddComponent<Palette>();
+		filesPal.title = "Colonies";
+		filesPal.position = new Vector2(0, 340);
+		filesPal.size = new Vector2(200, 180);
+		filesGo.AddComponent<SelectFilePalette>();
+		filesGo.SetActive(true);
+
 		var cam = ColonyCamera();
 		cam.fieldOfView = 40;
 		cam.gameObject.AddComponent<CameraControl>();

@@ -156,7 +156,18 @@ public class ColonyTests {
 		Assert.True(Drawn("Delete Beta for good?"));
 		Click("Delete");
 		Assert.False(File.Exists(FileUtils.PathForColonyFile("Beta")));
+		TestGame.Frames(150);		// the Colonies palette rereads the folder every 5 s
 		Assert.False(Drawn("Beta"));
+	}
+
+	[Fact]
+	public void PickingAnotherColonyInTheColoniesPaletteLoadsIt() {
+		Build("Alpha");
+		BuildHere("Beta", "HEO");
+		Click("Alpha");
+		TestGame.Frames(1);
+		Assert.Equal("Alpha", Globals().colony.name);
+		Assert.Equal(Orbit.ID.LEO, Globals().colony.orbit.identifier);
 	}
 
 	[Fact]
