@@ -337,7 +337,7 @@ public class HabPartBarbell : HabPart {
         float minX = 0;
         if ( gravity > maxG ) {
             float maxR = RadiusAtG(maxG);
-            float bellToMaxR = maxR - bellStart;
+            float bellToMaxR = Mathf.Max(0, maxR - bellStart); // short of the bell's centre, the whole floor is over maxG
             minX = Geometry.XAtSphereRadius(innerR, bellToMaxR);
         }
         if ( minX > end ) {

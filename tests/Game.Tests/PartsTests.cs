@@ -307,4 +307,14 @@ public class PartsTests {
 		Assert.Equal(1f, calc.PortionLight());
 		Assert.Equal(0f, calc.PortionStarlight());
 	}
+
+	// A barbell spun so fast that all its floor is over the highest livable gravity has no livable area
+	[Fact]
+	public void ABarbellWhollyOverTheGravityLimitHasNoLivableArea() {
+		StartDesigner();
+		HabPart bell = Add("HabPartBarbell");
+		Show(bell);
+		Type("Spin (RPM)", "3");
+		Assert.Equal(0, Number("Livable Area"));
+	}
 }
