@@ -538,6 +538,23 @@ public class KitTests {
 		Assert.Empty(TestGame.Errors());
 	}
 
+	// A blast pushes each body it reaches away, measured from the body's nearest surface: the
+	// nearer crate harder.
+	[Fact]
+	public void ABlastPushesTheNearerCrateHarder() {
+		Start();
+		With<Explode>(Obj("Bomb"), e => { e.startRadius = 3f; e.maxRadius = 3f; });
+		Rigidbody Crate(float x) {
+			var go = GameObject.CreatePrimitive(PrimitiveType.Cube);
+			go.transform.position = new Vector3(x, 0f, 0f);
+			go.transform.localScale = Vector3.one * 2f;
+			return With<Rigidbody>(go);
+		}
+		Rigidbody near = Crate(3f), far = Crate(-3.5f);
+		Frames(2);
+		Assert.True(near.velocity.x > -far.velocity.x && -far.velocity.x > 0f, near.velocity + ", " + far.velocity);
+	}
+
 	// CollisionDamage takes its damage from the other's DamageDealer, else from the call, else its
 	// default; same-team hits (on a layer other than 0) are ignored.
 	[Theory]

@@ -74,15 +74,19 @@ namespace UnityEngine {
 		}
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-		// The push points from the explosion (lowered by upwardsModifier) to the body and falls off
-		// linearly to nothing at the radius; a radius of 0 pushes at full force anywhere.
+		// Distance and direction are taken from the closest point on the body's collider, or from its
+		// centre without an enabled collider or with the explosion inside it. The push points from
+		// the explosion (lowered by upwardsModifier) to that point and falls off linearly to nothing
+		// at the radius; a radius of 0 pushes at full force anywhere.
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force) {
 			if (isKinematic) return;
-			Vector3 center = transform.position;
-			float dist = Vector3.Distance(center, explosionPosition);
+			Collider c = go.GetComponent<Collider>();
+			Vector3 point = c != null && c.enabled ? c.ClosestPointTo(explosionPosition) : explosionPosition;
+			if (point == explosionPosition) point = transform.position;
+			float dist = Vector3.Distance(point, explosionPosition);
 			if (explosionRadius > 0f && dist > explosionRadius) return;
 			float f = explosionRadius > 0f ? explosionForce * (1f - dist / explosionRadius) : explosionForce;
-			Vector3 dir = (center - (explosionPosition - Vector3.up * upwardsModifier)).normalized;
+			Vector3 dir = (point - (explosionPosition - Vector3.up * upwardsModifier)).normalized;
 			AddForce(dir * f, mode);
 		}
 
