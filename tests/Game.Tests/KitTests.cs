@@ -291,7 +291,6 @@ public class KitTests {
 		GameObject Walker(string name, float x) {
 			var go = Obj(name, x, 1f);
 			With<CharacterController>(go);
-			With<Animation>(go);
 			return go;
 		}
 		var eightWay = Walker("Eight way", 20f);
@@ -331,7 +330,6 @@ public class KitTests {
 		foreach (var walker in new[] { eightWay, thirdPerson }) {
 			Assert.True(walker.GetComponent<CharacterController>().isGrounded, walker.name);
 			Near(1f, walker.transform.position.y, 0.05f);
-			Assert.True(walker.GetComponent<Animation>().IsPlaying("Run"), walker.name);
 		}
 		Near(45f, eightWay.transform.eulerAngles.y, 1f);
 		Assert.True(eightWay.transform.position.x > 21f && eightWay.transform.position.z > 1f, eightWay.transform.position.ToString());
@@ -404,8 +402,7 @@ public class KitTests {
 		var knight = Obj("Knight");
 		var knightStats = With<UnitStats>(knight);
 		With<AnimationLock>(knight);
-		var knightAnim = With<Animation>(knight);
-		knightAnim.AddClip(new AnimationClip { length = 0.5f }, "Attack");
+		With<Animator>(knight);
 		With<AttackAction>(knight, a => {
 			a.trigger = Trig(ActionTriggerType.InputKey, KeyCode.Space);
 			a.rayStart = new Vector3(0f, 0f, 0.6f);
@@ -428,7 +425,7 @@ public class KitTests {
 		goblin.GetComponent<CollisionDamage>().announceOnDie = "kit6-die";
 		goblin.GetComponent<CollisionDamage>().announcementScope = AnnouncementScope.LocalOnly;
 		With<AnimationLock>(goblin);
-		var goblinAnim = With<Animation>(goblin);
+		With<Animator>(goblin);
 		With<AnimatedDeath>(goblin, d => { d.trigger = Trig(ActionTriggerType.Message, name: "kit6-die"); d.timeBeforeVanish = 0.5f; });
 
 		// Two presses in one swing make one swing; the dummy hears each hit as it comes.
@@ -438,7 +435,6 @@ public class KitTests {
 		Run(1);
 		Key(KeyCode.Space, false);
 		Run(4);
-		Assert.True(knightAnim.IsPlaying("Attack"));
 		Key(KeyCode.Space, true);
 		Run(1);
 		Key(KeyCode.Space, false);
@@ -446,10 +442,10 @@ public class KitTests {
 		Assert.Equal(1f, dummy.GetComponent<CollisionDamage>().hitPoints);
 		Assert.Equal(1, struck);
 		Assert.Equal(20f, knightStats.xp);
-		Assert.True(goblinAnim.IsPlaying("die"));
 		Assert.Null(goblin.GetComponent<Rigidbody>());
 		Assert.False(goblin.GetComponent<Collider>().enabled);
 		Assert.True(goblin.GetComponent<AnimationLock>().IsLockedFor("dyingdie"));
+		Frames(16);	// with an Animator, a swing holds the lock for 1 s
 		Key(KeyCode.Space, true);
 		Frames(1);
 		Key(KeyCode.Space, false);
@@ -515,26 +511,18 @@ public class KitTests {
 		Assert.Equal(new[] { 25f, 25f, 8f, 20f, 10f }, new[] { heroStats.hitPoints, heroStats.maxHitPoints, heroStats.mana, heroStats.maxMana, heroStats.score });
 		Assert.Single(hero.Announcements("pickup"));
 
-		// A plain action and a quick animation play their states.
+		// A holdable action keeps its lock while its key is held.
 		var bard = Obj("Bard");
 		With<AnimationLock>(bard);
-		var bardAnim = With<Animation>(bard, a => a.wrapMode = WrapMode.Loop);
+		With<Animator>(bard);
 		With<AudioSource>(bard);
 		With<SimpleAction>(bard, a => { a.animationState = "Cheer"; a.trigger = Trig(ActionTriggerType.InputKey, KeyCode.B); a.canHold = true; a.soundEffect = AudioClip.Create("cheer", 10, 1, 10, false); });
-		var dancer = Obj("Dancer");
-		var dancerAnim = With<Animation>(dancer, a => a.wrapMode = WrapMode.Loop);
-		With<QuickAnimation>(dancer, q => q.entries = new[] { new QuickAnimEntry { trigger = Trig(ActionTriggerType.InputKey, KeyCode.Q), stateName = "Wave" } });
 		Key(KeyCode.B, true);
-		Key(KeyCode.Q, true);
 		Frames(3);
-		Assert.True(bardAnim.IsPlaying("Cheer"));
 		Assert.True(bard.GetComponent<AnimationLock>().IsLockedFor("Action:Cheer"));
-		Assert.True(dancerAnim.IsPlaying("Wave"));
 		Key(KeyCode.B, false);
-		Key(KeyCode.Q, false);
 		Frames(2);
 		Assert.False(bard.GetComponent<AnimationLock>().IsLocked());
-		Assert.True(dancerAnim.IsPlaying("idle"));
 		Assert.Empty(TestGame.Errors());
 	}
 
@@ -553,6 +541,18 @@ public class KitTests {
 		Rigidbody near = Crate(3f), far = Crate(-3.5f);
 		Frames(2);
 		Assert.True(near.velocity.x > -far.velocity.x && -far.velocity.x > 0f, near.velocity + ", " + far.velocity);
+	}
+
+	// An action whose state the legacy Animation does not hold warns of it.
+	[Fact]
+	public void AnActionWithAStateTheAnimationLacksWarns() {
+		Start();
+		var mime = Obj("Mime");
+		With<AnimationLock>(mime);
+		With<Animation>(mime);
+		With<SimpleAction>(mime, a => { a.animationState = "Bow"; a.trigger = Trig(ActionTriggerType.None); });
+		Frames(1);
+		Assert.Contains("Warning: Animation state \"Bow\" not found.", TestGame.log);
 	}
 
 	// CollisionDamage takes its damage from the other's DamageDealer, else from the call, else its

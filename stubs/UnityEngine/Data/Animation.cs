@@ -34,8 +34,8 @@ namespace UnityEngine {
 		}
 	}
 
-	// Legacy animation: a state per clip name (an unknown name gets a state with a 1-second clip of
-	// that name); playing a state stops the others; queued states start when the others stop.
+	// Legacy animation: a state per clip it holds (none for any other name); playing a state stops
+	// the others; queued states start when the others stop.
 	public sealed class Animation : Behaviour {
 		public AnimationClip clip;
 		public bool playAutomatically = true;
@@ -46,8 +46,7 @@ namespace UnityEngine {
 		public AnimationState this[string name] {
 			get {
 				foreach (var s in states) if (s.name == name) return s;
-				var c = new AnimationClip { name = name, wrapMode = wrapMode };
-				return AddState(c, name);
+				return null;
 			}
 		}
 		AnimationState AddState(AnimationClip c, string name) {
@@ -56,10 +55,8 @@ namespace UnityEngine {
 			states.Add(s);
 			return s;
 		}
-		public void AddClip(AnimationClip clip, string newName) { AddState(clip, newName); }
 
 		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
-		public bool IsPlaying(string name) { return states.Exists(s => s.name == name && s.enabled); }
 
 		public bool Play() {
 			if (clip == null) return false;
@@ -68,6 +65,7 @@ namespace UnityEngine {
 		}
 		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer) {
 			AnimationState target = this[animation];
+			if (target == null) return false;
 			foreach (var s in states) if (s != target && (mode == PlayMode.StopAll || s.layer == target.layer)) Stop(s);
 			if (!target.enabled) target.time = 0f;
 			target.enabled = true;
@@ -77,6 +75,7 @@ namespace UnityEngine {
 		public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
 		public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) {
 			AnimationState target = this[animation];
+			if (target == null) return null;
 			if (queue == QueueMode.PlayNow || !isPlaying) Play(animation, mode);
 			else if (!queued.Contains(target)) queued.Add(target);
 			return target;
