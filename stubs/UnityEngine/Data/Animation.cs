@@ -5,11 +5,9 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	public sealed class AnimationClip : Object {
 		[SerializeField] float seconds = 1f;
-		public WrapMode wrapMode;
 
 		public AnimationClip() { }
 		// Settable here, as there are no curves to measure: 1 second unless set.
@@ -22,24 +20,15 @@ namespace UnityEngine {
 		public AnimationClip clip;
 		public float speed = 1f;
 		public float time;
-		public float weight;
 		public bool enabled;
-		public int layer;
 		public WrapMode wrapMode;
 
 		public float length { get { return clip != null ? clip.length : 0f; } }
-		public float normalizedTime {
-			get { return length > 0f ? time / length : 0f; }
-			set { time = value * length; }
-		}
 	}
 
 	// Legacy animation: a state per clip it holds (none for any other name); playing a state stops
 	// the others; queued states start when the others stop.
 	public sealed class Animation : Behaviour {
-		public AnimationClip clip;
-		public bool playAutomatically = true;
-		public WrapMode wrapMode;
 		[SerializeField] List<AnimationState> states = new List<AnimationState>();
 		[NonSerialized] List<AnimationState> queued = new List<AnimationState>();
 
@@ -49,34 +38,22 @@ namespace UnityEngine {
 				return null;
 			}
 		}
-		AnimationState AddState(AnimationClip c, string name) {
-			var s = new AnimationState { name = name, clip = c, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode };
-			states.RemoveAll(o => o.name == name);
-			states.Add(s);
-			return s;
-		}
 
 		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
 
-		public bool Play() {
-			if (clip == null) return false;
-			if (!states.Exists(s => s.clip == clip)) AddState(clip, clip.name);
-			return Play(clip.name);
-		}
-		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer) {
+		public bool Play(string animation) {
 			AnimationState target = this[animation];
 			if (target == null) return false;
-			foreach (var s in states) if (s != target && (mode == PlayMode.StopAll || s.layer == target.layer)) Stop(s);
+			foreach (var s in states) if (s != target) Stop(s);	// one layer: every other state stops
 			if (!target.enabled) target.time = 0f;
 			target.enabled = true;
-			target.weight = 1f;
 			return true;
 		}
-		public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
-		public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) {
+		public void CrossFade(string animation, float fadeLength = 0.3f) { Play(animation); }
+		public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers) {
 			AnimationState target = this[animation];
 			if (target == null) return null;
-			if (queue == QueueMode.PlayNow || !isPlaying) Play(animation, mode);
+			if (queue == QueueMode.PlayNow || !isPlaying) Play(animation);
 			else if (!queued.Contains(target)) queued.Add(target);
 			return target;
 		}
@@ -85,20 +62,13 @@ namespace UnityEngine {
 			foreach (var s in states) Stop(s);
 			StartQueued();
 		}
-		public void Stop(string name) {
-			foreach (var s in states) if (s.name == name) Stop(s);
-			if (!isPlaying) StartQueued();
-		}
-		static void Stop(AnimationState s) { s.enabled = false; s.time = 0f; s.weight = 0f; }
+		static void Stop(AnimationState s) { s.enabled = false; s.time = 0f; }
 		void StartQueued() {
 			if (queued.Count == 0) return;
 			AnimationState next = queued[0];
 			queued.RemoveAt(0);
 			Play(next.name);
 		}
-
-		// Play Automatically: the default clip starts when the component becomes active.
-		internal override void OnObjectActivated() { if (playAutomatically && enabled && clip != null && !isPlaying) Play(); }
 	}
 
 	// Parameters are kept by name so that the getters return what was set; Play and CrossFade
