@@ -12,7 +12,7 @@ using Xunit;
 public class KitTests {
 	static void Start() {
 		TestGame.Start();
-		Input.ResetInputAxes();
+		Frames(10);		// what an earlier test left of the input (released keys, smoothed axes) dies away
 	}
 	static void Frames(int n) { TestGame.Frames(n); }
 	static void Key(KeyCode k, bool down) { Input.SetKey(k, down); }

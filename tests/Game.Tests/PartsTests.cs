@@ -105,11 +105,12 @@ public class PartsTests {
 			Bounds all = shapes[0].bounds;
 			foreach (Renderer r in shapes) all.Encapsulate(r.bounds);
 			Assert.True(all.size.magnitude > 10f, type + " is " + all.size);
-			all = new Bounds(all.center, all.size + 2 * Vector3.one);	// a metre of slack
 			Assert.NotEmpty(part.Attachments());
 			Assert.Contains(part.Attachments(), a => (a.position - part.transform.position).magnitude > 1f);
-			foreach (AttachmentInfo a in part.Attachments())
-				Assert.True(all.Contains(a.position), type + ": point " + a.position + " off its shape " + all);
+			foreach (AttachmentInfo a in part.Attachments()) {
+				Vector3 d = a.position - all.center, e = all.extents + Vector3.one;	// a metre of slack
+				Assert.True(Mathf.Abs(d.x) <= e.x && Mathf.Abs(d.y) <= e.y && Mathf.Abs(d.z) <= e.z, type + ": point " + a.position + " off its shape " + all);
+			}
 			designer.design.RemovePart(part);
 			UnityEngine.Object.Destroy(part.gameObject);
 		}

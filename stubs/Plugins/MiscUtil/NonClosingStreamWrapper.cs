@@ -11,8 +11,6 @@ namespace MiscUtil.IO {
 			this.stream = stream ?? throw new ArgumentNullException(nameof(stream));
 		}
 
-		public Stream BaseStream { get { return stream; } }
-
 		void Check() {
 			if (closed) throw new ObjectDisposedException(nameof(NonClosingStreamWrapper));
 		}
@@ -27,9 +25,7 @@ namespace MiscUtil.IO {
 		}
 
 		public override int Read(byte[] buffer, int offset, int count) { Check(); return stream.Read(buffer, offset, count); }
-		public override int ReadByte() { Check(); return stream.ReadByte(); }
 		public override void Write(byte[] buffer, int offset, int count) { Check(); stream.Write(buffer, offset, count); }
-		public override void WriteByte(byte value) { Check(); stream.WriteByte(value); }
 		public override long Seek(long offset, SeekOrigin origin) { Check(); return stream.Seek(offset, origin); }
 		public override void SetLength(long value) { Check(); stream.SetLength(value); }
 		public override void Flush() { Check(); stream.Flush(); }

@@ -64,9 +64,6 @@ public static class cInput {
 		if (GetKey(axes[handle].positive)) v += 1f;
 		return v;
 	}
-	public static float GetAxis(string name) {
-		return axisIndex.TryGetValue(name, out int h) ? GetAxis(h) : 0f;
-	}
 
 	// Whether one key, by name, is held now.
 	static bool Held(string keyName) {

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour (the engine is not
-// available here): lifecycle messages found by reflection, coroutines, Invoke and messages.
+// available here): lifecycle messages found by reflection, coroutines and Invoke.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +11,6 @@ namespace UnityEngine {
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go?.transform; } }
 		public override string name { get { return go != null ? go.name : base.name; } set { if (go != null) go.name = value; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public bool CompareTag(string t) { return go.tag == t; }
 
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
@@ -20,11 +19,6 @@ namespace UnityEngine {
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>() { return go.GetComponentsInParent<T>(); }
-
-		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(method, value, options); }
-		public void SendMessageUpwards(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessageUpwards(method, value, options); }
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(method, value, options); }
 
 		internal virtual void OnObjectActivated() { }
 		internal virtual void OnObjectDeactivated() { }
@@ -74,17 +68,8 @@ namespace UnityEngine {
 			co.Step();
 			return co;
 		}
-		public Coroutine StartCoroutine(string method) { return StartCoroutine((IEnumerator)Call(method)); }
-		public void StopCoroutine(Coroutine co) { if (co != null) co.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { foreach (var co in coroutines.ToArray()) if (co.Runs(routine)) co.Stop(); }
 		public void StopAllCoroutines() { foreach (var co in coroutines.ToArray()) co.Stop(); }
 
-		public void Invoke(string method, float time) { Engine.AddInvoke(this, method, time, -1f); }
-		public void InvokeRepeating(string method, float time, float repeatRate) { Engine.AddInvoke(this, method, time, repeatRate); }
-		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-		public void CancelInvoke(string method) { Engine.CancelInvoke(this, method); }
-		public bool IsInvoking(string method) { return Engine.IsInvoking(this, method); }
-
-		public static void print(object message) { Debug.Log(message); }
+		public void Invoke(string method, float time) { Engine.AddInvoke(this, method, time); }
 	}
 }

@@ -15,7 +15,7 @@ namespace UnityEngine {
 		static readonly Dictionary<string, Func<Object>> assetBuilders = new Dictionary<string, Func<Object>>();
 		static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 		static readonly List<(Object obj, float time)> pendingDestroy = new List<(Object, float)>();
-		class Invocation { public MonoBehaviour target; public string method; public float time, repeat; }
+		class Invocation { public MonoBehaviour target; public string method; public float time; }
 		static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
 		internal static bool buildingAsset;
@@ -77,20 +77,6 @@ namespace UnityEngine {
 		}
 		internal static bool HasMethod(MonoBehaviour mb, string name) { return FindMethod(mb.GetType(), name, 0) != null; }
 
-		internal static bool Send(IEnumerable<GameObject> targets, string method, object value) {
-			bool received = false;
-			foreach (var go in targets.ToArray()) {
-				if (!go.activeInHierarchy) continue;
-				foreach (var mb in go.GetComponents<MonoBehaviour>()) {
-					MethodInfo mi = FindMethod(mb.GetType(), method, 1);
-					if (mi == null) continue;
-					received = true;
-					Call(mb, method, value);
-				}
-			}
-			return received;
-		}
-
 		static bool Live(MonoBehaviour mb) { return mb && mb.enabled && mb.gameObject.activeInHierarchy; }
 
 		// One frame: Start, Update, Invoke, coroutines, LateUpdate, the GUI passes, then the
@@ -129,18 +115,14 @@ namespace UnityEngine {
 				if (!mb.started && Live(mb)) { mb.started = true; Call(mb, "Start"); }
 		}
 
-		internal static void AddInvoke(MonoBehaviour mb, string method, float delay, float repeat) {
-			invokes.Add(new Invocation { target = mb, method = method, time = Time.time + delay, repeat = repeat });
+		internal static void AddInvoke(MonoBehaviour mb, string method, float delay) {
+			invokes.Add(new Invocation { target = mb, method = method, time = Time.time + delay });
 		}
-		internal static void CancelInvoke(MonoBehaviour mb, string method) {
-			invokes.RemoveAll(i => i.target == mb && (method == null || i.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour mb, string method) { return invokes.Any(i => i.target == mb && i.method == method); }
 		static void RunInvokes() {
 			foreach (var inv in invokes.ToArray()) {
 				if (!inv.target) { invokes.Remove(inv); continue; }
 				if (inv.time > Time.time + 1e-4f || !inv.target.gameObject.activeInHierarchy) continue;
-				if (inv.repeat > 0f) inv.time += inv.repeat; else invokes.Remove(inv);
+				invokes.Remove(inv);
 				Call(inv.target, inv.method);
 			}
 		}

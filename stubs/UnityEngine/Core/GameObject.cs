@@ -7,7 +7,7 @@ using System.Linq;
 namespace UnityEngine {
 	public sealed class GameObject : Object {
 		internal readonly List<Component> components = new List<Component>();
-		internal bool selfActive = true, keepOnLoad, isAsset, awoken;
+		internal bool selfActive = true, keepOnLoad, isAsset;
 		public string tag = "Untagged";
 		public int layer;
 
@@ -78,11 +78,9 @@ namespace UnityEngine {
 
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && c); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && c); }
 		public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && c).ToArray(); }
 		public T[] GetComponents<T>() { return components.Where(c => c is T && c).Cast<T>().ToArray(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
 			return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
 		}
@@ -103,28 +101,6 @@ namespace UnityEngine {
 			}
 			return default(T);
 		}
-		public T[] GetComponentsInParent<T>() {
-			var list = new List<T>();
-			for (Transform t = transform; t != null; t = t.parent) list.AddRange(t.gameObject.GetComponents<T>());
-			return list.ToArray();
-		}
-
-		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			if (!Engine.Send(new[] { this }, method, value) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + method + " has no receiver!");
-		}
-		public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
-		public void SendMessageUpwards(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			var targets = new List<GameObject>();
-			for (Transform t = transform; t != null; t = t.parent) targets.Add(t.gameObject);
-			if (!Engine.Send(targets, method, value) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + method + " has no receiver!");
-		}
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			var targets = GetComponentsInChildren<Transform>().Select(t => t.gameObject).ToList();
-			if (!Engine.Send(targets, method, value) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + method + " has no receiver!");
-		}
 
 		// Finds an active object by name, or by a path of names separated by slashes.
 		public static GameObject Find(string name) {
@@ -140,10 +116,6 @@ namespace UnityEngine {
 				if (match && (!name.StartsWith("/") || t.parent == null)) return go;
 			}
 			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) {
-			return Engine.AllObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
 		}
 
 		// Primitives get a mesh, a renderer and the matching collider.
@@ -163,5 +135,4 @@ namespace UnityEngine {
 	}
 
 	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

@@ -64,14 +64,9 @@ namespace UnityEngine {
 		// Instantiate clones a GameObject tree (or the tree of a component's object) with the
 		// serialized field values of its components; references inside the tree point to the clones.
 		public static Object Instantiate(Object original) { return Clone(original, null, null, null, false); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, null, null, false); }
-		public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) { return Clone(original, parent, null, null, worldPositionStays); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, position, rotation, false); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, position, rotation, false); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null, false); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null, null, false); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, position, rotation, false); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, position, rotation, false); }
 
 		static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot, bool worldStays) {
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");

@@ -10,9 +10,8 @@ namespace UnityEngine {
 	public static class Time {
 		public static float deltaTime = 1f / 30f;
 		public static float fixedDeltaTime = 1f / 30f;
-		public static float time, timeSinceLevelLoad, timeScale = 1f;
+		public static float time, timeSinceLevelLoad;
 		public static int frameCount;
-		public static float unscaledDeltaTime { get { return deltaTime; } }
 		static readonly System.Diagnostics.Stopwatch sinceStartup = System.Diagnostics.Stopwatch.StartNew();
 		public static float realtimeSinceStartup { get { return (float)sinceStartup.Elapsed.TotalSeconds; } }
 	}
@@ -66,7 +65,6 @@ namespace UnityEngine {
 		internal bool done;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
-		internal bool Runs(IEnumerator routine) { return stack.Contains(routine); }
 		internal void Stop() { done = true; owner.coroutines.Remove(this); }
 
 		bool Ready(bool endOfFrame) {
@@ -111,7 +109,6 @@ namespace UnityEngine {
 		public static void LogError(object message) { logHandler("Error: " + ToText(message)); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception e) { logHandler("Exception: " + e); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
 		static string ToText(object m) { return m == null ? "Null" : m.ToString(); }
 	}
@@ -197,14 +194,9 @@ namespace UnityEngine {
 				}
 			return prefs;
 		}
-		public static bool HasKey(string key) { return Prefs().ContainsKey(key); }
 		public static string GetString(string key, string def = "") { return Prefs().TryGetValue(key, out var v) ? v : def; }
 		public static void SetString(string key, string value) { Prefs()[key] = value; }
 		public static float GetFloat(string key, float def = 0f) { return float.TryParse(GetString(key, null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : def; }
-		public static void SetFloat(string key, float value) { SetString(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-		public static int GetInt(string key, int def = 0) { return int.TryParse(GetString(key, null), out var i) ? i : def; }
-		public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
-		public static void DeleteKey(string key) { Prefs().Remove(key); }
 		public static void Save() {
 			Directory.CreateDirectory(Application.persistentDataPath);
 			System.IO.File.WriteAllLines(File(), Prefs().Select(p => p.Key + "\t" + p.Value.Replace("\n", "\\n")));

@@ -4,18 +4,14 @@ using System;
 namespace UnityEngine {
 	public sealed class AudioClip : Object {
 		[SerializeField] float seconds;
-		[SerializeField] int sampleCount, channelCount = 1, rate = 44100;
 
 		internal AudioClip() { }
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) {
-			return new AudioClip { name = name, sampleCount = lengthSamples, channelCount = channels, rate = frequency, seconds = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+			return new AudioClip { name = name, seconds = frequency > 0 ? (float)lengthSamples / frequency : 0f };
 		}
 
 		// A placeholder clip has length 0 (unknown).
 		public float length { get { return seconds; } }
-		public int samples { get { return sampleCount; } }
-		public int channels { get { return channelCount; } }
-		public int frequency { get { return rate; } }
 	}
 
 	// Playing is a state with a start time: a clip of known length ends after that length (scaled
@@ -26,7 +22,6 @@ namespace UnityEngine {
 		public float pitch = 1f;
 		public bool loop;
 		public bool playOnAwake = true;
-		public bool mute;
 		[NonSerialized] bool playing;
 		[NonSerialized] float startTime, startOffset;
 		[NonSerialized] internal AudioClip lastOneShot;
@@ -62,11 +57,6 @@ namespace UnityEngine {
 			startTime = Time.time;
 		}
 		public void Stop() { playing = false; startOffset = 0f; }
-		public void Pause() {
-			if (!isPlaying) return;
-			startOffset = time;
-			playing = false;
-		}
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) {
 			lastOneShot = clip;
 			oneShotCount++;

@@ -10,7 +10,6 @@ namespace UnityEngine {
 		Vector2[] uvs = new Vector2[0];
 		List<int[]> subMeshes = new List<int[]> { new int[0] };
 		Bounds box;
-		bool dynamic;
 
 		public Mesh() { }
 
@@ -104,7 +103,6 @@ namespace UnityEngine {
 			subMeshes = new List<int[]> { new int[0] };
 			box = new Bounds();
 		}
-		public void MarkDynamic() { dynamic = true; }
 
 		public void RecalculateBounds() {
 			if (verts.Length == 0) { box = new Bounds(); return; }

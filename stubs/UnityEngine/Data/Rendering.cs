@@ -21,7 +21,6 @@ namespace UnityEngine {
 		[SerializeField] List<Material> mats = new List<Material> { Material.DefaultMaterial };
 
 		public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
-		public bool isVisible { get { return enabledFlag && gameObject != null && gameObject.activeInHierarchy; } }
 
 		public Material sharedMaterial {
 			get { return mats.Count > 0 ? mats[0] : null; }
@@ -80,7 +79,6 @@ namespace UnityEngine {
 
 	public sealed class SpriteRenderer : Renderer {
 		public Sprite sprite;
-		public Color color = Color.white;
 
 		internal override bool LocalBounds(out Bounds b) {
 			b = sprite != null ? sprite.bounds : new Bounds();
@@ -119,7 +117,6 @@ namespace UnityEngine {
 	public class Material : Object {
 		[SerializeField] Shader shaderRef;
 		[SerializeField] PropertySheet props = new PropertySheet();
-		[SerializeField] int queue = -1;
 		[NonSerialized] internal Renderer owner;
 
 		static Material defaultMaterial;
@@ -132,17 +129,13 @@ namespace UnityEngine {
 		public Material(Material source) {
 			shaderRef = source.shaderRef;
 			props = source.props.Copy();
-			queue = source.queue;
 			name = source.name;
 		}
 
 		public Shader shader { get { return shaderRef; } set { shaderRef = value; } }
-		public int renderQueue { get { return queue < 0 ? 2000 : queue; } set { queue = value; } }
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
 		// The common properties every placeholder shader is taken to have, and any that were set.
 		public bool HasProperty(string name) { return name == "_Color" || name == "_MainTex" || props.Has(name); }
@@ -153,33 +146,24 @@ namespace UnityEngine {
 			return v is Color c ? c : name == "_Color" ? Color.white : new Color(0f, 0f, 0f, 0f);
 		}
 		public void SetFloat(string name, float value) { props.Set(name, value); }
-		public float GetFloat(string name) { return props.Get(name) is float f ? f : 0f; }
 		public void SetTexture(string name, Texture value) { props.Set(name, value); }
 		public Texture GetTexture(string name) { return props.Get(name) as Texture; }
 
 		// Scale and offset kept together as Unity's name_ST vector (scale xy, offset zw).
 		Vector4 ST(string name) { return props.Get(name + "_ST") is Vector4 v ? v : new Vector4(1f, 1f, 0f, 0f); }
 		public void SetTextureScale(string name, Vector2 value) { Vector4 st = ST(name); props.Set(name + "_ST", new Vector4(value.x, value.y, st.z, st.w)); }
-		public Vector2 GetTextureScale(string name) { Vector4 st = ST(name); return new Vector2(st.x, st.y); }
-		public void SetTextureOffset(string name, Vector2 value) { Vector4 st = ST(name); props.Set(name + "_ST", new Vector4(st.x, st.y, value.x, value.y)); }
-		public Vector2 GetTextureOffset(string name) { Vector4 st = ST(name); return new Vector2(st.z, st.w); }
 	}
 
 	public sealed class Sprite : Object {
-		Texture2D tex;
 		Rect area;
 		Vector2 pivotPixels;
 		float ppu;
 
 		Sprite() { }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) {
-			return new Sprite { tex = texture, area = rect, pivotPixels = new Vector2(pivot.x * rect.width, pivot.y * rect.height), ppu = pixelsPerUnit };
+			return new Sprite { area = rect, pivotPixels = new Vector2(pivot.x * rect.width, pivot.y * rect.height), ppu = pixelsPerUnit };
 		}
 
-		public Texture2D texture { get { return tex; } }
-		public Rect rect { get { return area; } }
-		public Vector2 pivot { get { return pivotPixels; } }
-		public float pixelsPerUnit { get { return ppu; } }
 		// In local units, around the pivot.
 		public Bounds bounds {
 			get {
@@ -190,20 +174,13 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
-
 	public sealed class Light : Behaviour {
-		public LightType type = LightType.Point;
-		public Color color = Color.white;
 		public float intensity = 1f;
 		public float range = 10f;
-		public float spotAngle = 30f;
 	}
 
 	public sealed class LensFlare : Behaviour {
 		public float brightness = 1f;
-		public Color color = Color.white;
-		public float fadeSpeed = 3f;
 	}
 
 	public static class RenderSettings {

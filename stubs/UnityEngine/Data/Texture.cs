@@ -5,11 +5,9 @@ using System.IO;
 namespace UnityEngine {
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, RGBA4444 = 13, BGRA32 = 14, RGBAHalf = 17, RGBAFloat = 20 }
 	public enum TextureWrapMode { Repeat, Clamp }
-	public enum FilterMode { Point, Bilinear, Trilinear }
 
 	public class Texture : Object {
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public FilterMode filterMode = FilterMode.Bilinear;
 
 		protected Texture() { }
 		public virtual int width { get { return 0; } }
@@ -48,7 +46,6 @@ namespace UnityEngine {
 
 		public override int width { get { return w; } }
 		public override int height { get { return h; } }
-		public TextureFormat format { get { return fmt; } }
 		public int mipmapCount { get { return levels.Length; } }
 
 		int LevelWidth(int level) { return Math.Max(1, w >> level); }
@@ -101,12 +98,7 @@ namespace UnityEngine {
 		}
 
 		public Color GetPixel(int x, int y) { return Level(0)[Wrap(y, h) * w + Wrap(x, w)]; }
-		public void SetPixel(int x, int y, Color color) {
-			if (x < 0 || y < 0 || x >= w || y >= h) return;
-			levels[0][y * w + x] = Store(color);
-		}
 
-		public Color[] GetPixels() { return GetPixels(0); }
 		public Color[] GetPixels(int miplevel) { return (Color[])Level(miplevel).Clone(); }
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) { return GetPixels(x, y, blockWidth, blockHeight, 0); }
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel) {
@@ -119,7 +111,6 @@ namespace UnityEngine {
 			return block;
 		}
 
-		public void SetPixels(Color[] colors) { SetPixels(colors, 0); }
 		public void SetPixels(Color[] colors, int miplevel) { SetPixels(0, 0, LevelWidth(miplevel), LevelHeight(miplevel), colors, miplevel); }
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors) { SetPixels(x, y, blockWidth, blockHeight, colors, 0); }
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel) {

@@ -35,7 +35,6 @@ namespace UnityEngine {
 			get { return GUI.ScreenToLocal(screenMouse); }
 			set { screenMouse = GUI.LocalToScreen(value); }
 		}
-		public EventType rawType { get { return type; } }
 		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
 		public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; } }
 		public void Use() { type = EventType.Used; }

@@ -95,7 +95,6 @@ namespace UnityEngine {
 			return t.Length == 0 && c.image != null ? "[" + c.image.name + "]" : t;
 		}
 		static GUIContent C(string text) { return new GUIContent(text); }
-		static GUIContent C(Texture image) { return new GUIContent(image); }
 		static GUIContent[] C(string[] texts) { return texts.Select(t => new GUIContent(t)).ToArray(); }
 		static Event Current { get { return Event.current ?? Event.none; } }
 
@@ -139,24 +138,13 @@ namespace UnityEngine {
 		// --- Drawing only ---
 		public static void Label(Rect position, string text) { Label(position, C(text), skin.label); }
 		public static void Label(Rect position, GUIContent content) { Label(position, content, skin.label); }
-		public static void Label(Rect position, Texture image) { Label(position, C(image), skin.label); }
 		public static void Label(Rect position, string text, GUIStyle style) { Label(position, C(text), style); }
-		public static void Label(Rect position, Texture image, GUIStyle style) { Label(position, C(image), style); }
 		public static void Label(Rect position, GUIContent content, GUIStyle style) { Record("Label", position, TextOf(content, style ?? skin.label)); }
 
 		public static void Box(Rect position, string text) { Box(position, C(text), skin.box); }
-		public static void Box(Rect position, GUIContent content) { Box(position, content, skin.box); }
-		public static void Box(Rect position, Texture image) { Box(position, C(image), skin.box); }
 		public static void Box(Rect position, string text, GUIStyle style) { Box(position, C(text), style); }
-		public static void Box(Rect position, Texture image, GUIStyle style) { Box(position, C(image), style); }
 		public static void Box(Rect position, GUIContent content, GUIStyle style) { Record("Box", position, TextOf(content, style ?? skin.box)); }
 
-		public static void DrawTexture(Rect position, Texture image) { DrawTexture(position, image, ScaleMode.StretchToFill, true, 0f); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { DrawTexture(position, image, scaleMode, true, 0f); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { DrawTexture(position, image, scaleMode, alphaBlend, 0f); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) {
-			Record("Texture", position, image ? image.name : "");
-		}
 		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { DrawTextureWithTexCoords(position, image, texCoords, true); }
 		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend) {
 			Record("Texture", position, image ? image.name : "");
@@ -164,32 +152,14 @@ namespace UnityEngine {
 
 		// --- Buttons and toggles ---
 		public static bool Button(Rect position, string text) { return Button(position, C(text), skin.button); }
-		public static bool Button(Rect position, GUIContent content) { return Button(position, content, skin.button); }
-		public static bool Button(Rect position, Texture image) { return Button(position, C(image), skin.button); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, C(text), style); }
-		public static bool Button(Rect position, Texture image, GUIStyle style) { return Button(position, C(image), style); }
 		public static bool Button(Rect position, GUIContent content, GUIStyle style) {
 			bool clicked = DoButton(GUIUtility.GetControlID(FocusType.Passive), position);
 			Record("Button", position, TextOf(content, style ?? skin.button));
 			return clicked;
 		}
 
-		// True while the control is held down with the mouse inside it.
-		public static bool RepeatButton(Rect position, string text) { return RepeatButton(position, C(text), skin.button); }
-		public static bool RepeatButton(Rect position, GUIContent content) { return RepeatButton(position, content, skin.button); }
-		public static bool RepeatButton(Rect position, string text, GUIStyle style) { return RepeatButton(position, C(text), style); }
-		public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) {
-			int id = GUIUtility.GetControlID(FocusType.Passive);
-			DoButton(id, position);
-			Record("RepeatButton", position, TextOf(content, style ?? skin.button));
-			return GUIUtility.hotControl == id && Hit(position) && Current.type != EventType.Layout;
-		}
-
-		public static bool Toggle(Rect position, bool value, string text) { return Toggle(position, value, C(text), skin.toggle); }
-		public static bool Toggle(Rect position, bool value, GUIContent content) { return Toggle(position, value, content, skin.toggle); }
-		public static bool Toggle(Rect position, bool value, Texture image) { return Toggle(position, value, C(image), skin.toggle); }
 		public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return Toggle(position, value, C(text), style); }
-		public static bool Toggle(Rect position, bool value, Texture image, GUIStyle style) { return Toggle(position, value, C(image), style); }
 		public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) {
 			if (DoButton(GUIUtility.GetControlID(FocusType.Passive), position)) { value = !value; changed = true; }
 			Record("Toggle", position, (value ? "[x] " : "[ ] ") + TextOf(content, style ?? skin.toggle));
@@ -198,13 +168,7 @@ namespace UnityEngine {
 
 		// Cells left to right, then down; the release over a cell chooses it.
 		public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount) { return Grid(position, selected, C(texts), xCount, skin.button, "SelectionGrid"); }
-		public static int SelectionGrid(Rect position, int selected, GUIContent[] content, int xCount) { return Grid(position, selected, content, xCount, skin.button, "SelectionGrid"); }
-		public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount, GUIStyle style) { return Grid(position, selected, C(texts), xCount, style, "SelectionGrid"); }
 		public static int SelectionGrid(Rect position, int selected, GUIContent[] content, int xCount, GUIStyle style) { return Grid(position, selected, content, xCount, style, "SelectionGrid"); }
-		public static int Toolbar(Rect position, int selected, string[] texts) { return Grid(position, selected, C(texts), texts.Length, skin.button, "Toolbar"); }
-		public static int Toolbar(Rect position, int selected, GUIContent[] content) { return Grid(position, selected, content, content.Length, skin.button, "Toolbar"); }
-		public static int Toolbar(Rect position, int selected, string[] texts, GUIStyle style) { return Grid(position, selected, C(texts), texts.Length, style, "Toolbar"); }
-		public static int Toolbar(Rect position, int selected, GUIContent[] content, GUIStyle style) { return Grid(position, selected, content, content.Length, style, "Toolbar"); }
 		static int Grid(Rect r, int selected, GUIContent[] items, int xCount, GUIStyle style, string kind) {
 			int id = GUIUtility.GetControlID(FocusType.Passive);
 			style = style ?? skin.button;
@@ -279,15 +243,9 @@ namespace UnityEngine {
 		}
 
 		// --- Text editing: a click focuses the field; typed characters and Backspace edit it ---
-		public static string TextField(Rect position, string text) { return DoText(position, text, -1, skin.textField, false); }
-		public static string TextField(Rect position, string text, int maxLength) { return DoText(position, text, maxLength, skin.textField, false); }
-		public static string TextField(Rect position, string text, GUIStyle style) { return DoText(position, text, -1, style, false); }
-		public static string TextField(Rect position, string text, int maxLength, GUIStyle style) { return DoText(position, text, maxLength, style, false); }
-		public static string TextArea(Rect position, string text) { return DoText(position, text, -1, skin.textArea, true); }
-		public static string TextArea(Rect position, string text, int maxLength) { return DoText(position, text, maxLength, skin.textArea, true); }
-		public static string TextArea(Rect position, string text, GUIStyle style) { return DoText(position, text, -1, style, true); }
-		public static string TextArea(Rect position, string text, int maxLength, GUIStyle style) { return DoText(position, text, maxLength, style, true); }
-		static string DoText(Rect r, string text, int maxLength, GUIStyle style, bool multiline) {
+		public static string TextField(Rect position, string text) { return DoText(position, text); }
+		public static string TextField(Rect position, string text, GUIStyle style) { return DoText(position, text); }
+		static string DoText(Rect r, string text) {
 			int id = GUIUtility.GetControlID(FocusType.Keyboard);
 			text = text ?? "";
 			Event e = Current;
@@ -306,21 +264,20 @@ namespace UnityEngine {
 				if (e.keyCode == KeyCode.Backspace) {
 					if (text.Length > 0) { text = text.Substring(0, text.Length - 1); changed = true; }
 					e.Use();
-				} else if (e.character >= ' ' || multiline && e.character == '\n') {
+				} else if (e.character >= ' ') {
 					// Return in a one-line field is left for the game's own code, as Unity does.
-					if (maxLength < 0 || text.Length < maxLength) { text += e.character; changed = true; }
+					text += e.character;
+					changed = true;
 					e.Use();
 				}
 				break;
 			}
-			Record(multiline ? "TextArea" : "TextField", r, text);
+			Record("TextField", r, text);
 			return text;
 		}
 
 		// --- Groups and windows ---
 		public static void BeginGroup(Rect position) { BeginGroup(position, GUIContent.none, GUIStyle.none); }
-		public static void BeginGroup(Rect position, GUIStyle style) { BeginGroup(position, GUIContent.none, style); }
-		public static void BeginGroup(Rect position, string text, GUIStyle style) { BeginGroup(position, C(text), style); }
 		public static void BeginGroup(Rect position, GUIContent content, GUIStyle style) {
 			if (style != null && style != GUIStyle.none) Box(position, content, style);
 			Clip c = Top;
@@ -336,8 +293,6 @@ namespace UnityEngine {
 
 		// The window's function runs at once, inside a group at the window, with its own layout area.
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return Window(id, clientRect, func, C(text), skin.window); }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content) { return Window(id, clientRect, func, content, skin.window); }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { return Window(id, clientRect, func, C(text), style); }
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content, GUIStyle style) {
 			style = style ?? skin.window;
 			Record("Window", clientRect, TextOf(content, style));
@@ -358,13 +313,9 @@ namespace UnityEngine {
 		public static int hotControl, keyboardControl;
 
 		public static int GetControlID(FocusType focus) { return GUI.NextID(); }
-		public static int GetControlID(int hint, FocusType focus) { return GUI.NextID(); }
-		public static int GetControlID(FocusType focus, Rect position) { return GUI.NextID(); }
-		public static int GetControlID(int hint, FocusType focus, Rect position) { return GUI.NextID(); }
 
 		// Through the enclosing groups and GUI.matrix, to pixels from the top left of the screen.
 		public static Vector2 GUIToScreenPoint(Vector2 guiPoint) { return GUI.LocalToScreen(guiPoint); }
-		public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) { return GUI.ScreenToLocal(screenPoint); }
 	}
 
 	// The old GUIText/GUITexture base: nothing of it is drawn here.

@@ -5,83 +5,30 @@ using System.Linq;
 
 namespace UnityEngine {
 	public sealed class GUILayoutOption {
-		internal enum Kind { Width, Height, MinWidth, MaxWidth, MinHeight, MaxHeight, ExpandWidth, ExpandHeight }
+		internal enum Kind { ExpandWidth }
 		internal readonly Kind kind;
 		internal readonly float value;
 		internal GUILayoutOption(Kind kind, float value) { this.kind = kind; this.value = value; }
 	}
 
 	public static class GUILayout {
-		public static GUILayoutOption Width(float width) { return new GUILayoutOption(GUILayoutOption.Kind.Width, width); }
-		public static GUILayoutOption Height(float height) { return new GUILayoutOption(GUILayoutOption.Kind.Height, height); }
-		public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MinWidth, minWidth); }
-		public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MaxWidth, maxWidth); }
-		public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption(GUILayoutOption.Kind.MinHeight, minHeight); }
-		public static GUILayoutOption MaxHeight(float maxHeight) { return new GUILayoutOption(GUILayoutOption.Kind.MaxHeight, maxHeight); }
 		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandWidth, expand ? 1f : 0f); }
-		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandHeight, expand ? 1f : 0f); }
 
-		public static void Label(string text, params GUILayoutOption[] options) { Label(new GUIContent(text), GUI.skin.label, options); }
-		public static void Label(GUIContent content, params GUILayoutOption[] options) { Label(content, GUI.skin.label, options); }
-		public static void Label(Texture image, params GUILayoutOption[] options) { Label(new GUIContent(image), GUI.skin.label, options); }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { Label(new GUIContent(text), style, options); }
-		public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { Label(new GUIContent(image), style, options); }
 		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) {
 			GUI.Label(GUILayoutUtility.GetRect(content, style, options), content, style);
-		}
-
-		public static void Box(string text, params GUILayoutOption[] options) { Box(new GUIContent(text), GUI.skin.box, options); }
-		public static void Box(GUIContent content, params GUILayoutOption[] options) { Box(content, GUI.skin.box, options); }
-		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { Box(new GUIContent(text), style, options); }
-		public static void Box(GUIContent content, GUIStyle style, params GUILayoutOption[] options) {
-			GUI.Box(GUILayoutUtility.GetRect(content, style, options), content, style);
-		}
-
-		public static bool Button(string text, params GUILayoutOption[] options) { return Button(new GUIContent(text), GUI.skin.button, options); }
-		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return Button(content, GUI.skin.button, options); }
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return Button(new GUIContent(text), style, options); }
-		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) {
-			return GUI.Button(GUILayoutUtility.GetRect(content, style, options), content, style);
-		}
-
-		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return Toggle(value, new GUIContent(text), GUI.skin.toggle, options); }
-		public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return Toggle(value, content, GUI.skin.toggle, options); }
-		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return Toggle(value, new GUIContent(text), style, options); }
-		public static bool Toggle(bool value, GUIContent content, GUIStyle style, params GUILayoutOption[] options) {
-			return GUI.Toggle(GUILayoutUtility.GetRect(content, style, options), value, content, style);
-		}
-
-		public static string TextField(string text, params GUILayoutOption[] options) { return TextField(text, GUI.skin.textField, options); }
-		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) {
-			return GUI.TextField(GUILayoutUtility.GetRect(new GUIContent(text), style, options), text, style);
 		}
 
 		public static void Space(float pixels) { GUILayoutUtility.Space(pixels, false); }
 		public static void FlexibleSpace() { GUILayoutUtility.Space(0f, true); }
 
-		public static void BeginVertical(params GUILayoutOption[] options) { GUILayoutUtility.BeginGroup(true, null, options); }
-		public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.BeginGroup(true, style, options); }
+		public static void BeginVertical(params GUILayoutOption[] options) { GUILayoutUtility.BeginGroup(true, options); }
 		public static void EndVertical() { GUILayoutUtility.EndGroup(); }
-		public static void BeginHorizontal(params GUILayoutOption[] options) { GUILayoutUtility.BeginGroup(false, null, options); }
-		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { GUILayoutUtility.BeginGroup(false, style, options); }
+		public static void BeginHorizontal(params GUILayoutOption[] options) { GUILayoutUtility.BeginGroup(false, options); }
 		public static void EndHorizontal() { GUILayoutUtility.EndGroup(); }
-
-		// An area is a GUI group at the rectangle with a fresh vertical layout inside it.
-		public static void BeginArea(Rect screenRect) { BeginArea(screenRect, GUIContent.none, GUIStyle.none); }
-		public static void BeginArea(Rect screenRect, GUIStyle style) { BeginArea(screenRect, GUIContent.none, style); }
-		public static void BeginArea(Rect screenRect, string text, GUIStyle style) { BeginArea(screenRect, new GUIContent(text), style); }
-		public static void BeginArea(Rect screenRect, GUIContent content, GUIStyle style) {
-			style = style ?? GUIStyle.none;
-			GUI.BeginGroup(screenRect, content, style);
-			GUILayoutUtility.BeginRoot(style.padding.Remove(new Rect(0f, 0f, screenRect.width, screenRect.height)));
-		}
-		public static void EndArea() {
-			GUILayoutUtility.EndRoot();
-			GUI.EndGroup();
-		}
 	}
 
-	// The Layout pass records a tree of entries per script (one root per area or window); after
+	// The Layout pass records a tree of entries per script (one root per window); after
 	// it the tree is measured and placed, and the later passes of the frame read the same entries
 	// back in the same order. Margins add up; FlexibleSpace takes the spare room first.
 	public static class GUILayoutUtility {
@@ -106,7 +53,6 @@ namespace UnityEngine {
 		static readonly List<Group> stack = new List<Group>();
 		static Cache cache = new Cache();
 		static bool layout;
-		static Rect lastRect;
 		static readonly Rect dummy = new Rect(0f, 0f, 1f, 1f);
 
 		internal static void Begin(MonoBehaviour mb, bool isLayout) {
@@ -171,9 +117,8 @@ namespace UnityEngine {
 				Apply(n, options);
 				return n;
 			});
-			return lastRect = layout ? dummy : e.rect;
+			return layout ? dummy : e.rect;
 		}
-		public static Rect GetLastRect() { return lastRect; }
 
 		internal static void Space(float pixels, bool flexible) {
 			Group g = Current;
@@ -186,16 +131,14 @@ namespace UnityEngine {
 			});
 		}
 
-		internal static void BeginGroup(bool vertical, GUIStyle style, GUILayoutOption[] options) {
+		internal static void BeginGroup(bool vertical, GUILayoutOption[] options) {
 			Group g = Next(() => {
-				var n = new Group { vertical = vertical, style = style, stretchW = 1f };
-				if (style != null) { n.margin = style.margin; n.padding = style.padding; }
+				var n = new Group { vertical = vertical, stretchW = 1f };
 				Apply(n, options);
 				return n;
 			});
 			g.cursor = 0;
 			stack.Add(g);
-			if (!layout && style != null && style != GUIStyle.none) GUI.Box(g.rect, GUIContent.none, style);
 		}
 		internal static void EndGroup() {
 			if (stack.Count > 0 && !stack[stack.Count - 1].isRoot) stack.RemoveAt(stack.Count - 1);
@@ -206,14 +149,7 @@ namespace UnityEngine {
 			if (options == null) return;
 			foreach (var o in options) {
 				switch (o.kind) {
-				case GUILayoutOption.Kind.Width: e.minW = e.prefW = e.maxW = o.value; e.fixW = true; e.stretchW = 0f; break;
-				case GUILayoutOption.Kind.Height: e.minH = e.prefH = e.maxH = o.value; e.fixH = true; e.stretchH = 0f; break;
-				case GUILayoutOption.Kind.MinWidth: e.minW = o.value; e.prefW = Math.Max(e.prefW, o.value); break;
-				case GUILayoutOption.Kind.MaxWidth: e.maxW = o.value; e.prefW = Math.Min(e.prefW, o.value); e.minW = Math.Min(e.minW, o.value); break;
-				case GUILayoutOption.Kind.MinHeight: e.minH = o.value; break;
-				case GUILayoutOption.Kind.MaxHeight: e.maxH = o.value; break;
 				case GUILayoutOption.Kind.ExpandWidth: e.stretchW = o.value; break;
-				case GUILayoutOption.Kind.ExpandHeight: e.stretchH = o.value; e.expandHSet = true; break;
 				}
 			}
 		}

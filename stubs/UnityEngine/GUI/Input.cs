@@ -10,13 +10,12 @@ namespace UnityEngine {
 	}
 
 	// Keys, mouse buttons (Mouse0.. in the same sets), named axes from the default Input Manager.
-	// Whatever the host feeds between frames belongs to the next frame; the "Down"/"Up" states and
-	// the typed text last that one frame. A key pressed during a frame counts as held in it.
+	// Whatever the host feeds between frames belongs to the next frame; the "Down"/"Up" states last
+	// that one frame. A key pressed during a frame counts as held in it.
 	public static class Input {
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		static Vector2 mouse = new Vector2(640f, 360f), mouseDelta;
 		static float scroll;
-		static string typed = "";
 		internal static readonly List<Event> pending = new List<Event>();
 		static readonly Dictionary<string, float> smoothed = new Dictionary<string, float>();
 		static bool installed;
@@ -48,7 +47,6 @@ namespace UnityEngine {
 				if (!held.Add(key)) return;
 				down.Add(key);
 				char c = CharOf(key);
-				if (c != 0) typed += c;
 				Queue(new Event { type = EventType.KeyDown, keyCode = key, character = c == '\b' ? '\0' : c });
 			} else if (held.Remove(key)) {
 				up.Add(key);
@@ -76,10 +74,9 @@ namespace UnityEngine {
 			int b = Enumerable.Range(0, 7).FirstOrDefault(i => held.Contains(KeyCode.Mouse0 + i), -1);
 			if (b >= 0) Queue(new Event { type = EventType.MouseDrag, button = b, delta = new Vector2(d.x, -d.y) });
 		}
-		// Characters typed this frame: Input.inputString and one KeyDown event each.
+		// Characters typed this frame: one KeyDown event each.
 		public static void TypeText(string text) {
 			foreach (char c in text ?? "") {
-				typed += c;
 				Queue(new Event { type = EventType.KeyDown, character = c == '\b' ? '\0' : c, keyCode = KeyOf(c) });
 			}
 		}
@@ -105,31 +102,17 @@ namespace UnityEngine {
 		}
 		static void EndFrame() {
 			down.Clear(); up.Clear(); pending.Clear();
-			typed = "";
 			scroll = 0f;
 			mouseDelta = Vector2.zero;
-		}
-		// Clears every key and the per-frame state (for a host or test that starts afresh).
-		public static void ResetInputAxes() {
-			EndFrame();
-			held.Clear(); smoothed.Clear();
 		}
 
 		// --- What the game calls ---
 		public static bool GetKey(KeyCode key) { return held.Contains(key) || down.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool GetKey(string name) { return GetKey(KeyByName(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(KeyByName(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(KeyByName(name)); }
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 		public static Vector3 mousePosition { get { return new Vector3(mouse.x, mouse.y, 0f); } }
-		public static Vector2 mouseScrollDelta { get { return new Vector2(0f, scroll); } }
-		public static bool anyKey { get { return held.Count > 0 || down.Count > 0; } }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
-		public static string inputString { get { return typed; } }
 
 		static float Raw(Axis a) { return (a.pos.Any(GetKey) ? 1f : 0f) - (a.neg.Any(GetKey) ? 1f : 0f); }
 		public static float GetAxisRaw(string name) {
@@ -146,29 +129,8 @@ namespace UnityEngine {
 		}
 		public static bool GetButton(string name) { return axes.TryGetValue(name, out var a) && a.pos.Concat(a.neg).Any(GetKey); }
 		public static bool GetButtonDown(string name) { return axes.TryGetValue(name, out var a) && a.pos.Concat(a.neg).Any(GetKeyDown); }
-		public static bool GetButtonUp(string name) { return axes.TryGetValue(name, out var a) && a.pos.Concat(a.neg).Any(GetKeyUp); }
 
-		// --- Key names and characters ---
-		static Dictionary<string, KeyCode> names;
-		internal static KeyCode KeyByName(string name) {
-			if (names == null) {
-				names = new Dictionary<string, KeyCode>(StringComparer.Ordinal);
-				for (char c = 'a'; c <= 'z'; c++) names[c.ToString()] = KeyCode.A + (c - 'a');
-				for (int i = 0; i <= 9; i++) { names[i.ToString()] = KeyCode.Alpha0 + i; names["[" + i + "]"] = KeyCode.Keypad0 + i; }
-				for (int i = 1; i <= 15; i++) names["f" + i] = KeyCode.F1 + (i - 1);
-				for (int i = 0; i <= 6; i++) names["mouse " + i] = KeyCode.Mouse0 + i;
-				string[] words = { "up", "down", "left", "right", "space", "return", "enter", "escape", "backspace", "tab", "delete", "insert", "home", "end", "page up", "page down",
-					"left shift", "right shift", "left ctrl", "right ctrl", "left alt", "right alt", "left cmd", "right cmd", "[.]", "[/]", "[*]", "[-]", "[+]", "[=]" };
-				KeyCode[] codes = { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.Space, KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Escape,
-					KeyCode.Backspace, KeyCode.Tab, KeyCode.Delete, KeyCode.Insert, KeyCode.Home, KeyCode.End, KeyCode.PageUp, KeyCode.PageDown,
-					KeyCode.LeftShift, KeyCode.RightShift, KeyCode.LeftControl, KeyCode.RightControl, KeyCode.LeftAlt, KeyCode.RightAlt, KeyCode.LeftCommand, KeyCode.RightCommand,
-					KeyCode.KeypadPeriod, KeyCode.KeypadDivide, KeyCode.KeypadMultiply, KeyCode.KeypadMinus, KeyCode.KeypadPlus, KeyCode.KeypadEquals };
-				for (int i = 0; i < words.Length; i++) names[words[i]] = codes[i];
-				foreach (char c in ",.-/;'[]\\=`") names[c.ToString()] = (KeyCode)c;
-			}
-			if (name != null && names.TryGetValue(name, out var k)) return k;
-			throw new ArgumentException("Input Key named: " + name + " is unknown");
-		}
+		// --- Keys and characters ---
 		static char CharOf(KeyCode k) {
 			bool shift = held.Contains(KeyCode.LeftShift) || held.Contains(KeyCode.RightShift);
 			if (k >= KeyCode.A && k <= KeyCode.Z) return (char)((shift ? 'A' : 'a') + (k - KeyCode.A));

@@ -4,8 +4,6 @@ namespace UnityEngine {
 	public struct LayerMask {
 		int m_Mask;
 
-		public int value { get => m_Mask; set => m_Mask = value; }
-
 		public static implicit operator int(LayerMask mask) => mask.m_Mask;
 		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 

@@ -104,14 +104,6 @@ namespace UnityEngine {
 			return r;
 		}
 
-		// Full projective transform of a point (divides by w).
-		public Vector3 MultiplyPoint(Vector3 p) {
-			Vector3 r = MultiplyPoint3x4(p);
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			if (w == 0f) return r;
-			return r / w;
-		}
-
 		// Affine transform of a point (ignores the bottom row).
 		public Vector3 MultiplyPoint3x4(Vector3 p) {
 			return new Vector3(

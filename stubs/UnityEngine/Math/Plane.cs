@@ -10,9 +10,6 @@ namespace UnityEngine {
 			m_Distance = -Vector3.Dot(m_Normal, inPoint);
 		}
 
-		public Vector3 normal => m_Normal;
-		public float distance => m_Distance;
-
 		// True if the ray hits the plane in front of its origin; enter is the distance along the ray
 		// (negative when the plane is behind, 0 when parallel).
 		public bool Raycast(Ray ray, out float enter) {

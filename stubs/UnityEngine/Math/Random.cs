@@ -6,24 +6,16 @@ namespace UnityEngine {
 	public static class Random {
 		static readonly object sync = new object();
 		static uint s0, s1, s2, s3;
-		static int currentSeed;
 
 		static Random() { InitState(Environment.TickCount ^ Guid.NewGuid().GetHashCode()); }
 
 		public static void InitState(int seed) {
 			lock (sync) {
-				currentSeed = seed;
 				s0 = (uint)seed;
 				s1 = s0 * 1812433253u + 1u;
 				s2 = s1 * 1812433253u + 1u;
 				s3 = s2 * 1812433253u + 1u;
 			}
-		}
-
-		// The seed last given; setting it reseeds the generator.
-		public static int seed {
-			get => currentSeed;
-			set => InitState(value);
 		}
 
 		static uint NextUInt() {

@@ -4,26 +4,12 @@ using System.Globalization;
 
 namespace UnityEngine {
 	public struct Vector4 : IEquatable<Vector4> {
-		public const float kEpsilon = 0.00001f;
-
 		public float x;
 		public float y;
 		public float z;
 		public float w;
 
 		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-
-		public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0f);
-		public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
-		public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0f, 0f);
-		public static implicit operator Vector2(Vector4 v) => new Vector2(v.x, v.y);
-
-		// Approximate comparison, as in Unity.
-		public static bool operator ==(Vector4 lhs, Vector4 rhs) {
-			float dx = lhs.x - rhs.x, dy = lhs.y - rhs.y, dz = lhs.z - rhs.z, dw = lhs.w - rhs.w;
-			return dx * dx + dy * dy + dz * dz + dw * dw < kEpsilon * kEpsilon;
-		}
-		public static bool operator !=(Vector4 lhs, Vector4 rhs) => !(lhs == rhs);
 
 		public bool Equals(Vector4 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
 		public override bool Equals(object other) => other is Vector4 v && Equals(v);

@@ -11,13 +11,10 @@ namespace UnityEngine {
 		public float height = 2f;
 		public float stepOffset = 0.3f;
 		[NonSerialized] bool grounded;
-		[NonSerialized] Vector3 lastVelocity;
 		[NonSerialized] CollisionFlags flags;
-		[NonSerialized] float fallSpeed;
 		[NonSerialized] internal Vector3? contactPosition;
 
 		public bool isGrounded { get { return grounded; } }
-		public Vector3 velocity { get { return lastVelocity; } }
 
 		// The capsule stays upright whatever the object's rotation; the radius scales by the larger
 		// horizontal scale and the height by the vertical one.
@@ -67,16 +64,8 @@ namespace UnityEngine {
 				} else pos.y = start.y + motion.y;
 			} else pos.y = start.y + motion.y;
 			t.position = pos;
-			lastVelocity = Time.deltaTime > 0f ? (pos - start) / Time.deltaTime : Vector3.zero;
 			return flags;
 		}
 		const float GroundTolerance = 0.001f;
-
-		// Moves at speed (its y ignored) and falls under gravity while not grounded.
-		public bool SimpleMove(Vector3 speed) {
-			fallSpeed = grounded ? 0f : fallSpeed + 9.81f * Time.deltaTime;
-			Move(new Vector3(speed.x, -fallSpeed, speed.z) * Time.deltaTime);
-			return grounded;
-		}
 	}
 }

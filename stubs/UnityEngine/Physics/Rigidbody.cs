@@ -19,8 +19,6 @@ namespace UnityEngine {
 		public float drag = 0f;
 		public float angularDrag = 0.05f;
 		public float maxAngularVelocity = 7f;
-		// Kept for the game to read; the stand-in applies no gravity (it has no ground to stop on).
-		public bool useGravity = true;
 		public bool isKinematic;
 		public RigidbodyConstraints constraints;
 		Vector3 inertia;
@@ -130,9 +128,6 @@ namespace UnityEngine {
 	public class Collision {
 		internal Collider m_Collider;
 
-		public Collider collider { get { return m_Collider; } }
 		public GameObject gameObject { get { return m_Collider != null ? m_Collider.gameObject : null; } }
-		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 	}
 }

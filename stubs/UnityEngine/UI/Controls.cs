@@ -11,8 +11,7 @@ namespace UnityEngine.UI {
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
-		// Interactable and not locked by a CanvasGroup on the object or above it.
-		public virtual bool IsInteractable() { return m_Interactable && CanvasGroup.AllowsInteraction(gameObject); }
+		public virtual bool IsInteractable() { return m_Interactable; }
 	}
 
 	public class Button : Selectable {
@@ -87,46 +86,28 @@ namespace UnityEngine.UI {
 		public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
 		public void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
 		public bool AnyTogglesOn() { return m_Toggles.Any(t => t.isOn); }
-		public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(t => t.isOn); }
-		public void SetAllTogglesOff(bool sendCallback = true) {
-			bool old = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			foreach (var t in m_Toggles.ToArray()) t.Set(false, sendCallback);
-			m_AllowSwitchOff = old;
-		}
 	}
 
 	public class InputField : Selectable {
 		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
-		[SerializeField] Text m_TextComponent;
-		[SerializeField] Graphic m_Placeholder;
 		[SerializeField] string m_Text = "";
 		[SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
-		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
-		public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; UpdateLabel(); } }
 		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
-		// Setting a different text updates the label and invokes onValueChanged.
+		// Setting a different text invokes onValueChanged.
 		public string text {
 			get { return m_Text; }
 			set {
 				value = (value ?? "").Replace("\0", string.Empty);
 				if (m_Text == value) return;
 				m_Text = value;
-				UpdateLabel();
 				m_OnValueChanged.Invoke(m_Text);
 			}
-		}
-
-		// The shown text, with the placeholder shown only while the field is empty.
-		void UpdateLabel() {
-			if (m_TextComponent != null) m_TextComponent.text = m_Text;
-			if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
 		}
 
 		// Typing ends: the new text, then onEndEdit with it.

@@ -13,15 +13,11 @@ namespace UnityEngine.EventSystems {
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 
-	public class BaseEventData {
-		public bool used { get; private set; }
-		public void Use() { used = true; }
-	}
+	public class BaseEventData { }
 
 	// Made by the stand-in's UIDriver when it presses an object.
 	public class PointerEventData : BaseEventData {
 		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-		public Vector2 position { get; set; }
 		public InputButton button { get; set; }
 		internal PointerEventData() { }
 	}

@@ -21,9 +21,5 @@ namespace UnityEngine.UI {
 		}
 	}
 
-	public class Image : MaskableGraphic {
-		[SerializeField] Sprite m_Sprite;
-
-		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-	}
+	public class Image : MaskableGraphic { }
 }

@@ -29,7 +29,6 @@ namespace UnityEngine {
 		}
 		public Vector2 anchorMin { get { return m_AnchorMin; } set { Vector2 p = anchoredPosition; m_AnchorMin = value; anchoredPosition = p; } }
 		public Vector2 anchorMax { get { return m_AnchorMax; } set { Vector2 p = anchoredPosition; m_AnchorMax = value; anchoredPosition = p; } }
-		public Vector2 pivot { get { return m_Pivot; } set { Vector2 p = anchoredPosition; m_Pivot = value; anchoredPosition = p; } }
 		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
 
 		// The rectangle in local space: the size is sizeDelta plus the anchors' spread of the
@@ -59,27 +58,12 @@ namespace UnityEngine {
 		}
 	}
 
-	// Fades and locks a uGUI subtree: alpha multiplies, interactable false disables the Selectables below.
+	// Fades a uGUI subtree: alpha multiplies.
 	public sealed class CanvasGroup : Behaviour {
 		[SerializeField] float m_Alpha = 1f;
-		[SerializeField] bool m_Interactable = true, m_BlocksRaycasts = true, m_IgnoreParentGroups;
 
 		public float alpha { get { return m_Alpha; } set { m_Alpha = value; } }
-		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
-		public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
 
-		// Whether the enabled groups on the object and above it let its controls be used.
-		internal static bool AllowsInteraction(GameObject go) {
-			for (Transform t = go.transform; t != null; t = t.parent) {
-				foreach (var g in t.GetComponents<CanvasGroup>()) {
-					if (!g.enabled) continue;
-					if (!g.m_Interactable) return false;
-					if (g.m_IgnoreParentGroups) return true;
-				}
-			}
-			return true;
-		}
 		// The product of the enabled groups' alphas on the object and above it.
 		internal static float EffectiveAlpha(GameObject go) {
 			float a = 1f;
@@ -87,7 +71,6 @@ namespace UnityEngine {
 				foreach (var g in t.GetComponents<CanvasGroup>()) {
 					if (!g.enabled) continue;
 					a *= g.m_Alpha;
-					if (g.m_IgnoreParentGroups) return a;
 				}
 			}
 			return a;

@@ -6,7 +6,6 @@ using System.Reflection;
 namespace UnityEngine.Events {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	// The listeners live in a plain list field, so Instantiate copies them to the clone (remapping
 	// those whose target is a component of the cloned tree), as Unity does with the Inspector's calls.
@@ -19,10 +18,7 @@ namespace UnityEngine.Events {
 			if (m_Calls == null) m_Calls = new List<Delegate>();
 			m_Calls.Add(call);
 		}
-		protected void RemoveCall(Delegate call) {
-			if (call != null && m_Calls != null) m_Calls.RemoveAll(d => d != null && d.Equals(call));
-		}
-		// A snapshot, so listeners added or removed during Invoke take effect next time.
+		// A snapshot, so listeners added during Invoke take effect next time.
 		protected Delegate[] Calls() { return m_Calls == null ? new Delegate[0] : m_Calls.ToArray(); }
 
 		public void RemoveAllListeners() { if (m_Calls != null) m_Calls.Clear(); }
@@ -46,7 +42,6 @@ namespace UnityEngine.Events {
 	public class UnityEvent : UnityEventBase {
 		public UnityEvent() { }
 		public void AddListener(UnityAction call) { AddCall(call); }
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
 		public void Invoke() {
 			foreach (var d in Calls()) if (d != null) ((UnityAction)d)();
 		}
@@ -56,19 +51,8 @@ namespace UnityEngine.Events {
 	public class UnityEvent<T0> : UnityEventBase {
 		public UnityEvent() { }
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 		public void Invoke(T0 arg0) {
 			foreach (var d in Calls()) if (d != null) ((UnityAction<T0>)d)(arg0);
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase {
-		public UnityEvent() { }
-		public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
-		public void Invoke(T0 arg0, T1 arg1) {
-			foreach (var d in Calls()) if (d != null) ((UnityAction<T0, T1>)d)(arg0, arg1);
 		}
 	}
 }
