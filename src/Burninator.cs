@@ -1,8 +1,8 @@
 /*
  * Gives a city part its burned look. While burning, the part's materials darken toward
  * burnedColor over the burn time; Extinguish leaves them as scorched as they got. FullyBurnNow
- * gives the finished look at once: the burned material (a placeholder) on every renderer, or
- * burnedColor where there is no such material. Children named "Collider" are left alone.
+ * gives the finished look at once: the burned material (a placeholder) on every renderer.
+ * Children named "Collider" are left alone.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -31,10 +31,6 @@ public class Burninator : MonoBehaviour
 		burning = false;
 		progress = 1;
 		Material burned = Resources.Load<Material>(burnedMaterialName);
-		if (burned == null) {
-			Tint();
-			return;
-		}
 		foreach (Renderer rend in PartRenderers(transform)) {
 			Material[] mats = new Material[rend.sharedMaterials.Length];
 			for (int i = 0; i < mats.Length; i++) {

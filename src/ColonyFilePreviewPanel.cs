@@ -3,7 +3,6 @@
  * day, residents, visitors, funds and number of parts) without building the colony, and shows
  * them as lines of text.
  */
-using System;
 using System.Collections.Generic;
 using GRFON;
 using UnityEngine;
@@ -23,9 +22,7 @@ public class ColonyFilePreviewPanel : FilePreviewPanel {
 		var stream = FileUtils.ReadStreamForPath(filepath);
 		if (stream != null) {
 			try {
-				data = new GrfonDeserializer(new GrfonStringInput(stream)).Parse() as GrfonCollection;
-			} catch (Exception e) {
-				Debug.LogWarning("Can't preview " + filepath + ": " + e.Message);
+				data = new GrfonDeserializer(new GrfonStringInput(stream)).Parse();
 			} finally {
 				FileUtils.Dispose(stream);
 			}

@@ -1,10 +1,9 @@
 /*
  * The orbit map's button for one orbit. Pressing it (its Button's onClick, or ChooseDesign from
  * the scene) opens a file dialog on the current game's Designs folder; once a design is chosen it
- * is loaded, and the BuildDialog gets this orbit, the design, its path and a colony name not yet
- * taken, and is shown.
+ * is loaded, and the BuildDialog gets this orbit, the design, its path and the design's name for
+ * the colony, and is shown.
  */
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -68,25 +67,12 @@ public class OrbitButton : MonoBehaviour {
 		buildDialog.orbit = orbit;
 		buildDialog.design = design;
 		buildDialog.designPath = designPath;
-		buildDialog.colonyName = UnusedColonyName(design.name);
+		buildDialog.colonyName = design.name;
 		buildDialog.visible = true;
 		if (buildDialog.gameObject.activeSelf) {
 			buildDialog.UpdateInfo();		// already showing: OnEnable won't run again
 		} else {
 			buildDialog.gameObject.SetActive(true);
 		}
-	}
-
-	// The design's name, numbered if a colony of that name is already saved, so building won't overwrite it
-	static string UnusedColonyName(string baseName) {
-		var taken = new HashSet<string>();
-		foreach (string path in FileUtils.AllColonyFiles()) {
-			taken.Add(FileUtils.ColonyNameForPath(path));
-		}
-		string name = baseName;
-		for (int n = 2; taken.Contains(name); n++) {
-			name = baseName + " " + n;
-		}
-		return name;
 	}
 }

@@ -140,8 +140,6 @@ public class SelectFileDialog {
 
 		DrawButtons(new Rect(margin, height - margin - buttonHeight, width - 2 * margin, buttonHeight));
 		GUI.EndGroup();
-
-		HandleKeys();
 	}
 
 	void DrawList(Rect listRect) {
@@ -203,43 +201,6 @@ public class SelectFileDialog {
 		}
 		if (selected >= 0 && GUI.Button(rightRect, "Open")) {
 			Finish(paths[selected]);
-		}
-	}
-
-	// Arrows move the selection, Return opens it, Escape cancels; not while a text field has the keyboard
-	void HandleKeys() {
-		Event e = Event.current;
-		if (e.type != EventType.KeyDown || GUIUtility.keyboardControl != 0 || finished) {
-			return;
-		}
-		switch (e.keyCode) {
-		case KeyCode.UpArrow:
-			if (selected > 0) {
-				Select(selected - 1);
-			}
-			e.Use();
-			break;
-		case KeyCode.DownArrow:
-			if (selected < paths.Length - 1) {
-				Select(selected + 1);
-			}
-			e.Use();
-			break;
-		case KeyCode.Return:
-		case KeyCode.KeypadEnter:
-			if (selected >= 0 && !confirmingDelete) {
-				Finish(paths[selected]);
-			}
-			e.Use();
-			break;
-		case KeyCode.Escape:
-			if (confirmingDelete) {
-				confirmingDelete = false;
-			} else {
-				Finish(string.Empty);
-			}
-			e.Use();
-			break;
 		}
 	}
 
