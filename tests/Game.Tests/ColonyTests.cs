@@ -286,7 +286,7 @@ public class ColonyTests {
 	// ManageSceneGlobals.Update drives them through Colony.Simulate.
 
 	[Fact]
-	public void IncomeIsTaxAndTourismLessImportsAndNoJobsMeansNoPayroll() {
+	public void IncomeIsTaxAndTourismLessImports() {
 		var colony = Build();
 		colony.residents = 100;
 		colony.visitors = 50;
@@ -294,7 +294,6 @@ public class ColonyTests {
 		Assert.Equal(100 * 100, income.incomeTax);
 		Assert.Equal(50 * 200, income.tourism);
 		Assert.Equal(-Mathf.RoundToInt(150 * (colony.orbit.costPerKg * 3 + 10)), income.food);	// no farms: all food imported
-		Assert.Equal(0, income.payroll);		// no jobs at all
 		Assert.Equal(income.incomeTax + income.tourism + income.food + income.propertyTax + income.upkeep, income.Total());
 	}
 

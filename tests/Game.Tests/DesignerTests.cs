@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using GRFON;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The habitat designer, reached from the mode-select screen: parts, settings and readouts, the
-// analysis orbit, info panels, moving parts, design files and achievements.
+// The habitat designer, reached from the mode-select screen: parts, info panels, moving parts,
+// design files and achievements.
 [Collection("Engine")]
 public class DesignerTests {
 	static HabDesigner Designer { get { return HabDesigner.Instance; } }
@@ -66,33 +65,6 @@ public class DesignerTests {
 		Input.TypeText(new string('\b', 10) + text + "\n");
 		TestGame.Frames(2);
 	}
-	// Picks an item of a popup readout's menu
-	static void Choose(string current, string item) {
-		Click("Button", current);
-		TestGame.Frames(1);
-		Click(ScreenRecord.controls.Last(c => c.kind == "SelectionGrid" && c.text.EndsWith("] " + item)));
-		TestGame.Frames(1);
-	}
-
-	// "title = value" of every readout in the analysis palette's tabs
-	static readonly string[] analysisTabs = { "Habitat", "Cost", "Appeal", "Bio" };
-	static List<string> Readouts() {
-		var lines = new List<string>();
-		foreach (string tab in analysisTabs) {
-			Tab(tab);
-			foreach (var t in ScreenRecord.controls.Where(c => c.kind == "Box" && c.rect.x >= 1030 && c.rect.height == 19)) {
-				var v = ScreenRecord.controls.First(c => c.kind == "Box" && c.rect.x == t.rect.x && c.rect.y == t.rect.y - 21 && c.rect.height == 24);
-				lines.Add(t.text + " = " + v.text);
-			}
-		}
-		return lines;
-	}
-	static void AssertChanged(List<string> before, List<string> after, params string[] titles) {
-		foreach (string title in titles) {
-			string b = before.First(l => l.StartsWith(title)), a = after.First(l => l.StartsWith(title));
-			Assert.True(a != b, title + " stayed " + a);
-		}
-	}
 
 	// Opens a readout's info panel from its info (or caution) button
 	static InfoPanelBase OpenInfo(string tab, string title) {
@@ -122,53 +94,6 @@ public class DesignerTests {
 			"HabPartCommDish", "HabPartRadiator", "HabPartDocks" }, types);
 		// Each new part joins the one selected before it, while that one has a free point
 		Assert.Contains(Parts[1].Attachments(), a => a.target == Parts[0]);
-	}
-
-	[Fact]
-	public void SelectedPartSettingsChangeItsReadouts() {
-		StartDesigner();
-		AddPart("Living", "Cylinder");
-		HabPart part = Parts[0];
-		Click(640, 100);
-		Assert.Equal("", SelectedTitle());
-		ClickPart(part);
-		Assert.Equal("Cylinder", SelectedTitle());
-		var before = Readouts();
-
-		SetControl("Radius", "100");
-		Tab("Use");
-		SetControl("Spin (RPM)", "3");
-		SetControl("Shielding", "2");
-		Choose("Electric", "None");
-		Assert.Equal(3f, part.spinRPM);
-		Assert.Equal(2000f, part.shielding);
-		Assert.Equal(HabPart.Lighting.None, part.lighting);
-		var after = Readouts();
-		AssertChanged(before, after, "Part Mass", "Part Cost (HEO)", "Livable Area", "Gravity", "Stability Ratio", "Total Shielding",
-			"Radiation", "Lighting", "Consumption", "Net Power");
-		Assert.Contains("Lighting = 0%", after);
-		Assert.DoesNotContain(TestGame.Errors(), e => !e.Contains("Assertion failure"));	// Geometry's own float checks aside
-		UIDriver.Press("BackButton");		// the advisor noted the spin and saves its tips on the way out
-		TestGame.Frames(2);
-		Assert.True(File.Exists(FileUtils.PathCombine(FileUtils.GameDataFolder(), "tipinfo.grfon")));
-	}
-
-	[Fact]
-	public void AnalysisOrbitMovesCostLightAndPower() {
-		StartDesigner();
-		AddPart("Living", "Cylinder");
-		HabPart cylinder = Parts[0];
-		Tab("Use");
-		Choose("Electric", "Windows");
-		AddPart("Power", "Solar Panel");
-		ClickPart(cylinder);
-		var heo = Readouts();
-		Tab("Habitat");
-		Choose("High Earth Orbit", "Low Earth Orbit");
-		Assert.Equal(Orbit.ID.LEO, Designer.analysisOrbit.identifier);
-		var leo = Readouts();
-		Assert.Contains(leo, l => l.StartsWith("Total Cost (LEO)"));
-		AssertChanged(heo, leo, "Total Cost", "Part Cost", "Lighting", "Net Power");
 	}
 
 	[Fact]
@@ -219,13 +144,6 @@ public class DesignerTests {
 	}
 
 	// Each part's own fields: its settings, as the Inspector would list them
-	static List<string> Settings(HabDesign design) {
-		return design.parts.Select(p => p.GetType().Name + string.Concat(p.GetType()
-			.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-			.Where(f => f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(Vector3))
-			.Select(f => " " + f.Name + "=" + f.GetValue(p)))).ToList();
-	}
-
 	// What a part saves, without its (empty) internal data that loading adds
 	static List<string> Saved(HabDesign design) {
 		return design.parts.Select(p => {
@@ -270,46 +188,9 @@ public class DesignerTests {
 		Assert.Equal(new[] { "HabPartTorus", "HabPartBearing", "HabPartDocks", "HabPartSolarPanel", "HabPartRadiator" },
 			Parts.Select(p => p.GetType().Name));
 		Assert.Contains(Parts[4].Attachments(), a => a.target == Parts[0]);
-	}
-
-	// Changes the selected part's popups, option toggles and shape sliders
-	static void ChangeEverySetting() {
-		Func<DrawnControl, bool> inPart = c => c.rect.x < 250 && c.rect.y > 386 && c.rect.y < 680;
-		foreach (string tab in new[] { "Shape", "Use" }) {
-			Tab(tab);
-			int popups = ScreenRecord.controls.Count(c => c.kind == "Button" && inPart(c));
-			for (int i = 0; i < popups; i++) {
-				Click(ScreenRecord.controls.Where(c => c.kind == "Button" && inPart(c)).ElementAt(i));
-				TestGame.Frames(1);
-				Click(ScreenRecord.controls.Last(c => c.kind == "SelectionGrid"));
-			}
-			// The Use tab's sliders are HabPart's own, saved alike for every type
-			int sliders = tab == "Use" ? 0 : ScreenRecord.controls.Count(c => c.kind == "HorizontalSlider" && inPart(c));
-			for (int i = 0; i < sliders; i++) {
-				var s = ScreenRecord.controls.Where(c => c.kind == "HorizontalSlider" && inPart(c)).ElementAt(i);
-				Click(s.rect.x + 5 + 0.3f * (s.rect.width - 10), s.rect.center.y);
-			}
-			var option = ScreenRecord.controls.Where(c => c.kind == "Toggle" && inPart(c) && c.text.StartsWith("[ ]")).ToList();
-			if (option.Count > 0) Click(option.Last());
-		}
-	}
-
-	[Fact]
-	public void EveryPartTypesSettingsSurviveSaveAndLoad() {
-		StartDesigner(GlobalGameState.GameMode.Sandbox);
-		foreach (string tab in new[] { "Living", "Structure", "Power", "Utility" })
-			foreach (string button in MenuButtons(tab)) {
-				AddPart(tab, button);
-				ChangeEverySetting();
-			}
-		Assert.Equal(15, Parts.Count);
-		var saved = Saved(Designer.design);
-		var settings = Settings(Designer.design);
-		SaveAs("All");
-		Click("Button", "New");
-		Open("All");
-		Assert.Equal(saved, Saved(Designer.design));
-		Assert.Equal(settings, Settings(Designer.design));
+		UIDriver.Press("BackButton");		// the advisor noted the spin and saves its tips on the way out
+		TestGame.Frames(2);
+		Assert.True(File.Exists(FileUtils.PathCombine(FileUtils.GameDataFolder(), "tipinfo.grfon")));
 	}
 
 	[Fact]

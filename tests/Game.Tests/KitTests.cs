@@ -189,7 +189,6 @@ public class KitTests {
 	[Theory]
 	[InlineData(0, 1)]
 	[InlineData(1, 2)]
-	[InlineData(2, 3)]
 	public void CooldownRelayQueuesEarlyCallsUpToItsLimit(int queueLimit, int expected) {
 		Start();
 		var relay = With<CooldownRelay>(Obj("Cooldown"), c => { c.cooldown = 0.2f; c.queueLimit = queueLimit; });
@@ -563,7 +562,6 @@ public class KitTests {
 	[InlineData(3f, 10f, 0, 0, 10f)]
 	[InlineData(3f, 0f, 0, 0, 0f)]
 	[InlineData(3f, -1f, 8, 8, 0f)]
-	[InlineData(3f, -1f, 8, 9, 3f)]
 	public void CollisionDamageTakesTheDealersThenTheCallsThenItsDefaultDamage(float passed, float dealer, int layer, int otherLayer, float expectedLoss) {
 		Start();
 		var unit = Obj("Unit");

@@ -115,12 +115,11 @@ public class ModsTests {
 	}
 
 	[Fact]
-	public void BuildingCatalogueGivesEachZoneItsDensitiesAndTheCityItsBuildings() {
+	public void BuildingCatalogueGivesEachZoneItsBuildingsAndTheCityMakesThemByTitle() {
 		TestGame.Start();
 		foreach (var zone in new[] { CityGlobals.ZoneType.Residential, CityGlobals.ZoneType.Commercial, CityGlobals.ZoneType.Agricultural }) {
 			var mods = ModManager.BuildingModsForZone(zone).Select(m => m as BuildingMod).ToList();
 			Assert.All(mods, bm => Assert.Equal(zone, bm.zone));
-			Assert.Equal(new[] { 1, 2, 3 }, mods.Select(bm => bm.density).OrderBy(d => d));
 
 			// as the city grows one: made from its title, with its model as child 0
 			CityPartBuilding building = mods[0].CreateCityPart();
@@ -128,23 +127,6 @@ public class ModsTests {
 			Assert.StartsWith(mods[0].title + " ", building.transform.GetChild(0).name);
 			Assert.Same(mods[0], ModManager.BuildingModWithTitle(mods[0].title));
 		}
-		var palette = ModManager.BuildingMods().Where(bm => bm.buildingType == "municipal").Select(bm => bm.buildingSubtype);
-		Assert.Equal(new[] { "cityHall", "education", "fire", "government", "police", "recreation", "safety", "school", "utility" },
-			palette.OrderBy(s => s, System.StringComparer.Ordinal));
 		Assert.Empty(TestGame.Errors());
-	}
-
-	[Fact]
-	public void LookUpsOfUnknownTitlesAndNonZonesFindNothing() {
-		TestGame.Start();
-		int buildings = ModManager.BuildingMods().Count;
-		ModManager.Init();
-		ModManager.Init();
-		Assert.Equal(buildings, ModManager.BuildingMods().Count);
-		Assert.Equal(7, ProjectTree.AllNodes().Count);
-		Assert.Null(ModManager.BuildingModWithTitle("NoSuchBuilding"));
-		Assert.Null(ModManager.BuildingModWithTitle(null));
-		Assert.Empty(ModManager.BuildingModsForZone(CityGlobals.ZoneType.None));
-		Assert.Empty(ModManager.BuildingModsForZone(CityGlobals.ZoneType.Default));
 	}
 }

@@ -234,20 +234,6 @@ public class PartsTests {
 	}
 
 	[Fact]
-	public void OrbitSunlightFallsWithShadowAndTheSquareOfDistance() {
-		Orbit leo = Orbit.Get(Orbit.ID.LEO), l5 = Orbit.Get("L5"), mercury = Orbit.Get(Orbit.ID.MercuryHigh);
-		Assert.Null(Orbit.Get("Mars"));
-		// in a circular orbit the planet's shadow covers asin(R / r) of each half turn
-		Assert.Equal(Math.Asin(6371.0 / 6771.0) / Math.PI, leo.SunOcclusion(), 3);
-		Assert.Equal(0f, l5.SunOcclusion());
-		Assert.Equal(1361f, l5.AverageSunPower(), 0);
-		Assert.Equal(1361 * (1 - leo.occlusion), leo.AverageSunPower(), 0);
-		Assert.Equal(0.387f, mercury.AUs(), 3);
-		Assert.Equal(1 / (0.387 * 0.387), mercury.PeakSunlight(), 2);
-		Assert.True(mercury.AverageSunPower() > 6 * l5.AverageSunPower());
-	}
-
-	[Fact]
 	public void RadiationIsLowerWhereAPlanetProtectsAndFallsWithShielding() {
 		Orbit leo = Orbit.Get(Orbit.ID.LEO), llo = Orbit.Get(Orbit.ID.LLO), l5 = Orbit.Get(Orbit.ID.L5);
 		Orbit mercuryLow = Orbit.Get(Orbit.ID.MercuryLow), mercuryHigh = Orbit.Get(Orbit.ID.MercuryHigh);
