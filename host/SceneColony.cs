@@ -170,7 +170,7 @@ public static partial class Scenes {
 
 	static void ShowPanel(CanvasGroup group, bool show) {
 		group.alpha = show ? 1 : 0;
-		group.interactable = group.blocksRaycasts = show;
+		group.interactable = show;
 	}
 
 	static Camera ColonyCamera() {

@@ -11,7 +11,8 @@ namespace UnityEngine.UI {
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
-		public virtual bool IsInteractable() { return m_Interactable; }
+		// Interactable and not locked by a CanvasGroup on the object or above it.
+		public virtual bool IsInteractable() { return m_Interactable && CanvasGroup.AllowsInteraction(gameObject); }
 	}
 
 	public class Button : Selectable {

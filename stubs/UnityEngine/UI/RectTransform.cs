@@ -58,11 +58,20 @@ namespace UnityEngine {
 		}
 	}
 
-	// Fades a uGUI subtree: alpha multiplies.
+	// Fades and locks a uGUI subtree: alpha multiplies, interactable false disables the Selectables below.
 	public sealed class CanvasGroup : Behaviour {
 		[SerializeField] float m_Alpha = 1f;
+		[SerializeField] bool m_Interactable = true;
 
 		public float alpha { get { return m_Alpha; } set { m_Alpha = value; } }
+		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+
+		// Whether the enabled groups on the object and above it let its controls be used.
+		internal static bool AllowsInteraction(GameObject go) {
+			for (Transform t = go.transform; t != null; t = t.parent)
+				foreach (var g in t.GetComponents<CanvasGroup>()) if (g.enabled && !g.m_Interactable) return false;
+			return true;
+		}
 
 		// The product of the enabled groups' alphas on the object and above it.
 		internal static float EffectiveAlpha(GameObject go) {
