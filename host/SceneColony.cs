@@ -93,13 +93,9 @@ public static partial class Scenes {
 
 		// The saved colonies, in a palette of their own below the statistics; picking one
 		// announces FilePathChange, which the globals load
-		var filesGo = UI.Obj("Colonies", null, false);
-		var filesPal = filesGo.AddComponent<Palette>();
-		filesPal.title = "Colonies";
-		filesPal.position = new Vector2(0, 340);
-		filesPal.size = new Vector2(200, 180);
-		filesGo.AddComponent<SelectFilePalette>();
-		filesGo.SetActive(true);
+		var filesPal = NewPalette("Colonies", new Rect(0, 340, 200, 180));
+		AddTab<SelectFilePalette>(filesPal, 0, "Colonies");
+		filesPal.gameObject.SetActive(true);
 
 		var cam = ColonyCamera();
 		cam.fieldOfView = 40;
