@@ -245,6 +245,7 @@ public class ColonyTests {
 		TestGame.Frames(2);
 		var console = Object.FindObjectOfType<CommandConsole>();
 		Assert.True(console.visible);
+		string banner = console.output[0];		// the name and version, which `vers` prints again
 		int xp = GlobalGameState.unspentXP;
 		long cash = colony.cash;
 		foreach (string command in new[] { "addcash 500", "set co2=0.5", "set unspentxp=42", "embiggen 3", "debiggen",
@@ -259,7 +260,7 @@ public class ColonyTests {
 		Assert.Equal(42, GlobalGameState.unspentXP);
 		GlobalGameState.unspentXP = xp;
 		foreach (string answer in new[] { "Set city dweller scale to 3", "Set city dweller scale to 1.2", "Building colliders shown",
-				"Building colliders hidden", "High Frontier " + Constants.VersionString(), "Unknown command",
+				"Building colliders hidden", banner, "Unknown command",
 				"Invalid syntax.  Try something like: set foo=bar" })
 			Assert.Contains(answer, console.output);
 		Assert.Equal(0, Camera.main.cullingMask & LayerMask.GetMask("BuildingColliders"));

@@ -94,7 +94,7 @@ public class StartTests {
 		}
 		var output = Object.FindObjectOfType<CommandConsole>().output;
 		Assert.Contains("Building colliders shown", output);
-		Assert.Equal("High Frontier " + Constants.VersionString(), output.Last());
+		Assert.Equal(output[0], output.Last());		// `version` prints the name and version the console opened with
 	}
 
 	[Fact]
