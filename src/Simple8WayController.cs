@@ -97,9 +97,10 @@ public class Simple8WayController : MonoBehaviour {
     void UpdateAnimation () {
         if (!animLock || animLock.IsLocked()) return;
         string desiredState;
-        if (targetRunFraction < 0.1f) {
+        // local directions give a negative fraction when moving backward
+        if (Mathf.Abs(targetRunFraction) < 0.1f) {
             desiredState = idleState;
-        } else if (targetRunFraction < 0.4f) {
+        } else if (Mathf.Abs(targetRunFraction) < 0.4f) {
             desiredState = walkState;
         } else {
             desiredState = runState;

@@ -296,6 +296,9 @@ public class KitTests {
 		With<Simple8WayController>(eightWay);
 		var thirdPerson = Walker("Third person", 40f);
 		With<SimpleThirdPersonController>(thirdPerson);
+		var backStepper = Walker("Back stepper", 120f);
+		var backAnim = With<Animator>(backStepper);
+		With<Simple8WayController>(backStepper, c => c.inputDirections = Simple8WayController.DirectionStyle.Local);
 		var steady = With<MoveSteady>(Obj("Steady", 60f), m => { m.onTrigger = Trig(ActionTriggerType.Once); m.offTrigger = Trig(ActionTriggerType.InputKey, KeyCode.X); m.velocity = new Vector3(0f, 0f, 3f); });
 		var locked = With<LockAxis>(Obj("Locked", 70f, 2f), l => { l.lockX = false; l.lockY = true; });
 		var spinner = With<RotateSteady>(Obj("Spinner", 80f), r => { r.turnRate = 90f; r.onTrigger = Trig(ActionTriggerType.None); r.offTrigger = Trig(ActionTriggerType.None); });
@@ -348,6 +351,12 @@ public class KitTests {
 		tracker.UpdateNow();
 		Near(new Vector3(0f, 0f, 55f), tracker.transform.position);
 		Near(new Vector3(0f, 0f, 1f), billboard.transform.forward);
+
+		// With local directions, S runs the walker backward, in its run state.
+		Key(KeyCode.S, true);
+		Frames(10);
+		Key(KeyCode.S, false);
+		Assert.Equal("Run", typeof(Animator).GetField("currentState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(backAnim));
 		Assert.Empty(TestGame.Errors());
 	}
 
