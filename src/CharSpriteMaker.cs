@@ -79,6 +79,7 @@ public class CharSpriteMaker : MonoBehaviour
         RenderTexture.active = null;
 
         cam.targetTexture = null;
+        Destroy(rt);
         cam.clearFlags = CameraClearFlags.Color;
     }
 

@@ -11,7 +11,7 @@ public static class DebugUtils {
 	public static void DrawSphere(Vector3 center, float radius = 1f, float duration = 1f) {
 		GameObject sphere = GameObject.CreatePrimitive(PrimitiveType.Sphere);
 		sphere.name = "DebugUtils Sphere";
-		sphere.transform.localScale = Vector3.one * radius;
+		sphere.transform.localScale = Vector3.one * radius * 2f;	// the unit sphere is 1 across
 		sphere.transform.position = center;
 		// The sphere removes itself once duration seconds have passed.
 		Object.Destroy(sphere, duration);

@@ -1,6 +1,6 @@
 /*
  * Dims the attached Light linearly from its starting intensity to zero over lifetime seconds,
- * destroying the GameObject once the intensity reads below zero.
+ * destroying the GameObject once the lifetime has passed.
  */
 using UnityEngine;
 
@@ -25,7 +25,7 @@ public class FadeLight : MonoBehaviour {
 		var light = gameObject.GetComponent<Light>();
 		// For example, with a lifetime of 0.5, the intensity is halved at 0.25 seconds.
 		light.intensity = startIntensity * (1.0f - ratio);
-		if (light.intensity < 0)
+		if (ratio > 1)	// past the lifetime; the intensity is kept at zero or above
 		{
 			Destroy(gameObject);
 		}

@@ -53,9 +53,11 @@ public class IconMaker : MonoBehaviour
 		// undo changes to the rendering camera
 		RenderTexture.active = null;
 		cam.targetTexture = null;
+		Destroy(rt);
 
 		// encode to PNG and save
 		byte[] bytes = screenshot.EncodeToPNG();
+		Destroy(screenshot);
 		File.WriteAllBytes(path, bytes);
 
 		Debug.Log("Wrote " + bytes.Length + " bytes PNG file to: " + path);

@@ -45,7 +45,11 @@ public class ShadowClone : MonoBehaviour {
 
         mesh.vertices = MuckWithVertices(sourceMesh.vertices);
 
-        mesh.triangles = sourceMesh.triangles;
+        // each submesh keeps its own triangles, to be drawn with its own material
+        mesh.subMeshCount = sourceMesh.subMeshCount;
+        for (int i = 0; i < sourceMesh.subMeshCount; i++) {
+            mesh.SetTriangles(sourceMesh.GetTriangles(i), i);
+        }
         mesh.normals = sourceMesh.normals;
         mesh.tangents = sourceMesh.tangents;
         mesh.uv = sourceMesh.uv;

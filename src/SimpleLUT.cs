@@ -18,6 +18,7 @@ public class SimpleLUT {
 	/// Add a new sample point.
 	public void AddSample(float key, float value) {
 		samples.Add(new KeyValuePair<float, float>(key, value));
+		sort();	// GetValue needs the keys in ascending order
 
 	}
 	/// <summary>

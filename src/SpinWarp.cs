@@ -7,6 +7,7 @@ public class SpinWarp : MonoBehaviour {
     private Vector3 lastPosition;
     private Quaternion lastRotation;
     private Vector3 lastScale;
+    private List<Mesh> warpedMeshes = new List<Mesh>();
 
     // Use this for initialization
     private void Start() {
@@ -20,6 +21,11 @@ public class SpinWarp : MonoBehaviour {
             transform.rotation != lastRotation ||
             transform.localScale != lastScale)
             Warp();
+    }
+
+    // The mesh copies that MeshFilter.mesh made are this component's to release.
+    void OnDestroy() {
+        foreach (Mesh m in warpedMeshes) Destroy(m);
     }
 
     private List<Transform> AllObjectsWithMeshes() {
@@ -52,6 +58,7 @@ public class SpinWarp : MonoBehaviour {
             if (!originalVertices.TryGetValue(t, out v)) {
                 v = m.vertices;
                 originalVertices[t] = v;
+                warpedMeshes.Add(m);
             }
 
             Vector3[] newVertices = new Vector3[v.Length];

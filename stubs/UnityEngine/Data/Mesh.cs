@@ -14,7 +14,14 @@ namespace UnityEngine {
 		public Mesh() { }
 
 		public int vertexCount { get { return verts.Length; } }
-		public int subMeshCount { get { return subMeshes.Count; } }
+		// More adds empty sub-meshes, fewer drops the last ones.
+		public int subMeshCount {
+			get { return subMeshes.Count; }
+			set {
+				while (subMeshes.Count < value) subMeshes.Add(new int[0]);
+				if (subMeshes.Count > value) subMeshes.RemoveRange(value, subMeshes.Count - value);
+			}
+		}
 		public Bounds bounds { get { return box; } set { box = value; } }
 
 		// Getters return copies, as Unity's do.
