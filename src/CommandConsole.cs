@@ -259,7 +259,11 @@ public class CommandConsole : MonoBehaviour
 		string arg = items[0].Trim().ToLower();
 		string val = items[1].Trim();
 		float f = 0;
-		float.TryParse(val, out f);
+		if (!float.TryParse(val, out f))
+		{
+			Print("Invalid value.  Try something like: set co2=0.5");
+			return;
+		}
 
 		switch (arg)
 		{
@@ -374,8 +378,11 @@ public class CommandConsole : MonoBehaviour
 		{
 			string amount = StringUtils.Mid(cmd, 8).Trim();
 			int amt = 1000000;
-			if (!string.IsNullOrEmpty(amount))
-				amt = int.Parse(amount);
+			if (!string.IsNullOrEmpty(amount) && !int.TryParse(amount, out amt))
+			{
+				Print("Invalid amount.  Try something like: addcash 500");
+				return;
+			}
 			AddCash(amt);
 			return;
 		}
