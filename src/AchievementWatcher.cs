@@ -102,7 +102,7 @@ public class AchievementWatcher : ActionWatcher
 			string val = data.GetString(ach.key, string.Empty);
 			if (string.IsNullOrEmpty(val)) continue;
 			DateTime date;
-			if (DateTime.TryParseExact(val, "s", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out date)) {
+			if (DateTime.TryParseExact(val, "s", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out date)) {
 				ach.achieved = true;
 				ach.date = date;
 			} else {
