@@ -213,7 +213,7 @@ public class Palette : MonoBehaviour
 					Expand();
 					Event.current.Use();
 					foreach (PaletteContent tab in tabs) {
-						tab.OpenedByUser();
+						if (tab != null) tab.OpenedByUser();
 					}
 				}
 			} else {
@@ -292,7 +292,7 @@ public class Palette : MonoBehaviour
 			return;
 		}
 
-		if (currentTab >= 0) {
+		if (currentTab >= 0 && tabs[currentTab] != null) {
 			tabs[currentTab].LostFocus();
 		}
 		currentTab = tabNum;
