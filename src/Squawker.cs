@@ -95,7 +95,7 @@ public class Squawk
     /// than three tab-separated fields throws on the index. LoadFromFile catches both.
     /// </summary>
     static public Squawk Unpickle(String pickle) {     // same string created by Pickle
-        String[] splits = pickle.Split(new char[]{'\t'});
+        String[] splits = pickle.Split(new char[]{'\t'}, 3);  // a tab in the message stays in it
         Icon squawkIcon = (Icon)Enum.Parse(typeof(Squawk.Icon), splits[0]);
         return new Squawk(splits[1], splits[2], squawkIcon);  // different order than Pickle for constructor args
     }
@@ -152,7 +152,7 @@ public static class SquawkerNames {
     /// A first name followed by a number below 5000, e.g. "Mary" + "1234" gives "Mary1234".
     /// </summary>
     static private string UsernameNameNumber() {
-        String s = names[rnd.Next(names.Count - 1)];
+        String s = names[rnd.Next(names.Count)];
         s += rnd.Next(5000).ToString();
         return s;
     }
@@ -160,20 +160,20 @@ public static class SquawkerNames {
     /// e.g. "Space" + "Cat" + "42" gives "SpaceCat42".
     /// </summary>
     static private string UsernameAdjThing() {
-        String s = adj[rnd.Next(adj.Count - 1)];
-        s += things[rnd.Next(things.Count - 1)];
+        String s = adj[rnd.Next(adj.Count)];
+        s += things[rnd.Next(things.Count)];
         s += rnd.Next(100).ToString();
         return s;
     }
     static private string UsernameAdjOcc() {
-        String s = adj[rnd.Next(adj.Count - 1)];
-        s += occ[rnd.Next(occ.Count - 1)];
+        String s = adj[rnd.Next(adj.Count)];
+        s += occ[rnd.Next(occ.Count)];
         s += rnd.Next(500).ToString();
         return s;
     }
     static private string UsernameOccThing() {
-        String s = occ[rnd.Next(occ.Count - 1)];
-        s += things[rnd.Next(things.Count - 1)];
+        String s = occ[rnd.Next(occ.Count)];
+        s += things[rnd.Next(things.Count)];
         s += rnd.Next(100).ToString();
         return s;
     }
