@@ -1,7 +1,7 @@
 /*
  * Runs the title screen. Awake runs tests, moves old data into the default game, applies
  * preferences and keeps the theme music alive across scenes. The first Update starts the mod
- * manager. The key prompt appears after promptDelay seconds, and any key or mouse press fires
+ * manager. The key prompt appears after promptDelay seconds, and the first key or mouse press fires
  * onAnyKey.
  */
 using UnityEngine;
@@ -14,6 +14,7 @@ public class TitleScreen : MonoBehaviour {
     public UnityEvent onAnyKey;
 
     bool initedMods;
+    bool anyKeyFired;
 
     void Awake() {
         // Run unit tests
@@ -41,8 +42,10 @@ public class TitleScreen : MonoBehaviour {
     }
 
     void OnGUI() {
-        // Both a key press and a mouse press count as "any key".
-        if (Event.current.type == EventType.KeyDown || Event.current.type == EventType.MouseDown) {
+        // Both a key press and a mouse press count as "any key". One press sends several key events
+        // (key code, character, repeats), so it fires only once.
+        if (!anyKeyFired && (Event.current.type == EventType.KeyDown || Event.current.type == EventType.MouseDown)) {
+            anyKeyFired = true;
             onAnyKey.Invoke();
         }
     }
