@@ -11,7 +11,7 @@ public class MessageBox : MonoBehaviour {
 
         GUI.skin = Skins.instance.dialog;
 
-        Rect boxBounds = new Rect(Screen.width / 2 - size.x / 2, Screen.height / 2 - size.y, size.x, size.y);
+        Rect boxBounds = new Rect(Screen.width / 2 - size.x / 2, Screen.height / 2 - size.y / 2, size.x, size.y);
         GUI.Box(boxBounds, message);
 
         Rect okBounds = new Rect(boxBounds.xMax - 100, boxBounds.yMax - 50, 80, 30);
