@@ -120,7 +120,7 @@ public class Advisor: PaletteContent
 		// Does this one trump the last one we mentioned?
 		if (lastTipShown != null) {
 			double timeSince = Timestamp() - lastShowTime;
-			float timeToWait = Mathf.Lerp(lastTipShown.richText.Length / 150f, 3, 8);
+			float timeToWait = Mathf.Clamp(lastTipShown.richText.Length / 150f, 3, 8);
 			if (timeSince < timeToWait) return;
 		}
 		Show(tip);
