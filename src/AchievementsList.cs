@@ -59,7 +59,7 @@ public class AchievementsList : MonoBehaviour
 
 	void AddEntry(int row, Achievement ach) {
 		GameObject entry = GameObject.Instantiate<GameObject>(entryPrefab, Vector3.zero, Quaternion.identity);
-		entry.transform.SetParent(transform);
+		entry.transform.SetParent(transform, false);	// keep the prefab's own scale under a scaled canvas
 		entry.name = "Achievement " + ach.key;
 		entry.transform.localPosition = new Vector3(0, -rowHeight * row, 0);
 		var title = entry.transform.Find("TitleText").GetComponent<Text>();
