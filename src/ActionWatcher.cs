@@ -28,7 +28,10 @@ public abstract class ActionWatcher : MonoBehaviour
 	static GameObject FindOrCreateHost() {
 		if (_host != null) return _host;
 		_host = GameObject.Find("ActionWatcher Host");
-		if (_host != null) return _host;
+		if (_host != null) {
+			watchers = _host.GetComponents<ActionWatcher>();
+			return _host;
+		}
 		_host = new GameObject();
 		_host.name = "ActionWatcher Host";
 		Object.DontDestroyOnLoad(_host);
