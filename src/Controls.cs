@@ -84,7 +84,8 @@ public class Control : Readout
 
     private void Commit()
     {
-        float.TryParse(value, out curValue);
+        float typed;
+        if (float.TryParse(value, out typed)) curValue = typed;  // text that isn't a number keeps the value
         valueChanged = true;
         UpdateValueString();
         OnChanged(EventArgs.Empty);
@@ -163,7 +164,7 @@ public class PopupReadout : Readout
     public int selectedItemIndex;
     
     public PopupReadout(string contentPath, string title, string[] options, int curItemIndex): 
-        base(contentPath, title, options[curItemIndex])
+        base(contentPath, title, curItemIndex >= 0 ? options[curItemIndex] : string.Empty)
     {
         this.options = options;
         this.selectedItemIndex = curItemIndex;
@@ -207,6 +208,7 @@ public class PopupReadout : Readout
 
     private void ChoiceChosen(int newChoice)
     {
+        if (newChoice < 0) return;  // Return pressed with nothing picked
         this.selectedItemIndex = newChoice;
         this.value = options[newChoice];
         OnChanged(EventArgs.Empty);

@@ -177,6 +177,13 @@ public class PartsTests {
 		Show(cyl);	// the designer lists the readouts again when a popup announces the change
 		Assert.True(Number("Consumption") < power);	// no lamps
 		Assert.NotEqual("100%", Value("Lighting"));
+
+		var pop = new PopupReadout("ctl/test", "Pick", new[] { "One", "Two" }, -1);	// nothing chosen yet
+		controls.readouts.Add(pop);
+		TestGame.Frames(1);
+		Assert.Equal("Select...", InRow("Pick:", "Button").text);
+		Pick("Pick", "Two");
+		Assert.Equal("Two", pop.value);
 		NoExceptions();
 	}
 
