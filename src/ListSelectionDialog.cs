@@ -45,8 +45,8 @@ public class ListSelectionDialog : MonoBehaviour {
 			rowObjects.Add(row);
 			count++;
 		}
-		// With a row height of 30 and 4 rows, the content becomes 116 high.
-		content.sizeDelta = new Vector2(content.sizeDelta.x, (rowHeight - 1f) * count);
+		// With a row height of 30 and 4 rows, the content becomes 120 high.
+		content.sizeDelta = new Vector2(content.sizeDelta.x, rowHeight * count);
 		rowPrototype.SetActive(false);
 		UpdateActionButton();
 	}

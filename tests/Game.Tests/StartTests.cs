@@ -58,6 +58,7 @@ public class StartTests {
 		TestGame.Frames(1);
 		Assert.False(GameObject.Find("LoadButton") != null);
 		Assert.NotNull(GameObject.Find("row 0: One"));
+		Assert.Equal(2 * 30f, GameObject.Find("LoadGameDialog/Content").GetComponent<RectTransform>().sizeDelta.y);	// two whole rows
 		UIDriver.Press("row 0: One");
 		TestGame.Frames(1);
 		UIDriver.Press("LoadButton");
