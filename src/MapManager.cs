@@ -33,7 +33,7 @@ public class MapManager : MonoBehaviour
 	
 	public void NoteBegan(MapState state)
 	{
-		MapState from = ActiveState();
+		MapState from = ActiveState(state);	// the new state is already transitioning on
 		if (from != null && from != state)
 			from.End();
 		
@@ -41,13 +41,13 @@ public class MapManager : MonoBehaviour
 		OnCanZoomOut.Invoke(state.transform.parent.GetComponent<MapState>() != null);
 	}
 	
-	private MapState ActiveState()
+	private MapState ActiveState(MapState except = null)
 	{
 		if (mapStates == null)		// may've been called before Start()?!?!
 			return null;
 		
 		foreach (var state in mapStates)
-			if (state.state == MapState.State.On || state.state == MapState.State.TransitioningOn)
+			if (state != except && (state.state == MapState.State.On || state.state == MapState.State.TransitioningOn))
 				return state;
 		
 		return null;

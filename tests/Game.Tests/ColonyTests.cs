@@ -87,6 +87,18 @@ public class ColonyTests {
 	}
 
 	[Fact]
+	public void AMapStateThatBeginsEndsTheOneShown() {
+		NewGame();
+		TestGame.Load("OrbitScene");
+		var states = Object.FindObjectsOfType<MapState>();
+		MapState earth = states.First(s => s.description == "Earth System"), venus = states.First(s => s.description == "Venus System");
+		venus.Begin();
+		TestGame.Frames(35);
+		earth.Begin();		// Earth comes before Venus in the map
+		Assert.Equal(MapState.State.TransitioningOff, venus.state);
+	}
+
+	[Fact]
 	public void BuildHidesOKWhileTheBudgetIsNegative() {
 		NewGame();		// a heavily shielded cylinder costs more than LEO's base grant at Medium
 		string cylinder = File.ReadAllText(FileUtils.PathForDesignFile("Cylinder"));
