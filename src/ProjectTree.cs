@@ -42,6 +42,8 @@ public static class ProjectTree
     // Get a specific node.
     public static ProjectNode Get(string shortName)
     {
+        if (nodes == null) Reload();
+
         return nodes[shortName];
     }
 
