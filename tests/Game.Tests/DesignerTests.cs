@@ -215,11 +215,24 @@ public class DesignerTests {
 		TestGame.Frames(3);
 		Assert.Equal("ModeSelectScene", Application.loadedLevelName);
 		Assert.NotNull(GameObject.Find("ModeSelect/AchievedList/Achievement firstDesign"));
+
+		Engine.LoadSceneNow("ModeSelectScene");		// under a canvas scaled to the screen the rows keep their size
+		GameObject.Find("ModeSelect").transform.localScale = new Vector3(0.5f, 0.5f, 1f);
+		TestGame.Frames(1);
+		Assert.Equal(Vector3.one, GameObject.Find("ModeSelect/AchievedList/Achievement firstDesign").transform.localScale);
+	}
+
+	class NoteCounter : ActionWatcher {
+		public int notes;
+		protected override void NoteAction(Action.Base action) { notes++; }
 	}
 
 	[Fact]
 	public void AchievementsCheckActionTypeProjectsAndUnknownKeys() {
 		StartDesigner();
+		var host = new GameObject("ActionWatcher Host");		// a host the scene already holds
+		var counter = host.AddComponent<NoteCounter>();
+		host.AddComponent<AchievementWatcher>();
 		Assert.Null(AchievementWatcher.GetByKey("noSuchKey"));
 		Assert.False(AchievementWatcher.IsAchieved("noSuchKey"));
 
@@ -234,5 +247,6 @@ public class DesignerTests {
 		ActionWatcher.Note(new Action.DesignChange(design));
 		Assert.True(AchievementWatcher.IsAchieved("bigDesign"));
 		Assert.Equal(25 + 75, GlobalGameState.unspentXP);
+		Assert.Equal(2, counter.notes);
 	}
 }
