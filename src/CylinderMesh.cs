@@ -13,6 +13,7 @@ public class CylinderMesh : MeshGeometry {
     private float lastRadius = 0.0f;
     private float lastLength = 0.0f;
     private int lastNbSides = 0;
+    private int lastNbRings = 0;
     private bool lastFaceIn = false;
     
     private int nVertices { get {return (nbSides * nbRings) + nbRings; } }
@@ -20,15 +21,20 @@ public class CylinderMesh : MeshGeometry {
     // Updates the mesh properties if any of the parameters changed.
     override public void UpdateGeometry() {
         if (radius != lastRadius || length != lastLength ||
-            nbSides != lastNbSides || faceInward != lastFaceIn) {
+            nbSides != lastNbSides || nbRings != lastNbRings || faceInward != lastFaceIn) {
+            if (nbSides != lastNbSides || nbRings != lastNbRings) {
+                mesh.triangles = null;	// the old triangles may use more vertices than the new ones
+            }
+
             UpdateVertices();
             UpdateNormals();
             
-            if (nbSides != lastNbSides) {
+            if (nbSides != lastNbSides || nbRings != lastNbRings || faceInward != lastFaceIn) {
                 UpdateUVs();
                 UpdateTriangles();
                 
                 lastNbSides = nbSides;
+                lastNbRings = nbRings;
             }
             
             lastRadius = radius;

@@ -89,7 +89,7 @@ public class DiscRingMesh : MeshGeometry {
     
     override public void UpdateUVs() {
         Vector2[] uvs = new Vector2[nVertices];
-        float w = maxUV.x / (float)sides;
+        float w = (maxUV.x - minUV.x) / (float)sides;
         
         for (int i = 0; i < sides; ++i) {
             uvs[i] = new Vector2(minUV.x + (w * (float)i), maxUV.y);

@@ -75,9 +75,11 @@ public class HabDesign {
 		var newPartObj = new GameObject();
 		newPartObj.name = className.Replace("HabPart", string.Empty);
 		var type = Type.GetType(className + ",Assembly-CSharp");
-		var habPart = newPartObj.AddComponent(type) as HabPart;
+		var habPart = typeof(HabPart).IsAssignableFrom(type) ? newPartObj.AddComponent(type) as HabPart : null;
 		if (habPart) {
 			habPart.Initialize();
+		} else {
+			UnityEngine.Object.Destroy(newPartObj);	// no part of that type: leave no stray object
 		}
 		return habPart;
 	}
@@ -281,13 +283,15 @@ public class HabDesign {
 			}
 
 			// Make sure the list is big enough. It might not be if we got our categories
-			// out of sync -- but that shouldn't happen. If it does, null parts will ignored.
+			// out of sync -- but that shouldn't happen. If it does, null parts are dropped after step 2.
 			while (parts.Count <= index) {
 				parts.Add(null);
 			}
 
 			parts[index] = Instantiate(type);
-			parts[index].transform.parent = intoContainer.transform;
+			if (parts[index] != null) {
+				parts[index].transform.parent = intoContainer.transform;
+			}
 		}
 
 		// Step 2: Load data into the objects.
@@ -303,6 +307,7 @@ public class HabDesign {
 			}
 			parts[index].ApplySaveData(partProps.GetCollection("data", true), this);
 		}
+		parts.RemoveAll(p => p == null);	// parts that could not be made, once the joins by index are done
 
 		LoadData(data);
 

@@ -103,6 +103,15 @@ public class HabPartRectenna : HabExternalPart
             Transform tform = obj.transform;
             tform.localScale = new Vector3(4f, radius, 4f); //thickness of 4 for! aesthetics!
         }
+
+        // the support poles follow the radius as CreateGeometry placed them, within the model
+        for (int i = 0; i < supports.Length; i++)
+        {
+            Transform tform = supports[i].transform;
+            tform.localPosition = new Vector3(Mathf.Sin (_45degInRadians * i) * (radius/4), -offset/2, Mathf.Cos (_45degInRadians * i) * (radius/4));
+            tform.localScale = new Vector3(4f, Mathf.Sqrt((radius/2 * (radius/2)) + (offset * offset))/2, 4f);
+            tform.localEulerAngles = new Vector3(Mathf.Atan (radius/2/offset) * 57.29578f, 45 * i, 0f);
+        }
         UpdateAttachmentsFromGeometry();
     }
 

@@ -366,7 +366,7 @@ public class HabPartTorus : HabPart
 
 			// scale and locate
 			spoke.transform.localScale = new Vector3(spokeRadius * 2, majorRadius / 2, spokeRadius * 2);
-			float angle = 360 / numSpokes * i;
+			float angle = 360f / numSpokes * i;
 			spoke.transform.rotation = Quaternion.Euler(90f, angle, 0f);
 			spoke.transform.Translate(0, majorRadius / 2, 0f);
 			spoke.GetComponent<Renderer>().material = tempMetalMat;

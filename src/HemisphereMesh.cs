@@ -17,6 +17,8 @@ public class HemisphereMesh : MeshGeometry {
     private float lastHeight = 0.0f;
     private int lastNbSides = 0;
     private int lastNbLats = 0;
+    private float lastMaxLatitude = 0f;
+    private float lastMinLatitude = 0f;
     private bool lastFaceInward = false;
 
     private bool hasPole { get { return maxLatitude >= 90f; } }
@@ -29,7 +31,8 @@ public class HemisphereMesh : MeshGeometry {
         BaseUpdate();
         
         if (radius != lastRadius || height != lastHeight || nbSides != lastNbSides ||
-            nbLats != lastNbLats || faceInward != lastFaceInward) {
+            nbLats != lastNbLats || faceInward != lastFaceInward ||
+            maxLatitude != lastMaxLatitude || minLatitude != lastMinLatitude) {
             mesh.triangles = null;
             UpdateVertices();
             UpdateNormals();
@@ -41,6 +44,8 @@ public class HemisphereMesh : MeshGeometry {
             lastRadius = radius;
             lastHeight = height;
             lastFaceInward = faceInward;
+            lastMaxLatitude = maxLatitude;
+            lastMinLatitude = minLatitude;
             
             MeshChanged();
         }

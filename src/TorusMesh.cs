@@ -32,7 +32,7 @@ public class TorusMesh : MeshGeometry {
             UpdateVertices();            
             UpdateNormals();
 
-            if (nbSides != lastNbSides || nbRadSeg != lastNbRadSeg) {
+            if (nbSides != lastNbSides || nbRadSeg != lastNbRadSeg || faceInward != lastFaceInward) {
                 UpdateUVs();
                 UpdateTriangles();
 

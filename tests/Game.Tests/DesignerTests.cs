@@ -188,6 +188,17 @@ public class DesignerTests {
 		Assert.Equal(new[] { "HabPartTorus", "HabPartBearing", "HabPartDocks", "HabPartSolarPanel", "HabPartRadiator" },
 			Parts.Select(p => p.GetType().Name));
 		Assert.Contains(Parts[4].Attachments(), a => a.target == Parts[0]);
+
+		// parts of an unknown type, or of one that is no part, are left out of the load
+		string torus = File.ReadAllText(FileUtils.PathForDesignFile("Torus"));
+		File.WriteAllText(FileUtils.PathForDesignFile("Odd"), torus.Replace("HabPartDocks", "HabPartWarpDrive").Replace("HabPartSolarPanel", "CylinderMesh"));
+		Open("Odd");
+		Assert.Equal("Loaded Odd", ScreenRecord.controls.Last(c => c.kind == "Label" && c.rect.y == 40).text);
+		Assert.Equal(new[] { "HabPartTorus", "HabPartBearing", "HabPartRadiator" }, Parts.Select(p => p.GetType().Name));
+		Assert.Contains(Parts[2].Attachments(), a => a.target == Parts[0]);
+		Assert.Null(GameObject.Find("WarpDrive"));
+		Assert.Null(GameObject.Find("CylinderMesh"));
+		Assert.DoesNotContain(TestGame.log, l => l.StartsWith("Exception"));
 		UIDriver.Press("BackButton");		// the advisor noted the spin and saves its tips on the way out
 		TestGame.Frames(2);
 		Assert.True(File.Exists(FileUtils.PathCombine(FileUtils.GameDataFolder(), "tipinfo.grfon")));

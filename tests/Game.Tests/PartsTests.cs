@@ -177,7 +177,52 @@ public class PartsTests {
 		Show(cyl);	// the designer lists the readouts again when a popup announces the change
 		Assert.True(Number("Consumption") < power);	// no lamps
 		Assert.NotEqual("100%", Value("Lighting"));
+
+		HabPart rectenna = Add("HabPartRectenna", 2000);
+		Show(rectenna);
+		Type("Radius (m)", "800");
+		Transform pole = rectenna.transform.Find("Model/Support 2");	// the one at 90 degrees
+		Assert.Equal(800f / 4, pole.localPosition.x, 1);
+		Assert.Equal(Mathf.Sqrt(400 * 400 + 200 * 200) / 2, pole.localScale.y, 1);
 		NoExceptions();
+	}
+
+	static Mesh MeshOf(MeshGeometry g) { return g.GetComponent<MeshFilter>().mesh; }
+
+	// Whether each triangle, wound clockwise from its front as Unity draws it, faces where its normals point
+	static bool FacesFollowNormals(MeshGeometry g) {
+		Vector3[] v = MeshOf(g).vertices, n = MeshOf(g).normals;
+		int[] t = MeshOf(g).triangles;
+		for (int i = 0; i < t.Length; i += 3)
+			if (Vector3.Dot(Vector3.Cross(v[t[i + 1]] - v[t[i]], v[t[i + 2]] - v[t[i]]), n[t[i]]) < 0) return false;
+		return true;
+	}
+
+	[Fact]
+	public void GeneratedMeshesFollowAChangeOfFacingRingsOrLatitudes() {
+		TestGame.Start();
+		var cyl = new GameObject("Cylinder").AddComponent<CylinderMesh>();
+		var torus = new GameObject("Torus").AddComponent<TorusMesh>();
+		var hemi = new GameObject("Hemisphere").AddComponent<HemisphereMesh>();
+		TestGame.Frames(1);
+		Assert.True(FacesFollowNormals(cyl) && FacesFollowNormals(torus));
+		cyl.faceInward = torus.faceInward = true;
+		TestGame.Frames(1);
+		Assert.True(FacesFollowNormals(cyl), "cylinder");
+		Assert.True(FacesFollowNormals(torus), "torus");
+
+		foreach (int rings in new[] { 5, 2 }) {
+			cyl.nbRings = rings;
+			TestGame.Frames(1);
+			Assert.Equal(19 * rings, MeshOf(cyl).vertexCount);
+			Assert.Equal(18 * (rings - 1) * 6, MeshOf(cyl).triangles.Length);
+		}
+
+		Assert.Equal(18 * 8 + 1, MeshOf(hemi).vertexCount);	// with its pole
+		hemi.maxLatitude = 45;
+		TestGame.Frames(1);
+		Assert.Equal(18 * 8, MeshOf(hemi).vertexCount);
+		Assert.Empty(TestGame.Errors());
 	}
 
 	[Fact]
