@@ -1342,13 +1342,16 @@ public class CityGlobals : MonoBehaviour {
             case ClickMode.AddTree:
                 if (potentialPlacementValid) {
                     AddTree(worldPos);
+                    Charge(potentialActionCost);
                 }
-                Charge(potentialActionCost);
 
                 break;
             case ClickMode.Bulldoze:
-                Bulldoze(objectClicked);
-                Charge(potentialActionCost);
+                // Only a click on a city part clears anything, so only that is charged.
+                if (FindPartToBulldoze(objectClicked) != null) {
+                    Bulldoze(objectClicked);
+                    Charge(potentialActionCost);
+                }
                 break;
             case ClickMode.RaiseLand:
                 SculptLandUp(worldPos);
@@ -1449,7 +1452,7 @@ public class CityGlobals : MonoBehaviour {
     void HandleHold(Vector2 mapPos, Vector3 worldPos, GameObject objectClicked) {
         switch (clickMode) {
             case ClickMode.Bulldoze:
-                if (objectClicked != null) {
+                if (FindPartToBulldoze(objectClicked) != null) {
                     Bulldoze(objectClicked);
                     Charge(potentialActionCost);
                 }
@@ -2131,6 +2134,15 @@ public class CityGlobals : MonoBehaviour {
             // texture.
             ChangeWaterLevel(internalDetail.waterDepth);
             UnpackAllTerrain();
+            // The overlay mesh, maps and calculators of a part loaded before are not reused.
+            if (overlayMesh != null) {
+                Destroy(overlayMesh);
+            }
+            foreach (Texture2D tex in overlayTextures.Values) {
+                Destroy(tex);
+            }
+            overlayTextures.Clear();
+            overlayCalc.Clear();
             CreateOverlayMesh();
             UnpackZones(internalDetail.zoneData);
             SetLight(habPart.lightLevel);
