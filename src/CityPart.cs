@@ -66,7 +66,7 @@ public abstract class CityPart : MonoBehaviour
 	}
 
 	// ------------------------------------------------------------------------
-	// Create a CityPart from GRFON save data. Returns the CityPart.
+	// Create a CityPart from GRFON save data. Returns the CityPart, or null if its class is unknown.
 
 	public static CityPart CreateFromSaveData(GrfonCollection saveData) {
 		string partClassName = saveData.GetString("class", string.Empty);
@@ -81,6 +81,11 @@ public abstract class CityPart : MonoBehaviour
 		CityPart part = null;
 		if (partClass != null) {
 			part = obj.AddComponent(partClass) as CityPart;
+		}
+		// With no class to run it, the part is not made.
+		if (part == null) {
+			Destroy(obj);
+			return null;
 		}
 
 		// copy saved data into the script
@@ -238,7 +243,7 @@ public abstract class CityPart : MonoBehaviour
 			waterRecipients.RemoveAt(i);
 		}
 
-		if (totalWaterSupplied + amount < maxWater) {
+		if (totalWaterSupplied + amount <= maxWater) {
 			totalWaterSupplied += amount;
 			int pos = waterRecipients.BinarySearch(target, new DistanceComparer(sourcePos));
 			if (pos < 0) {

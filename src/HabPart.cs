@@ -630,6 +630,8 @@ public abstract class HabPart: MonoBehaviour {
             foreach (var node in data) {
                 if (node is GrfonCollection) {
                     var part = CityPart.CreateFromSaveData ((node as GrfonCollection));
+                    if (part == null)
+                        continue;
                     detail.Add(part);
                     part.transform.parent = container; // parent the part to the container
                     // Resume in-progress construction
