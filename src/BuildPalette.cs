@@ -65,6 +65,10 @@ public class BuildPalette : PaletteContent
 	{
 		buttonTitles = new List<string>() { "Gov't", "Education", "Safety", "Utility", "Park & Rec" };
 		buttonModMap = new Dictionary<string, List<BuildingMod>>();
+		// Each fixed category has a list, even one no building falls into.
+		foreach (string title in buttonTitles) {
+			buttonModMap[title] = new List<BuildingMod>();
+		}
 
 		foreach (BuildingMod mod in ModManager.BuildingMods()) {
 			// Skip non-muni buildings
