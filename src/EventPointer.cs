@@ -95,6 +95,8 @@ public class EventPointer : MonoBehaviour
             mapPos = dmap.WrapToClosest(mapPos, tempMapPos);
 
             Vector3 oldVpPos = new Vector3(0.5f, 0.5f, 0);
+            // The walk starts from the screen centre, so the first step is judged from there.
+            mapVec = oldVpPos;
             Vector3 oldWorldPos = fromWorldPos;
             // The loop allows at most 1000 steps, which is 5000 map units. If no crossing is
             // found, the last projected step is used as it is.

@@ -56,8 +56,8 @@ public class PoliceCarMotion : MonoBehaviour {
 			Vector3 p = transform.position;
 			float r = Mathf.Sqrt(p.x*p.x + p.z*p.z);
 			if (r > maxRadius) {
-				// Scales the whole position, y included, back to maxRadius and zeroes velocity.
-				transform.position = p * maxRadius / r;
+				// Scales x and z back to maxRadius, keeping y along the axis, and zeroes velocity.
+				transform.position = new Vector3(p.x * maxRadius / r, p.y, p.z * maxRadius / r);
 				velocity = Vector3.zero;
 			}
 		}
