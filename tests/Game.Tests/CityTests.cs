@@ -324,6 +324,9 @@ public class CityTests {
 		ClickMap(new Vector2(20, 20));
 		ClickMap(city.WorldToMapPoint(library.transform.position));
 		ClickMap(new Vector2(-30, 0));
+		cash = colony.cash;
+		ClickMap(new Vector2(10, -20));	// bare ground: nothing cleared, nothing charged
+		Assert.Equal(cash, colony.cash);
 		Assert.Single(Parts<CityPartTree>());
 		Assert.Empty(Parts<CityPartBuilding>());
 		Assert.Empty(Parts<CityPartPath>());
@@ -347,6 +350,10 @@ public class CityTests {
 		Click(new Vector2(slider.rect.xMax - 1, slider.rect.center.y));
 		float water = city.GetInternalDetail().waterDepth;
 		Assert.InRange(water, 9, 10);
+		Press("Tree");
+		cash = colony.cash;
+		ClickMap(new Vector2(20, 20));	// under water now: no tree, no charge
+		Assert.Equal(cash, colony.cash);
 
 		float sculpted = GroundRadius(new Vector2(0, 20));
 		city = LeaveAndComeBack();
@@ -355,6 +362,15 @@ public class CityTests {
 		Assert.Empty(Parts<CityPartPath>());
 		Assert.Equal(sculpted, GroundRadius(new Vector2(0, 20)), 2);
 		Assert.Equal(water, city.GetInternalDetail().waterDepth, 3);
+
+		// A saved part whose class is unknown is left out; the rest load.
+		var saved = new GRFON.GrfonCollection();
+		var unknown = new GRFON.GrfonCollection();
+		unknown["class"] = "CityPartGone";
+		unknown["nonfunc"] = "Abandoned";
+		saved.Add(unknown);
+		saved.Add(Parts<CityPartTree>().Single().GetSaveData());
+		Assert.IsType<CityPartTree>(HabPart.InternalDetail.Instantiate(saved, null).cityParts.Single());
 		NoErrors();
 	}
 
@@ -483,6 +499,41 @@ public class CityTests {
 
 		Assert.Equal("Set colony light level to 50%.", Console("set light=50"));
 		Assert.Equal(1f, city.mainLight.intensity, 3);
+
+		// Loading the colony again gives a tree's fire hazard as before, not added to the old maps'.
+		Press("Landscape");
+		Press("Tree");
+		ClickMap(new Vector2(20, 20));
+		city.CancelMode(city.clickMode);
+		Console("show coords");
+		float fire = FireAt(new Vector2(23, 20));
+		Assert.True(fire > 0);
+		Object.FindObjectOfType<ManageSceneGlobals>().LoadColony(FileUtils.PathForColonyFile("Town"));
+		TestGame.Frames(10);
+		Assert.Equal(fire, FireAt(new Vector2(23, 20)), 3);
+		NoErrors();
+	}
+
+	// The fire hazard the coordinates line shows at a map point.
+	static float FireAt(Vector2 mapPos) {
+		Hover(mapPos);
+		string line = ScreenRecord.controls.Last(c => c.text.Contains("Fire: ")).text.Split('\n').Last();
+		return float.Parse(System.Text.RegularExpressions.Regex.Match(line, "Fire: (\\S+)").Groups[1].Value);
+	}
+
+	[Fact]
+	public void ACategoryNoBuildingFallsIntoOpensAnEmptyBar() {
+		StartCity();
+		var utility = ModManager.BuildingMods().Where(m => m.buildingSubtype == "utility").ToList();
+		try {
+			utility.ForEach(m => m.buildingSubtype = "recreation");
+			LeaveAndComeBack();
+			Press("Utility");
+			Assert.True(Object.FindObjectOfType<BuildPopup>() != null);
+			Assert.False(Shows("[WaterReclaimer]"));
+		} finally {
+			utility.ForEach(m => m.buildingSubtype = "utility");
+		}
 		NoErrors();
 	}
 
