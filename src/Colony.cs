@@ -79,10 +79,10 @@ public class Colony : HabDesign {
         {
             if (part.atmospheres < 0.1f)
                 continue;
-            float a = part.LivableArea(45f, 0.5f, 1.1f);
-            if (a > 0)
+            float area = part.LivableArea(45f, 0.5f, 1.1f);
+            if (area > 0)
             {
-                livableArea += a;
+                livableArea += area;
                 livableParts.Add(part);
                 totalAirMass += part.AirMass();
             }
@@ -153,9 +153,9 @@ public class Colony : HabDesign {
         else if (temp > 30)
             max *= 0.6f;
         
-        int deltaPopulation = residents + visitors;
-        int direction = deltaPopulation < max ? 1 : -1;
-        int change = Mathf.CeilToInt(Mathf.Abs(max - deltaPopulation) * (direction > 0 ? 0.01f : 0.1f));
+        int population = residents + visitors;
+        int direction = population < max ? 1 : -1;
+        int change = Mathf.CeilToInt(Mathf.Abs(max - population) * (direction > 0 ? 0.01f : 0.1f));
         int maxChange = UnityEngine.Random.Range(50, 150);
         if (!parts.Any(t => t is HabPartDocks))
             maxChange = UnityEngine.Random.Range(5, 15);
@@ -211,7 +211,6 @@ public class Colony : HabDesign {
         commentor.NoteTopicLevel(CommentGenerator.Topic.CO2, setting, CommentGenerator.Attitude.Neutral, this, randLivablePart);
 
         setting = CommentGenerator.Level.AboutRight;
-        float waterSupplied = TotalServices().waterUsePerDay;
         if(waterDeficit > 1 && randLivablePart.grassFraction > 0.1) setting = CommentGenerator.Level.TooLow;
         if(randLivablePart.HasWaterShortages()) setting = CommentGenerator.Level.WayTooLow;
         commentor.NoteTopicLevel(CommentGenerator.Topic.Water, setting, CommentGenerator.Attitude.Neutral, this, randLivablePart);
@@ -341,19 +340,19 @@ public class Colony : HabDesign {
             // Trade net
             int unfilledNeeds = residents + visitors - services.food;
             if (unfilledNeeds > 0) {
-                float u = orbit.costPerKg * 3 + 10f;
-                dailyIncome.food -= Mathf.RoundToInt(unfilledNeeds * u);
+                float importPrice = orbit.costPerKg * 3 + 10f;
+                dailyIncome.food -= Mathf.RoundToInt(unfilledNeeds * importPrice);
             } else {
-                float x = orbit.costPerKg * 2f;
+                float exportPrice = orbit.costPerKg * 2f;
                 int surplus = -unfilledNeeds;
                 if (surplus > residents)
                     surplus = residents;
-                dailyIncome.food += Mathf.RoundToInt(surplus * x);
+                dailyIncome.food += Mathf.RoundToInt(surplus * exportPrice);
             }
             dailyIncome.incomeTax += residents * 100;
-            float rcRatio = services.totalJobs > 0 ? (float)services.municipalJobs / (float)services.totalJobs : 0f;
-            int totalEmployed = Mathf.RoundToInt(residents * rcRatio);
-            dailyIncome.payroll = -totalEmployed * 400;
+            float municipalShare = services.totalJobs > 0 ? (float)services.municipalJobs / services.totalJobs : 0f;
+            int municipalEmployed = Mathf.RoundToInt(residents * municipalShare);
+            dailyIncome.payroll = -municipalEmployed * 400;
             dailyIncome.tourism += visitors * 200;
         }
 
@@ -478,30 +477,30 @@ public class Colony : HabDesign {
         consumers.Add(string.Format("Grass: {0:0}", co2Consumption));
         netKgPerDay -= co2Consumption;
 
-        float treePPM = 0f, buildingPPM = 0f, miscPPM = 0f;
+        float treeKgPerDay = 0f, buildingKgPerDay = 0f, miscKgPerDay = 0f;
         foreach (HabPart part in parts)
-            part.GetDailyCO2(this, ref treePPM, ref buildingPPM, ref miscPPM);
-        if (treePPM != 0f)
+            part.GetDailyCO2(this, ref treeKgPerDay, ref buildingKgPerDay, ref miscKgPerDay);
+        if (treeKgPerDay != 0f)
         {
-            consumers.Add(string.Format("Trees (*): {0:0}", -treePPM));
+            consumers.Add(string.Format("Trees (*): {0:0}", -treeKgPerDay));
         }
-        if (buildingPPM > 0f)
+        if (buildingKgPerDay > 0f)
         {
-            producers.Add(string.Format("Buildings (*): {0:0}", buildingPPM));
+            producers.Add(string.Format("Buildings (*): {0:0}", buildingKgPerDay));
         }
-        else if (buildingPPM < 0f)
+        else if (buildingKgPerDay < 0f)
         {
-            consumers.Add(string.Format("Buildings (*): {0:0}", -buildingPPM));
+            consumers.Add(string.Format("Buildings (*): {0:0}", -buildingKgPerDay));
         }
-        if (miscPPM > 0f)
+        if (miscKgPerDay > 0f)
         {
-            producers.Add(string.Format("Other: {0:0}", miscPPM));
+            producers.Add(string.Format("Other: {0:0}", miscKgPerDay));
         }
-        else if (miscPPM < 0f)
+        else if (miscKgPerDay < 0f)
         {
-            consumers.Add(string.Format("Other: {0:0}", -miscPPM));
+            consumers.Add(string.Format("Other: {0:0}", -miscKgPerDay));
         }
-        netKgPerDay += treePPM + buildingPPM + miscPPM;
+        netKgPerDay += treeKgPerDay + buildingKgPerDay + miscKgPerDay;
     }
 
     private void ScheduleNextShip(bool externalMode)
@@ -513,8 +512,8 @@ public class Colony : HabDesign {
 
     private void ScheduleNextSquawk()
     {
-        float ss = (residents + visitors) / 10000f;
-        timeToNextSquawk = Mathf.Lerp(10, 2, ss) * UnityEngine.Random.Range(0.5f, 2f);
+        float populationFactor = (residents + visitors) / 10000f;
+        timeToNextSquawk = Mathf.Lerp(10, 2, populationFactor) * UnityEngine.Random.Range(0.5f, 2f);
     }
 
     public void ScheduleShipAnimation(float inTime)
@@ -535,7 +534,7 @@ public class Colony : HabDesign {
         float shipDist = kShipSpeed * inTime;
         Vector3 shipPos = dockPos + shipDir * shipDist;
         GameObject obj = Resources.Load<GameObject>("Prefabs/HFPassengerShip");
-        GameObject ship = UnityEngine.Object.Instantiate(obj) as GameObject;
+        GameObject ship = UnityEngine.Object.Instantiate(obj);
         ship.transform.position = shipPos;
         ship.transform.rotation = dockRot;
 
