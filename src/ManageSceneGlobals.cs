@@ -87,8 +87,7 @@ public class ManageSceneGlobals : MonoBehaviour
 
 
 		// If an "open next colony" path was stored, try loading it
-		var changaData = SceneChangeData.Find();
-		var path = changaData.colonyPath;
+		var path = SceneChangeData.Find().colonyPath;
 		if (!string.IsNullOrEmpty( path ))
 		{
 			LoadColony(path);
@@ -145,7 +144,7 @@ public class ManageSceneGlobals : MonoBehaviour
 	// Load a world/colony and all its blocks from a file. Remove the one we were already editing if there was one
 	public void LoadColony(string path)
 	{
-		// Blow away the previous _colony, if there was one
+		// Blow away the previous colony, if there was one
 		if (colonyObj != null) {
 			Debug.Log ("Saving previous _colony (" + _colony.name + ") before loading " + path);
 			_colony.Save();
@@ -157,7 +156,7 @@ public class ManageSceneGlobals : MonoBehaviour
 		colonyObj = new GameObject();
 		colonyObj.name = "Colony";
 		
-		// Log all the new _colony's info
+		// Log all the new colony's info
 		_colony = new Colony();
 		
 		var stream = FileUtils.ReadStreamForPath(path);
@@ -172,8 +171,8 @@ public class ManageSceneGlobals : MonoBehaviour
 		_colony.UpdateLightLevels(_colony.orbit);
 
 		// In external mode, turn on the huge balls of mass that pull the ship towards them
-		var truck = this.gameObject.GetComponent<PhysicsSim>();
-		truck.LoadColony(_colony);
+		var physicsSim = this.gameObject.GetComponent<PhysicsSim>();
+		physicsSim.LoadColony(_colony);
 
 		this.filepath = path;
 		
@@ -183,7 +182,7 @@ public class ManageSceneGlobals : MonoBehaviour
 			// New system: move camera to colony's position
 			CameraControl camCtrl = Camera.main.GetComponent<CameraControl>();
 			camCtrl.SetTargetObject(colonyObj);
-			camCtrl.target = truck.centerOfMass;				// Start the camera looking at the center of mass, it'll ease into the colony origin
+			camCtrl.target = physicsSim.centerOfMass;				// Start the camera looking at the center of mass, it'll ease into the colony origin
 
 			_colony.orbit.PositionSolarSystemBodies(_colony.smallBodySeed);
 			
@@ -196,18 +195,17 @@ public class ManageSceneGlobals : MonoBehaviour
 			colonyObj.SetActive(false);
 		}
 		
-		// Load this _colony's messages, too
+		// Load this colony's messages, too
 		SquawkerUI.LoadFromFile(FileUtils.PathForSquawkLog(_colony.name));
 		UpdateAllReadouts();			// Make sure everything's up to date!
 		
 		// Remember which colony was last loaded for the next scene's use
-		var changaData = SceneChangeData.Find();
-		changaData.colonyPath = path;
+		SceneChangeData.Find().colonyPath = path;
 		
 		this.Announce("ColonyLoaded", AnnouncementScope.Global, _colony);
 	}
 
-	// Save the _colony one more time before switching to the internal-navigation scene
+	// Save the colony one more time before switching to the internal-navigation scene
 	public void SceneChange()
 	{
 		if (_colony != null) {
