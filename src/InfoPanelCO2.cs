@@ -4,24 +4,24 @@ using UnityEngine;
 public class InfoPanelCO2 : InfoPanelBase
 {
 	#region Member Variables
-	ManageSceneGlobals		msg;
+	ManageSceneGlobals		manageSceneGlobals;
 	float					netKgCO2PerDay;
 	float					lastUpdateTime;
 	List<string>			producers = new List<string>();
 	List<string>			consumers = new List<string>();
 	#endregion Member Variables
 
-	public void Init(Rect pointAt, ManageSceneGlobals msg)
+	public void Init(Rect pointAt, ManageSceneGlobals manageSceneGlobals)
 	{
 		Init("CO2", new Vector2(300, 380), pointAt);
-		this.msg = msg;
+		this.manageSceneGlobals = manageSceneGlobals;
 		UpdateData();
 	}
 
-	public static void Show(Rect pointAt, ManageSceneGlobals msg)
+	public static void Show(Rect pointAt, ManageSceneGlobals manageSceneGlobals)
 	{
 		InfoPanelCO2 panel = InfoPanelBase.GetFreshHolder().AddComponent<InfoPanelCO2>();
-		panel.Init(pointAt, msg);
+		panel.Init(pointAt, manageSceneGlobals);
 	}
 
 	protected override void DrawContent()
@@ -36,9 +36,9 @@ public class InfoPanelCO2 : InfoPanelBase
 		GUIStyle sectionStyle = GUI.skin.GetStyle("Centered Underlined Text");
 		Colony colony = null;
 
-		if(msg != null)
+		if(manageSceneGlobals != null)
 		{
-			colony = msg.colony;
+			colony = manageSceneGlobals.colony;
 		}
 
 		GUILayout.BeginVertical();
@@ -91,11 +91,11 @@ public class InfoPanelCO2 : InfoPanelBase
 		netKgCO2PerDay = 0.0f;
 		producers.Clear();
 		consumers.Clear();
-		if(msg == null || msg.colony == null)
+		if(manageSceneGlobals == null || manageSceneGlobals.colony == null)
 		{
 			return;
 		}
-		msg.colony.GetCO2Details(producers, consumers, out netKgCO2PerDay);
+		manageSceneGlobals.colony.GetCO2Details(producers, consumers, out netKgCO2PerDay);
 		lastUpdateTime = Time.time;
 	}
 }
