@@ -128,8 +128,7 @@ public class HabDesign {
 			float d2x = new Vector3(0, dR.y, dR.z).sqrMagnitude;
 			float d2y = new Vector3(dR.x, 0, dR.z).sqrMagnitude;
 			float d2z = new Vector3(dR.x, dR.y, 0).sqrMagnitude;
-			Vector3 Pplus = new Vector3(pI.x + d2x * dM, pI.y + d2y * dM, pI.z + d2z * dM);
-			totalI += Pplus;
+			totalI += new Vector3(pI.x + d2x * dM, pI.y + d2y * dM, pI.z + d2z * dM);
 		}
 		return totalI;
 	}
@@ -311,7 +310,7 @@ public class HabDesign {
 
 		LoadData(data);
 
-		DesignWrapper wrapper = intoContainer.GetComponent<DesignWrapper>(); ;
+		DesignWrapper wrapper = intoContainer.GetComponent<DesignWrapper>();
 		if (wrapper == null) {
 			wrapper = intoContainer.AddComponent<DesignWrapper>();
 		}

@@ -35,8 +35,7 @@ public abstract class InfoPanelBase : MonoBehaviour
 	// convenience
 	protected HabDesign GetDesign()
 	{
-		HabDesigner designer = GetDesigner();
-		return designer.design;
+		return GetDesigner().design;
 	}
 
 	// destroy old info panel, add a new one
