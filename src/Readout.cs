@@ -70,11 +70,11 @@ public class Readout
     
     protected void CheckMouseOver(Rect bounds)
     {
-        bool canMouse = bounds.Contains(Event.current.mousePosition);
+        bool isOver = bounds.Contains(Event.current.mousePosition);
         
-        if (canMouse != mouseIsOver)
+        if (isOver != mouseIsOver)
         {
-            mouseIsOver = canMouse;
+            mouseIsOver = isOver;
             if (mouseIsOver)
             {
                 if (mouseEnter != null) mouseEnter(this, EventArgs.Empty);

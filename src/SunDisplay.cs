@@ -15,8 +15,8 @@ public class SunDisplay : MonoBehaviour {
 	public void UpdateDisplay() {
 		float pixelDiameter = GetComponent<CircleCollider2D>().radius * 2;
 		float myDistance = transform.position.magnitude;
-		double earthDist = 1.3914e9;		// diameter in meters
-		float angle = Geometry.AngleSubtended(distance, earthDist);		// in degrees
+		double sunDiameter = 1.3914e9;		// diameter in meters
+		float angle = Geometry.AngleSubtended(distance, sunDiameter);		// in degrees
 		// Dividing by about 57.2958 degrees per radian turns the angle into radians. Times
 		// myDistance, that gives the width the sun must have at its real distance from the origin.
 		float size = angle * myDistance / 57.295834f;
