@@ -90,7 +90,7 @@ public class Orbit {
 
 	static Orbit() {
 		Orbit[] all = {
-			new Orbit(ID.LEO, "LEO", "Low Earth Orbit", "Earth", "Earth", new Vector3(0, 6771f, 0), 1.0, 9400f, 0.1f, 0.01f),
+			new Orbit(ID.LEO, "LEO", "Low Earth Orbit", "Earth", "Earth", new Vector3(0, 6771f, 0), 1.0, leoDeltaV, 0.1f, 0.01f),
 			new Orbit(ID.HEO, "HEO", "High Earth Orbit", "Earth", "Earth", new Vector3(0, 42164f, 0), 1.0, 13300f, 1f, 3f),
 			new Orbit(ID.L1, "L1", "Earth-Moon L1", "Earth", null, new Vector3(326400f, 0, 0), 1.0, 13170f, 1f, 1f),
 			new Orbit(ID.L4, "L4", "Earth-Moon L4", "Earth", null, new Vector3(192200f, 0, 332900f), 1.0, 13370f, 1f, 1f),
