@@ -133,15 +133,15 @@ public class CommandConsole : MonoBehaviour
 
 	void DrawOutput(Vector2 outputSize)
 	{
-		GUIStyle sytle = GUI.skin.GetStyle("Console Text");
+		GUIStyle style = GUI.skin.GetStyle("Console Text");
 
-		Rect yougottafindabetterway = new Rect(0, outputSize.y - lineHeight, outputSize.x, lineHeight);
+		Rect lineRect = new Rect(0, outputSize.y - lineHeight, outputSize.x, lineHeight);
 		for (int i = output.Count - 1; i >= 0; --i)
 		{
-			GUI.Box(yougottafindabetterway, output[i], sytle);
+			GUI.Box(lineRect, output[i], style);
 
-			yougottafindabetterway.y -= lineHeight - lineOverlap;
-			if (yougottafindabetterway.y + lineHeight < 0)
+			lineRect.y -= lineHeight - lineOverlap;
+			if (lineRect.y + lineHeight < 0)
 				break;
 		}
 	}
@@ -358,7 +358,7 @@ public class CommandConsole : MonoBehaviour
 
 
 
-	void Foo()
+	void ConsiderEvent()
 	{
 		CityGlobals globals = CityGlobals.instance;
 		if (globals == null)
@@ -450,7 +450,7 @@ public class CommandConsole : MonoBehaviour
 			case "":
 				return;
 			case "foo":
-				Foo();
+				ConsiderEvent();
 				break;
 			case "vers":
 			case "version":
