@@ -46,12 +46,12 @@ public class GameModeTrigger : MonoBehaviour {
 	}
 
 	[ContextMenu("Test as Standard")]
-	public void TestAsIPhone() {
+	public void TestAsStandard() {
 		ExecuteIfNotNull(onStandardGame);
 	}
 
 	[ContextMenu("Test as Sandbox")]
-	public void TestAsIPad() {
+	public void TestAsSandbox() {
 		ExecuteIfNotNull(onSandboxGame);
 	}
 

@@ -46,7 +46,7 @@ public class HaveProjectTrigger : MonoBehaviour {
 	}
 
 	[ContextMenu("Test Have Project")]
-	public void TestHaveProjec() {
+	public void TestHaveProject() {
 		if (onHaveProject != null) {
 			onHaveProject.Invoke();
 		}
