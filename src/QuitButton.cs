@@ -19,23 +19,23 @@ public class QuitButton : MonoBehaviour {
 
 			GUI.Box(r, "Are you sure you want to quit?");
 
-			Rect r2 = new Rect(r.xMax - 80- 20, r.yMax - 30-20, 80, 30);
+			Rect quitRect = new Rect(r.xMax - 80- 20, r.yMax - 30-20, 80, 30);
 			
-			if (GUI.Button(r2, "Quit")) {
+			if (GUI.Button(quitRect, "Quit")) {
 				
 				Debug.Log("Quitting");
 				
 				Application.Quit();
 			} 
-			Rect r3 = new Rect(r.xMax - size2.x  + 20, r.yMax - 30-20, 80, 30);
-			if (GUI.Button(r3, "Cancel")) {
+			Rect cancelRect = new Rect(r.xMax - size2.x  + 20, r.yMax - 30-20, 80, 30);
+			if (GUI.Button(cancelRect, "Cancel")) {
 				confirmDialog = false;
 			}
 		} else {
 			
-			Rect r1 = new Rect(5, 5, size1.x, size1.y);
+			Rect buttonRect = new Rect(5, 5, size1.x, size1.y);
 			
-			if (GUI.Button(r1, title)) {
+			if (GUI.Button(buttonRect, title)) {
 				
 				confirmDialog = true;
 				

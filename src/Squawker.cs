@@ -250,8 +250,8 @@ public class SquawkerUI : MonoBehaviour {
                 StreamReader r = new StreamReader(s);
                 while (!r.EndOfStream)
                 {
-                    String sStr = r.ReadLine();
-                    squawks.Add(Squawk.Unpickle(sStr));
+                    String line = r.ReadLine();
+                    squawks.Add(Squawk.Unpickle(line));
                 }
             } finally {
                 FileUtils.Dispose(s);
