@@ -35,8 +35,8 @@ public class Palette : MonoBehaviour
 		obj.name = title + " Palette";
 		Palette pal = obj.AddComponent<Palette>();
 		pal.title = title;
-		pal.position = (Vector2) bounds.position;
-		pal.size = (Vector2) bounds.size;
+		pal.position = bounds.position;
+		pal.size = bounds.size;
 		pal.skin = skin;
 		return pal;
 	}

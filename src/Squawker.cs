@@ -409,7 +409,7 @@ public class SquawkerUI : MonoBehaviour {
             // The user ID is shown in grey before the message. The icon texture is loaded from
             // Resources by icon name every time a row is drawn.
             GUIContent squawkContent = new GUIContent("<color=#808080ff>" + squawk.userID + "</color>: " + squawk.message,
-                                                        (Texture)Resources.Load<Texture2D>(squawk.icon.ToString()));
+                                                        Resources.Load<Texture2D>(squawk.icon.ToString()));
             GUI.Box(new Rect(0, 0, rowR.width, rowR.height), squawkContent, firstTime ? lastRowStyle : rowStyle);
             GUI.EndGroup();
             

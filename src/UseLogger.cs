@@ -44,7 +44,7 @@ public class UseLogger : MonoBehaviour {
 	public static void Log(string gameEvent, string extraKey = null, GrfonValue extraValue = null) {
 		GrfonCollection data = new GrfonCollection();
 		if (extraKey != null) {
-			data[extraKey] = (GrfonNode)extraValue;
+			data[extraKey] = extraValue;
 		}
 		Log(gameEvent, data);
 	}
@@ -53,13 +53,13 @@ public class UseLogger : MonoBehaviour {
 		data.preferCompactOutput = true;
 		if (Application.isEditor) {
 			// Marks events sent from the editor so they can be told apart from player builds.
-			data["EDITOR"] = (GrfonNode)1;
+			data["EDITOR"] = 1;
 		}
-		data["event"] = (GrfonNode)gameEvent;
-		data["platform"] = (GrfonNode)Application.platform.ToString();
-		data["version"] = (GrfonNode)Constants.VersionString();
-		data["xp"] = (GrfonNode)GlobalGameState.unspentXP;
-		data["sandbox"] = (GrfonNode)(GlobalGameState.IsSandbox() ? 1 : 0);
+		data["event"] = gameEvent;
+		data["platform"] = Application.platform.ToString();
+		data["version"] = Constants.VersionString();
+		data["xp"] = GlobalGameState.unspentXP;
+		data["sandbox"] = GlobalGameState.IsSandbox() ? 1 : 0;
 		GrfonBufferOutput output = new GrfonBufferOutput();
 		data.SerializeTo(output, true, false);
 		string postData = output.Text("\n");
