@@ -84,8 +84,7 @@ public class AchievementWatcher : ActionWatcher
 
 	private static Achievement LoadOne(GrfonCollection item)
 	{
-		var ach = Achievement.Load(item);
-		return ach;
+		return Achievement.Load(item);
 	}
 
 	static string DatesFile() {

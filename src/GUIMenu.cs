@@ -29,7 +29,6 @@ public class GUIMenu : MonoBehaviour
 		GUI.depth = -100;
 		GUI.Box (bounds, string.Empty, boxStyle);
 		int newSelection = GUI.SelectionGrid (bounds, selectedItemIndex, listContent, 1, listStyle);
-		bool mouseUp = (Event.current.type == EventType.MouseUp);
 		if (newSelection != selectedItemIndex) {
 			selectedItemIndex = newSelection;
 			Commit ();

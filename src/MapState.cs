@@ -47,7 +47,6 @@ public class MapState : MonoBehaviour
 		else if (state == State.TransitioningOff)
 		{
 			float progress = (Time.time - startTime) / transitionTime;
-			float easedProgress = Mathf.SmoothStep(0,1, progress);
 			
 			if (progress >= 1)
 				state = State.Off;
