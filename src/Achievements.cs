@@ -54,7 +54,7 @@ public class Achievement {
         float rhsValue;
         string rhsString;
 
-        static Dictionary<string, int> bc = new Dictionary<string, int> {
+        static Dictionary<string, int> opsBySymbol = new Dictionary<string, int> {
             { "<", (int) ConditionOp.LT },
             { "<=", (int) ConditionOp.LTE },
             { "=", (int) ConditionOp.EQ },
