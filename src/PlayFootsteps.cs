@@ -24,20 +24,20 @@ public class PlayFootsteps : MonoBehaviour {
 	
 	void Update () {
 		for (int i=0; i<footTransforms.Length; i++) {
-			// wasUp and isUp are true while the foot is within threshold of the estimated ground.
+			// wasDown and isDown are true while the foot is within threshold of the estimated ground.
 			// A sound plays only on the change from above to within. Example: with threshold 0.05,
 			// a foot going from 0.2 to 0.03 above the ground plays once.
-			bool wasUp = footHeight[i] < threshold;
+			bool wasDown = footHeight[i] < threshold;
 			
 			// Assume flat ground: derive current height of plane from my position
 			float groundY = (transform.position.y - groundDist[i]);
 			
 			// Foot height above the estimated ground
 			footHeight[i] = footTransforms[i].position.y - groundY;
-			bool isUp = footHeight[i] < threshold;
+			bool isDown = footHeight[i] < threshold;
 
 			// Play sound if the foot landed
-			if (isUp && !wasUp) {
+			if (isDown && !wasDown) {
 				GetComponent<AudioSource>().PlayOneShot(footSteps[i]);
 			}
 		}
