@@ -52,12 +52,12 @@ public static class ListUtils {
 		}
 		
 		float random = UnityEngine.Random.Range(0, total);
-		for (int weight = 0; weight < weights.Count; weight++) {
-			if (random < weights[weight]) {
-				return weight;
+		for (int index = 0; index < weights.Count; index++) {
+			if (random < weights[index]) {
+				return index;
 			}
 			
-			random -= weights[weight];
+			random -= weights[index];
 		}
 			
 		// this will only happen when the random number is randomly equal to the total, which is very unlikely but can happen, since Random.Range is inclusive
