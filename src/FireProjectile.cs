@@ -37,7 +37,7 @@ public class FireProjectile : MonoBehaviour
 	public void Go()
 	{
 		Vector3 spawnHere = transform.position + transform.forward * forwardOffset;
-		Transform projectile = (Transform)Instantiate(projectilePrefab, spawnHere, transform.rotation);
+		Transform projectile = Instantiate(projectilePrefab, spawnHere, transform.rotation);
 		GameObject container = SpawnContainer();
 		projectile.parent = container != null ? container.transform : null;
 		Rigidbody rb = projectile.GetComponent<Rigidbody>();

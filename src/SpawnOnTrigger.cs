@@ -31,7 +31,7 @@ public class SpawnOnTrigger : MonoBehaviour
 	
 	public void Spawn()
 	{
-		GameObject spawnedObject = (GameObject) Instantiate(prefab, transform.position + transform.rotation * position, Quaternion.Euler(rotation) * transform.rotation);
+		GameObject spawnedObject = Instantiate(prefab, transform.position + transform.rotation * position, Quaternion.Euler(rotation) * transform.rotation);
 		GameObject container = SpawnContainer();
 		spawnedObject.transform.parent = container != null ? container.transform : null;
 		if(velocity != Vector3.zero)

@@ -22,7 +22,7 @@ public class SpawnPrefab : MonoBehaviour {
         // rotation and scale, and the copy starts with the object's rotation.
         GameObject child = Instantiate(prefab,
             this.transform.TransformPoint(positionOffset),
-            this.transform.rotation) as GameObject;
+            this.transform.rotation);
         child.transform.Rotate(rotationOffset);
 		// strip off the "(Clone)" in the GameObject name for ease of debugging
 		child.name = child.name.Replace("(Clone)", string.Empty);
