@@ -20,8 +20,7 @@ public class RotateSteady : MonoBehaviour {
             return;
         }
         float rotationAmount = turnRate*Time.deltaTime;
-        Vector3 rotationVector = axis;
-        Quaternion deltaRot = Quaternion.AngleAxis(rotationAmount, rotationVector);
+        Quaternion deltaRot = Quaternion.AngleAxis(rotationAmount, axis);
 
         if (GetComponent<Rigidbody>() != null) {
             if (localAxes) {
