@@ -635,7 +635,7 @@ public abstract class HabPart: MonoBehaviour {
                     detail.Add(part);
                     part.transform.parent = container; // parent the part to the container
                     // Resume in-progress construction
-                    if ((part as CityPart) is CityPartBuilding && part.nonfunctional && part.whyNonfunctional.Contains("Construction")) {
+                    if (part is CityPartBuilding && part.nonfunctional && part.whyNonfunctional.Contains("Construction")) {
                         (part as CityPartBuilding).StartConstruction();
                     }
                 }

@@ -241,7 +241,7 @@ public class HabPartBarbell : HabPart {
             bar.transform.parent = bars.transform;
             bar.name = "bar " + i;
             bar.transform.localScale = new Vector3(barRadius * 2, (hubRadius + bellRadius + barLength) / 2, barRadius * 2);
-            float angle = (360f / (float)numBells) * (float)i;
+            float angle = (360f / numBells) * i;
             bar.transform.rotation = Quaternion.Euler(90, angle, 0);
             bar.transform.Translate(0, (hubRadius + bellRadius + barLength) / 2, 0);
             bar.GetComponent<Renderer>().material = Skins.instance.metalMat;
@@ -261,7 +261,7 @@ public class HabPartBarbell : HabPart {
         for ( int j = 0; j < numBells; ++j ) {
             GameObject bell = CreateBell(interiorMat, hubColor);
             bell.name = "bell " + j;
-            float angle = (360f / (float)numBells) * (float)j;
+            float angle = (360f / numBells) * j;
             bell.transform.rotation = Quaternion.Euler(90, angle, 0);
             bell.transform.Translate(0, hubRadius + bellRadius + barLength, 0);
         }
@@ -276,7 +276,7 @@ public class HabPartBarbell : HabPart {
         }
         if ( lighting == Lighting.Windows ) {
             GameObject prefab = (GameObject)Resources.Load("Prefabs/SecondaryMirrors");
-            GameObject mirrorGobj = (GameObject)GameObject.Instantiate(prefab);
+            GameObject mirrorGobj = GameObject.Instantiate(prefab);
             mirrorGobj.transform.SetParent(this.transform, false);
             secondaryMirror = mirrorGobj.GetComponent<SecondaryMirror>();
             secondaryMirror.radius = hubRadius + barLength / 2;

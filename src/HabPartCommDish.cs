@@ -22,7 +22,7 @@ public class HabPartCommDish : HabExternalPart {
 
 	protected override void CreateGeometry (Material mat) {
 		GameObject m = Resources.Load<GameObject> ("Prefabs/CommDish");
-		dishModel = GameObject.Instantiate (m) as GameObject;
+		dishModel = GameObject.Instantiate (m);
 		dishModel.transform.parent = transform;
 
 		GameObject dot = GameObject.CreatePrimitive (PrimitiveType.Cylinder);
@@ -82,7 +82,7 @@ public class HabPartCommDish : HabExternalPart {
 	protected override void AddSaveData (GRFON.GrfonCollection data) {
 		base.AddSaveData (data);
 		
-		data["radius"] = (GRFON.GrfonNode) radius;
+		data["radius"] = radius;
 	}
 	
 	protected override void ApplySaveData (GRFON.GrfonCollection data) {

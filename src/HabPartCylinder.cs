@@ -340,9 +340,9 @@ public class HabPartCylinder : HabPart {
 	protected override void AddSaveData (GRFON.GrfonCollection data) {
 		base.AddSaveData (data);
 		
-		data["radius"] = (GRFON.GrfonNode) cylinder.radius;
-		data["length"] = (GRFON.GrfonNode) cylinder.length;
-		data["endcapScale"] = (GRFON.GrfonNode) endcapScale;
+		data["radius"] = cylinder.radius;
+		data["length"] = cylinder.length;
+		data["endcapScale"] = endcapScale;
 	}
 	
 	protected override void ApplySaveData (GRFON.GrfonCollection data) {

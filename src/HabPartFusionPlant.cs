@@ -11,7 +11,7 @@ public class HabPartFusionPlant : HabExternalPart {
 
 	protected override void CreateGeometry (Material mat) {
 		GameObject m = Resources.Load<GameObject> ("Prefabs/FusionPlant");
-		GameObject model = GameObject.Instantiate (m) as GameObject;
+		GameObject model = GameObject.Instantiate (m);
 		model.transform.parent = transform;
 	}
 	

@@ -16,7 +16,7 @@ public class HabPartMirror : HabExternalPart {
 
 	protected override void CreateGeometry (Material mat) {
 		GameObject m = Resources.Load<GameObject> ("Prefabs/Mirror");
-		model = GameObject.Instantiate (m) as GameObject;
+		model = GameObject.Instantiate (m);
 		model.transform.SetParent (transform, false);
 
 		post = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
@@ -141,9 +141,9 @@ public class HabPartMirror : HabExternalPart {
 	protected override void AddSaveData (GRFON.GrfonCollection data) {
 		base.AddSaveData (data);
 		
-		data["outerRadius"] = (GRFON.GrfonNode) outerRadius;
-		data["innerRadius"] = (GRFON.GrfonNode) innerRadius;
-		data["facePlusY"] = (GRFON.GrfonNode) (facePlusY ? 1 : 0);
+		data["outerRadius"] = outerRadius;
+		data["innerRadius"] = innerRadius;
+		data["facePlusY"] = facePlusY ? 1 : 0;
 	}
 	
 	protected override void ApplySaveData (GRFON.GrfonCollection data) {

@@ -12,7 +12,7 @@ public class HabPartNukePlant : HabExternalPart {
 
 	protected override void CreateGeometry (Material mat) {
 		GameObject m = Resources.Load<GameObject> ("Prefabs/NukePlant");
-		GameObject model = GameObject.Instantiate (m) as GameObject;
+		GameObject model = GameObject.Instantiate (m);
 		model.transform.parent = transform;
 	}
 	

@@ -94,7 +94,7 @@ public class HabPartTorus : HabPart
 			if (secondaryMirror == null)
 			{
 				GameObject mirrors = (GameObject)Resources.Load("Prefabs/SecondaryMirrors");
-				GameObject mirrorsInst = (GameObject)GameObject.Instantiate(mirrors);
+				GameObject mirrorsInst = GameObject.Instantiate(mirrors);
 				mirrorsInst.transform.SetParent(transform, false);
 				secondaryMirror = mirrorsInst.GetComponent<SecondaryMirror>();
 			}
