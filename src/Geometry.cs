@@ -41,8 +41,7 @@ public static class Geometry
 	/// </summary>
 	public static float CylinderArea(float radius, float length)
 	{
-		float sideArea = Circumference(radius) * length;
-		return sideArea;
+		return Circumference(radius) * length;
 	}
 	
 	public static float CylinderVolume(float radius, float length)

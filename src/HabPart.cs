@@ -87,8 +87,7 @@ public abstract class HabPart: MonoBehaviour {
     public virtual float WaterBaseRadius() { return 0f; } // 0 means no bowl for water
 
     public virtual DailyIncome IntrinsicIncome() {
-        DailyIncome inc = new DailyIncome();
-        return inc;
+        return new DailyIncome();
     }
 
     public void GetDailyCO2(Colony colony, ref float trees, ref float buildings, ref float other) {
@@ -366,12 +365,10 @@ public abstract class HabPart: MonoBehaviour {
     public float PressureShellMassPerM2() {
         float th = PressureShellThickness();
         float kgPerM3 = Materials.Get(shellMaterial).kgPerM3;
-        float massPerM2 = th * kgPerM3;
-        return massPerM2;
+        return th * kgPerM3;
     }
     public float SoilMassPerM2() {
-        float x = soilDepth * Materials.Soil.kgPerM3;
-        return x;
+        return soilDepth * Materials.Soil.kgPerM3;
     }
     public virtual float SoilMass() {
         return SoilMassPerM2() * LivableArea();
@@ -424,8 +421,7 @@ public abstract class HabPart: MonoBehaviour {
     }
     public float RadiusAtG(float g) {
         float omega = spinRPM * Mathf.PI * 2.0f / 60.0f;
-        float r = g * 9.81f / (omega * omega);
-        return r;
+        return g * 9.81f / (omega * omega);
     }
     public virtual void GetLivableGRange (out float minG, out float maxG, float maxSlope = 45) {
         minG = 0; maxG = 0;

@@ -112,10 +112,9 @@ public class HabPartBarbell : HabPart {
     }
 
     protected override List<Vector3> LocalAttachmentPoints() {
-        List<Vector3> result = new List<Vector3>() {
+        return new List<Vector3>() {
             new Vector3(0, bellRadius, 0), new Vector3(0, -bellRadius, 0)
         };
-        return result;
     }
 
     protected override void AddReadouts(List<Readout> readouts, HabDesigner designer) {

@@ -28,10 +28,9 @@ public class HabPartBearing : HabPart {
     }
 
     protected override List<Vector3> LocalAttachmentPoints() {
-        List<Vector3> result = new List<Vector3>() {
+        return new List<Vector3>() {
             new Vector3(0, 1, 0), new Vector3(0, -1, 0)
         };
-        return result;
     }
 
     protected override void UpdateGeometry() {
@@ -88,7 +87,6 @@ public class HabPartBearing : HabPart {
     public override Vector3 MomentsOfInertia() {
         float shieldThickness = TotalShieldThickness();
         float shieldDensity = TotalShieldDensity();
-        Vector3 hollowI = Geometry.CylinderShellI(radius, shieldThickness, length, shieldDensity, AirDensity());
-        return hollowI;
+        return Geometry.CylinderShellI(radius, shieldThickness, length, shieldDensity, AirDensity());
     }
 }

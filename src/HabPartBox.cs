@@ -26,11 +26,10 @@ public class HabPartBox : HabPart {
     }
 
     protected override List<Vector3> LocalAttachmentPoints() {
-        List<Vector3> result = new List<Vector3>() {
+        return new List<Vector3>() {
             new Vector3(0.5f, 0, 0), new Vector3(-0.5f, 0, 0), new Vector3(0, 0.5f, 0),
             new Vector3(0, -0.5f, 0), new Vector3(0, 0, 0.5f), new Vector3(0, 0, -0.5f)
         };
-        return result;
     }
 
     protected override void AddReadouts(List<Readout> readouts, HabDesigner designer) {

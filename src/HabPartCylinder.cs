@@ -254,8 +254,7 @@ public class HabPartCylinder : HabPart {
 	}
 
 	public override float PressureShellThickness () {
-		Materials.Info mat = Materials.Get(shellMaterial);
-		return mat.PressureShellThickness(atmospheres, cylinder.radius);
+		return Materials.Get(shellMaterial).PressureShellThickness(atmospheres, cylinder.radius);
 	}
 
 

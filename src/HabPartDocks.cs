@@ -38,8 +38,7 @@ public class HabPartDocks : HabExternalPart {
 	}
 	
 	public override float PressureShellThickness () {
-		Materials.Info mat = Materials.Get(shellMaterial);
-		return mat.PressureShellThickness(atmospheres, radius);
+		return Materials.Get(shellMaterial).PressureShellThickness(atmospheres, radius);
 	}
 
 	public override float Mass () {

@@ -34,8 +34,7 @@ public class HabPartNukePlant : HabExternalPart {
 	}
 	
 	public override float PressureShellThickness () {
-		Materials.Info mat = Materials.Get(shellMaterial);
-		return mat.PressureShellThickness(atmospheres, radius);
+		return Materials.Get(shellMaterial).PressureShellThickness(atmospheres, radius);
 	}
 
 	public override float Mass () {

@@ -229,8 +229,7 @@ public class HabPartSphere : HabPart
 
     public override Vector3 MomentsOfInertia()
     {
-        Vector3 moments = Geometry.SpheroidShellI(radius, TotalShieldThickness(), radius, TotalShieldDensity(), AirDensity());
-        return moments;
+        return Geometry.SpheroidShellI(radius, TotalShieldThickness(), radius, TotalShieldDensity(), AirDensity());
     }
 
     public override void UpdateLightLevel(HabDesign design, Orbit orbit)

@@ -58,8 +58,7 @@ public class PhysicsSim : MonoBehaviour {
 		public Vector3 VelocityAtRotation(Quaternion q) {
 			Matrix4x4 A = Matrix4x4.TRS(Vector3.zero, q, Vector3.one);
 			Matrix4x4 partInertiaMInverse = A * inertiaMInverse * A.inverse;
-			Vector3 v = partInertiaMInverse.MultiplyPoint3x4(angularMomentum);
-			return v;
+			return partInertiaMInverse.MultiplyPoint3x4(angularMomentum);
 		}
 
 		// Compute the current working energy of a part, assuming that it's rotated at
@@ -68,10 +67,8 @@ public class PhysicsSim : MonoBehaviour {
 			Matrix4x4 A = Matrix4x4.TRS(Vector3.zero, q, Vector3.one);
 			Matrix4x4 partInertiaM = A * inertiaM * A.inverse;
 
-			float E = 0.5f * (partInertiaM[0,0] * w.x * w.x + partInertiaM[1,1] * w.y * w.y + partInertiaM[2,2] * w.z * w.z
+			return 0.5f * (partInertiaM[0,0] * w.x * w.x + partInertiaM[1,1] * w.y * w.y + partInertiaM[2,2] * w.z * w.z
 				+ 2*partInertiaM[0,1] * w.x * w.y + 2*partInertiaM[1,2] * w.y * w.z + 2*partInertiaM[0,2] * w.x * w.z);
-
-			return E;
 		}
 
 		// Remove some amount of energy from the part.

@@ -12,9 +12,7 @@ public static class PhysicsUtils {
 		// Absorbed irradiance balanced against radiation: e * 5.670373E-8 * (Temp^4 - 81), where 81 = 3 K to the fourth power
 
 		float irradiance = incidentPower / area;
-		float bodyTempK = Mathf.Pow(81 + irradiance / (epsilon * 5.670373E-8f), 0.25f);
-
-		return bodyTempK;
+		return Mathf.Pow(81 + irradiance / (epsilon * 5.670373E-8f), 0.25f);
 	}
 
 	/// <summary>
@@ -29,8 +27,6 @@ public static class PhysicsUtils {
 
 	public static float HeatTransferCoeff(float k, float thickness) {
 		// U = 1 / (wall resistance + 0.04 surface resistance)
-		float htc = 1 / (thickness / k + 0.04f);
-		
-		return htc;
+		return 1 / (thickness / k + 0.04f);
 	}
 }
