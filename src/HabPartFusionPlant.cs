@@ -50,7 +50,7 @@ public class HabPartFusionPlant : HabExternalPart {
 	public override bool ActsAsBearing () { return true; }
 
 	public override Vector3 MomentsOfInertia () {
-		return Geometry.CylinderI(4f, height, 8000f);
+		return Geometry.CylinderI(radius, height, 8000f);
 	}
 
 	// override the operations budget

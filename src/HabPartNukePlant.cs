@@ -51,7 +51,7 @@ public class HabPartNukePlant : HabExternalPart {
 	public override bool ActsAsBearing () { return true; }
 
 	public override Vector3 MomentsOfInertia () {
-		return Geometry.CylinderI(10f, height, 8000f);
+		return Geometry.CylinderI(radius, height, 8000f);
 	}
 	
 	// override the operations budget

@@ -75,7 +75,7 @@ public class HabPartRectenna : HabExternalPart
             Transform suppsTform = supports[i].transform;
             suppsTform.position = new Vector3(Mathf.Sin (_45degInRadians * i) * (radius/4), -offset/2, Mathf.Cos (_45degInRadians * i) * (radius/4));
             suppsTform.localScale = new Vector3(4f, Mathf.Sqrt((radius/2 * (radius/2)) + (offset * offset))/2, 4f);
-            suppsTform.eulerAngles = new Vector3(Mathf.Atan (radius/2/offset) * 57.29578f, 45 * i, 0f);
+            suppsTform.eulerAngles = new Vector3(Mathf.Atan (radius/2/offset) * Mathf.Rad2Deg, 45 * i, 0f);
 
             suppsTform.SetParent (model.transform);
         }
@@ -110,7 +110,7 @@ public class HabPartRectenna : HabExternalPart
             Transform tform = supports[i].transform;
             tform.localPosition = new Vector3(Mathf.Sin (_45degInRadians * i) * (radius/4), -offset/2, Mathf.Cos (_45degInRadians * i) * (radius/4));
             tform.localScale = new Vector3(4f, Mathf.Sqrt((radius/2 * (radius/2)) + (offset * offset))/2, 4f);
-            tform.localEulerAngles = new Vector3(Mathf.Atan (radius/2/offset) * 57.29578f, 45 * i, 0f);
+            tform.localEulerAngles = new Vector3(Mathf.Atan (radius/2/offset) * Mathf.Rad2Deg, 45 * i, 0f);
         }
         UpdateAttachmentsFromGeometry();
     }
