@@ -53,10 +53,10 @@ public static class Geometry
 	// Note that z and x are both valid outputs for the height, so hC should be = hP.
 	public static Vector3 CylinderI(float radius, float length, float density)
 	{
-		float volume = CylinderVolume(radius, length) * density;
+		float mass = CylinderVolume(radius, length) * density;
 
-		float areaFactor = radius * radius * 0.5f * volume;
-		float heightFactor = (3f * radius * radius + length * length) / 12f * volume;
+		float areaFactor = radius * radius * 0.5f * mass;
+		float heightFactor = (3f * radius * radius + length * length) / 12f * mass;
 		return new Vector3 {
 			y = areaFactor,
 			z = heightFactor,
@@ -97,15 +97,15 @@ public static class Geometry
 		if(halfHeight < radius)
 		{
 			float rSq = radius * radius;
-			float oMESq = 1f - halfHeight * halfHeight / rSq;
-			float e = Mathf.Sqrt(oMESq);
-			return 2f * Mathf.PI * rSq * (1f + (1 - oMESq)/e * ATanH(e));
+			float eSq = 1f - halfHeight * halfHeight / rSq;
+			float e = Mathf.Sqrt(eSq);
+			return 2f * Mathf.PI * rSq * (1f + (1 - eSq)/e * ATanH(e));
 		}
 		else
 		{
 			float rSq = radius * radius;
-			float NegESq = 1f - rSq / (halfHeight * halfHeight);
-			float e = Mathf.Sqrt(NegESq);
+			float eSq = 1f - rSq / (halfHeight * halfHeight);
+			float e = Mathf.Sqrt(eSq);
 			return 2f * Mathf.PI * rSq * (1f + halfHeight / (radius * e) * Mathf.Asin(e));
 		}
 	}
@@ -234,8 +234,8 @@ public static class Geometry
 	// Inertia tensor of a box.
 	public static Vector3 BoxI(Vector3 size, float density)
 	{
-		float volume = BoxVolume(size) * density;
-		float fac = volume / 12f;
+		float mass = BoxVolume(size) * density;
+		float fac = mass / 12f;
 		return new Vector3(
 			fac * (size.y * size.y + size.z * size.z),
 			fac * (size.x * size.x + size.z * size.z),
@@ -265,8 +265,8 @@ public static class Geometry
 	/// </summary>
 	private static void AssertEqual(float f1, float f2)
 	{
-		double frac = (double)f1 - (double)f2;
-		if(frac > 0.001 || frac < -0.001)
+		double difference = (double)f1 - (double)f2;
+		if(difference > 0.001 || difference < -0.001)
 			Debug.LogError ("Assertion failure: " + f1.ToString("N3") + " != " + f2.ToString("N3"));
 	}
 

@@ -170,8 +170,8 @@ public class PhysicsSim : MonoBehaviour {
 			float a = Vector3.Angle(avgUp, newUp);
 			Vector3 axis = Vector3.Cross(avgUp, newUp);
 			if (a > 0.00001f) {
-				Quaternion g = Quaternion.AngleAxis(-a, axis);
-				part.Rotate(g);
+				Quaternion toAvgUp = Quaternion.AngleAxis(-a, axis);
+				part.Rotate(toAvgUp);
 			}
 		}
 
