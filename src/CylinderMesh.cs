@@ -102,8 +102,8 @@ public class CylinderMesh : MeshGeometry {
     }
 
     override public void UpdateTriangles() {
-        int nbTriangles = nbSides * (nbRings - 1);
-        int nbFaces = nbTriangles * 2;
+        int nbQuads = nbSides * (nbRings - 1);
+        int nbFaces = nbQuads * 2;
         int nbIndices = nbFaces * 3;
         
         int[] triangles = new int[nbIndices]; 

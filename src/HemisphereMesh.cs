@@ -70,11 +70,11 @@ public class HemisphereMesh : MeshGeometry {
                 float latPos = Mathf.Lerp(minLatRad, maxLatRad, l);
                 
                 // Height and radial scale at this latitude
-                Vector3 thing = new Vector3(0f, Mathf.Sin(latPos), 0f);
+                Vector3 latHeight = new Vector3(0f, Mathf.Sin(latPos), 0f);
                 
-                float thingScale = Mathf.Cos(latPos);
+                float latRadialScale = Mathf.Cos(latPos);
                 
-                vertices[side + lat * nbSides] =  new Vector3(sidepos.x * thingScale, thing.y * height, sidepos.z * thingScale);
+                vertices[side + lat * nbSides] =  new Vector3(sidepos.x * latRadialScale, latHeight.y * height, sidepos.z * latRadialScale);
             }
         }
         
@@ -148,9 +148,9 @@ public class HemisphereMesh : MeshGeometry {
     
     override public void UpdateTriangles() {
         int nbTriangles = (nbSides * (nbLats - 1) * 2) + nbSides;
-        int nbFaces = nbTriangles * 3;
+        int nbIndices = nbTriangles * 3;
         
-        int[] triangles = new int[nbFaces];
+        int[] triangles = new int[nbIndices];
         int offset = 0;
 
         for (int lat = 0; lat < nbLats - 1; ++lat) {
@@ -188,7 +188,7 @@ public class HemisphereMesh : MeshGeometry {
         if (faceInward) {
             offset = 0;
             
-            for (; offset < nbFaces-2; offset += 3) {
+            for (; offset < nbIndices-2; offset += 3) {
                 int swap = triangles[offset];
                 triangles[offset] = triangles[offset + 1];
                 triangles[offset + 1] = swap;

@@ -78,10 +78,10 @@ public class PlaneMesh : MeshGeometry {
     }
 
     public override void UpdateTriangles() {
-        int trioSquare = (xsteps - 1) * (ysteps - 1) * 2;
-        int trioEntries = trioSquare * 3;
+        int nTriangles = (xsteps - 1) * (ysteps - 1) * 2;
+        int nIndices = nTriangles * 3;
 
-        int[] triangles = new int[trioEntries];
+        int[] triangles = new int[nIndices];
         int ti = 0;
 
         for (int y = 0; y < ysteps - 1; y++) {

@@ -87,13 +87,13 @@ public class ZHemisphere : MeshGeometry {
 
         mesh.normals = normals;
 
-        Vector4[] tanes = new Vector4[nv];
+        Vector4[] tangents = new Vector4[nv];
         for (int i = 0; i < nv; i++) {
             Vector3 v = vertices[i];
-            tanes[i] = new Vector4(v.z, 0, v.x, 1);
+            tangents[i] = new Vector4(v.z, 0, v.x, 1);
         }
 
-        mesh.tangents = tanes;
+        mesh.tangents = tangents;
     }
 
     public override void UpdateUVs() {
@@ -114,10 +114,10 @@ public class ZHemisphere : MeshGeometry {
     }
 
     public override void UpdateTriangles() {
-        int upperR = nbSides;
+        int poleTris = nbSides;
         int sideQuads = nbSides * (nbLats - 1);
         int sideTris = sideQuads * 2;
-        int numberOfTris = upperR + sideTris;
+        int numberOfTris = poleTris + sideTris;
         int numberOfIndices = numberOfTris * 3;
 
         int[] triangles = new int[numberOfIndices];
