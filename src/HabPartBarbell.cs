@@ -377,7 +377,7 @@ public class HabPartBarbell : HabPart {
         float shieldDensity = TotalShieldDensity();
         Vector3 hollowI = Geometry.SpheroidShellI(bellRadius, shieldThickness, bellRadius, shieldDensity, AirDensity());
         // add shell mass to final I values
-        float shellDensity = Geometry.SphereVolume(bellRadius) * shieldDensity - Geometry.SphereVolume(bellRadius - shieldThickness) * (shieldDensity - AirDensity()); // a bell's mass: shell plus air
+        float bellMass = Geometry.SphereVolume(bellRadius) * shieldDensity - Geometry.SphereVolume(bellRadius - shieldThickness) * (shieldDensity - AirDensity()); // a bell's mass: shell plus air
 
         Vector3 totalI = Vector3.zero;
         for ( int i = 0; i < numBells; ++i ) {
@@ -386,7 +386,7 @@ public class HabPartBarbell : HabPart {
             float xx = new Vector3(0, r.y, r.z).sqrMagnitude;
             float yy = new Vector3(r.x, 0, r.z).sqrMagnitude;
             float zz = new Vector3(r.x, r.y, 0).sqrMagnitude;
-            Vector3 I = new Vector3(hollowI.x + xx * shellDensity, hollowI.y + yy * shellDensity, hollowI.z + zz * shellDensity);
+            Vector3 I = new Vector3(hollowI.x + xx * bellMass, hollowI.y + yy * bellMass, hollowI.z + zz * bellMass);
             totalI += I;
         }
 

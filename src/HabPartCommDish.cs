@@ -21,8 +21,8 @@ public class HabPartCommDish : HabExternalPart {
 	}
 
 	protected override void CreateGeometry (Material mat) {
-		GameObject m = Resources.Load<GameObject> ("Prefabs/CommDish");
-		dishModel = GameObject.Instantiate (m);
+		GameObject prefab = Resources.Load<GameObject> ("Prefabs/CommDish");
+		dishModel = GameObject.Instantiate (prefab);
 		dishModel.transform.parent = transform;
 
 		GameObject dot = GameObject.CreatePrimitive (PrimitiveType.Cylinder);

@@ -245,12 +245,12 @@ public class HabPartCylinder : HabPart {
 	
 	public override float SurfaceArea () {
 		float sa = Geometry.CylinderArea(cylinder.radius, cylinder.length);
-		float ePolarRad;
+		float endcapArea;
 		if (endcapScale > -0.01 && endcapScale < 0.01)
-			ePolarRad = 2f * Geometry.CircleArea(cylinder.radius);	// no endcap: two flat ends
+			endcapArea = 2f * Geometry.CircleArea(cylinder.radius);	// no endcap: two flat ends
 		else
-			ePolarRad = Geometry.SpheroidArea(cylinder.radius, Mathf.Abs(cylinder.radius * endcapScale));		
-		return sa + ePolarRad;
+			endcapArea = Geometry.SpheroidArea(cylinder.radius, Mathf.Abs(cylinder.radius * endcapScale));		
+		return sa + endcapArea;
 	}
 
 	public override float PressureShellThickness () {
@@ -284,7 +284,7 @@ public class HabPartCylinder : HabPart {
 		float st = TotalShieldThickness();
 		float sd = TotalShieldDensity();
 		Vector3 imat = Geometry.CylinderShellI(cylinder.radius, st, cylinder.length, sd, AirDensity());
-		Vector3 ehalf = Geometry.SpheroidShellI (cylinder.radius, st, cylinder.radius * Mathf.Abs (endcapScale), sd, AirDensity());
+		Vector3 endcapsI = Geometry.SpheroidShellI (cylinder.radius, st, cylinder.radius * Mathf.Abs (endcapScale), sd, AirDensity());
 		// add the shifted part in the axial directions
 		float shellLoc = 0.375f * (cylinder.radius * endcapScale);	// center of mass is this distance from the center line
 		float endCenter = cylinder.length * 0.5f + shellLoc;
@@ -292,10 +292,10 @@ public class HabPartCylinder : HabPart {
 			- Geometry.SpheroidVolume (cylinder.radius - st, cylinder.radius * endcapScale - st);
 		shellMass *= sd;
 		float ishft = shellMass * endCenter * endCenter;
-		ehalf.x += ishft;
-		ehalf.z += ishft;
+		endcapsI.x += ishft;
+		endcapsI.z += ishft;
 
-		return imat + ehalf;	// ehalf already holds both ends: a whole spheroid shell, and its whole mass shifted
+		return imat + endcapsI;	// endcapsI already holds both ends: a whole spheroid shell, and its whole mass shifted
 	}
 
 	public override void UpdateLightLevel (HabDesign design, Orbit orbit) {

@@ -11,8 +11,8 @@ public class HabPartDocks : HabExternalPart {
 	public override string TypeName { get { return "Docking Ports"; } }
 
 	protected override void CreateGeometry (Material mat) {
-		GameObject m = Resources.Load<GameObject> ("Prefabs/DockingPorts");
-		GameObject model = GameObject.Instantiate (m);
+		GameObject prefab = Resources.Load<GameObject> ("Prefabs/DockingPorts");
+		GameObject model = GameObject.Instantiate (prefab);
 		model.transform.parent = transform;
 	}
 	

@@ -10,8 +10,8 @@ public class HabPartFusionPlant : HabExternalPart {
 	public override string TypeName { get { return "Fusion Plant"; } }
 
 	protected override void CreateGeometry (Material mat) {
-		GameObject m = Resources.Load<GameObject> ("Prefabs/FusionPlant");
-		GameObject model = GameObject.Instantiate (m);
+		GameObject prefab = Resources.Load<GameObject> ("Prefabs/FusionPlant");
+		GameObject model = GameObject.Instantiate (prefab);
 		model.transform.parent = transform;
 	}
 	

@@ -15,8 +15,8 @@ public class HabPartMirror : HabExternalPart {
 	public override string TypeName { get { return "Mirror"; } }
 
 	protected override void CreateGeometry (Material mat) {
-		GameObject m = Resources.Load<GameObject> ("Prefabs/Mirror");
-		model = GameObject.Instantiate (m);
+		GameObject prefab = Resources.Load<GameObject> ("Prefabs/Mirror");
+		model = GameObject.Instantiate (prefab);
 		model.transform.SetParent (transform, false);
 
 		post = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
@@ -125,14 +125,14 @@ public class HabPartMirror : HabExternalPart {
 	// used by OuterCylinderFilter, the mirror casts light/shadow over an external band
 	public override void ApplyLightShadow (LightCalc lightCalc, bool plusYDirection) {
 		float sin45 = Mathf.Sin (Mathf.PI * 0.25f);
-		float lowd = innerRadius * sin45;
-		float hird = outerRadius * sin45;
+		float minRadius = innerRadius * sin45;
+		float maxRadius = outerRadius * sin45;
 		
 		// facePlusY is based on which way the mirror actually faces, not on whether the sun is actually above the mirror
 		if (facePlusY == plusYDirection)
-			lightCalc.ApplyLight (lowd, hird);
+			lightCalc.ApplyLight (minRadius, maxRadius);
 		else 
-			lightCalc.ApplyShadow (lowd, hird);
+			lightCalc.ApplyShadow (minRadius, maxRadius);
 	}
 
 

@@ -11,8 +11,8 @@ public class HabPartNukePlant : HabExternalPart {
 	public override string TypeName { get { return "Nuclear Plant"; } }
 
 	protected override void CreateGeometry (Material mat) {
-		GameObject m = Resources.Load<GameObject> ("Prefabs/NukePlant");
-		GameObject model = GameObject.Instantiate (m);
+		GameObject prefab = Resources.Load<GameObject> ("Prefabs/NukePlant");
+		GameObject model = GameObject.Instantiate (prefab);
 		model.transform.parent = transform;
 	}
 	

@@ -239,9 +239,9 @@ public class HabPartRadiator : HabExternalPart
             readouts.Add(ctl);
         }
 
-        CustomReadout orrd = new CustomReadout("ctl/geom", "Orientation", string.Empty);
-        orrd.height = 60;
-        orrd.draw += delegate (System.Object sender, DrawArgs e)
+        CustomReadout orientReadout = new CustomReadout("ctl/geom", "Orientation", string.Empty);
+        orientReadout.height = 60;
+        orientReadout.draw += delegate (System.Object sender, DrawArgs e)
         {
             GUIStyle bevelButtonStyle = GUI.skin.FindStyle("Bevel Button");
             Rect pos = new Rect(e.bounds.xMin + 10, e.bounds.yMin + 10, (e.bounds.width - 20) / 3, 24);
@@ -263,7 +263,7 @@ public class HabPartRadiator : HabExternalPart
                 UpdateGeometry();
             }
         };
-        readouts.Add(orrd);
+        readouts.Add(orientReadout);
 
     }
 

@@ -74,8 +74,8 @@ public class HabPartSolarPanel : HabExternalPart
     public override float EnergyProduction(Orbit orbit = null)
     {
         if (orbit == null) orbit = Orbit.Get(Orbit.ID.HEO);
-        float iPerM = orbit.AverageSunPower() * 0.2f;
-        return panelWidth * panelHeight * iPerM;
+        float powerPerM2 = orbit.AverageSunPower() * 0.2f;
+        return panelWidth * panelHeight * powerPerM2;
     }
 
     public override bool EnergyProductionVaries() { return true; }

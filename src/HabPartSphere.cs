@@ -195,8 +195,8 @@ public class HabPartSphere : HabPart
         if (g > maxG)
         {
             // Zero G is at the center, but livable area ends at maxG.
-            float maxGuard2Radius = RadiusAtG(maxG);
-            xMin = Geometry.XAtSphereRadius (livableRadius, maxGuard2Radius);
+            float maxGRadius = RadiusAtG(maxG);
+            xMin = Geometry.XAtSphereRadius (livableRadius, maxGRadius);
         }
 
         if (xMin > xMax)

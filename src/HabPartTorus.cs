@@ -48,8 +48,8 @@ public class HabPartTorus : HabPart
 		hub.transform.parent = transform;
 		hub.GetComponent<Renderer>().material = mat;
 		Destroy(hub.GetComponent<CapsuleCollider>());
-		var hmc = hub.AddComponent<MeshCollider>();
-		hmc.convex = true;
+		var hubCollider = hub.AddComponent<MeshCollider>();
+		hubCollider.convex = true;
 	}
 
 	void CreateTorus(Material mat, Color color)
@@ -65,29 +65,29 @@ public class HabPartTorus : HabPart
 		{
 			// set up a bit differently if it has a window mesh
 			// "main" torus part
-			GameObject gobj = new GameObject();
-			gobj.name = "MainTorus";
-			gobj.transform.SetParent(torus.transform, false);
-			var mainMesh = gobj.AddComponent<TorusMesh>();
+			GameObject mainPart = new GameObject();
+			mainPart.name = "MainTorus";
+			mainPart.transform.SetParent(torus.transform, false);
+			var mainMesh = mainPart.AddComponent<TorusMesh>();
 			mainMesh.minSideAngle = 30;
 			mainMesh.maxSideAngle = 330;
 
-			gobj.GetComponent<Renderer>().material = mat;
-			gobj.GetComponent<Renderer>().material.color = color;
-			gobj.AddComponent<MeshCollider>();
+			mainPart.GetComponent<Renderer>().material = mat;
+			mainPart.GetComponent<Renderer>().material.color = color;
+			mainPart.AddComponent<MeshCollider>();
 
 			// windows part
-			GameObject gobj2 = new GameObject();
-			gobj2.name = "Windows";
-			gobj2.transform.SetParent(torus.transform, false);
-			var windowMesh = gobj2.AddComponent<TorusMesh>();
+			GameObject windowPart = new GameObject();
+			windowPart.name = "Windows";
+			windowPart.transform.SetParent(torus.transform, false);
+			var windowMesh = windowPart.AddComponent<TorusMesh>();
 			windowMesh.minSideAngle = 330;
 			windowMesh.maxSideAngle = 390; // this goes "around" to get the seam region
 			windowMesh.nbSides = 8;
 
-			gobj2.GetComponent<Renderer>().material = WindowMaterial();
-			gobj2.AddComponent<MeshCollider>();
-			gobj2.layer = HabPartUtils.windowLayer;
+			windowPart.GetComponent<Renderer>().material = WindowMaterial();
+			windowPart.AddComponent<MeshCollider>();
+			windowPart.layer = HabPartUtils.windowLayer;
 
 
 			// add secondary mirror group
@@ -313,30 +313,30 @@ public class HabPartTorus : HabPart
 		}
 
 		// max G
-		var r2 = new Readout("anl/appeal", "Max G", string.Empty);
-		r2.update += (sender, e) => {
+		var gReadout = new Readout("anl/appeal", "Max G", string.Empty);
+		gReadout.update += (sender, e) => {
 			float maxG = GAtRadius(majorRadius + minorRadius - soilDepth);
 			(sender as Readout).value = TextUtils.Format(maxG);
 			(sender as Readout).caution = (maxG < 0.5f || maxG > 1.1f);
 		};
-		r2.infoButtonAction += (sender, e) => {
+		gReadout.infoButtonAction += (sender, e) => {
 			InfoPanelStatic.Show((sender as Readout).BoundsOnScreen, new Vector2(280, 170),
 				"Artificial Gravity", "Spinning a large structure in space produces an apparent force \"outward\" from the spin axis, which feels like gravity to the people inside.");
 		};
-		readouts.Add(r2);
+		readouts.Add(gReadout);
 
 		// min G
-		r2 = new Readout("anl/appeal", "Min G (Rim)", string.Empty);
-		r2.update += (sender, e) => {
+		gReadout = new Readout("anl/appeal", "Min G (Rim)", string.Empty);
+		gReadout.update += (sender, e) => {
 			float minG = GAtRadius(majorRadius);
 			(sender as Readout).value = TextUtils.Format(minG);
 			(sender as Readout).caution = (minG < 0.5f || minG > 1.1f);
 		};
-		r2.infoButtonAction += (sender, e) => {
+		gReadout.infoButtonAction += (sender, e) => {
 			InfoPanelStatic.Show((sender as Readout).BoundsOnScreen, new Vector2(280, 170),
 				"Artificial Gravity", "Spinning a large structure in space produces an apparent force \"outward\" from the spin axis, which feels like gravity to the people inside.");
 		};
-		readouts.Add(r2);
+		readouts.Add(gReadout);
 
 		readouts.Add(HabPartUtils.LightingReadout(this, designer.analysisOrbit));
 	}
