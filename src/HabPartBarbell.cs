@@ -11,9 +11,6 @@ public class HabPartBarbell : HabPart {
     GameObject bells;
     SecondaryMirror secondaryMirror;
 
-    private static EventHandler eh;
-    private static EventHandler ei;
-
     private float barLength = 100f;
     private float bellRadius = 50f;
     private float hubRadius = 20f;

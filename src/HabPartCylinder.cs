@@ -40,8 +40,6 @@ public class HabPartCylinder : HabPart {
 
 	#region implementation
 
-	static System.EventHandler ex;
-	
 	protected override void CreateGeometry (Material mat) {
 		GameObject o = new GameObject();
 		o.name = "Cylinder";
