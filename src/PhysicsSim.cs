@@ -192,9 +192,9 @@ public class PhysicsSim : MonoBehaviour {
 			Matrix4x4 A = Matrix4x4.TRS(Vector3.zero, part.rotation, Vector3.one);
 			Matrix4x4 partInvI = A * part.inertiaMInverse * A.inverse;
 
-			Vector3 localAngularSpeedInRadians = partInvI.MultiplyPoint3x4(part.angularMomentum);
-			Vector3 axis = localAngularSpeedInRadians.normalized;
-			float angle = localAngularSpeedInRadians.magnitude;
+			Vector3 localAngularVelocity = partInvI.MultiplyPoint3x4(part.angularMomentum);
+			Vector3 axis = localAngularVelocity.normalized;
+			float angle = localAngularVelocity.magnitude;
 			Quaternion q = Quaternion.AngleAxis(angle * Time.deltaTime, axis);
 			part.Rotate(q);
 
