@@ -119,17 +119,17 @@ public class TorusMesh : MeshGeometry {
 
         for (int r = 0; r <= nbRadSeg; r++) {
             for (int s = 0; s <= nbSides - 1; s++) {
-                int i0 = s + r * (nbSides + 1);
-                int i2 = s + ((r < nbRadSeg) ? (r + 1) * (nbSides + 1) : 0);
+                int curr = s + r * (nbSides + 1);
+                int nextRing = s + ((r < nbRadSeg) ? (r + 1) * (nbSides + 1) : 0);
 
                 if (ti < triangles.Length - 6) {
-                    triangles[ti++] = i0;
-                    triangles[ti++] = i2;
-                    triangles[ti++] = i2 + 1;
+                    triangles[ti++] = curr;
+                    triangles[ti++] = nextRing;
+                    triangles[ti++] = nextRing + 1;
 
-                    triangles[ti++] = i0;
-                    triangles[ti++] = i2 + 1;
-                    triangles[ti++] = i0 + 1;
+                    triangles[ti++] = curr;
+                    triangles[ti++] = nextRing + 1;
+                    triangles[ti++] = curr + 1;
                 }
             }
         }
