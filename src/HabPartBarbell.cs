@@ -11,9 +11,6 @@ public class HabPartBarbell : HabPart {
     GameObject bells;
     SecondaryMirror secondaryMirror;
 
-    private static EventHandler eh;
-    private static EventHandler ei;
-
     private float barLength = 100f;
     private float bellRadius = 50f;
     private float hubRadius = 20f;
@@ -112,10 +109,9 @@ public class HabPartBarbell : HabPart {
     }
 
     protected override List<Vector3> LocalAttachmentPoints() {
-        List<Vector3> result = new List<Vector3>() {
+        return new List<Vector3>() {
             new Vector3(0, bellRadius, 0), new Vector3(0, -bellRadius, 0)
         };
-        return result;
     }
 
     protected override void AddReadouts(List<Readout> readouts, HabDesigner designer) {
@@ -241,7 +237,7 @@ public class HabPartBarbell : HabPart {
             bar.transform.parent = bars.transform;
             bar.name = "bar " + i;
             bar.transform.localScale = new Vector3(barRadius * 2, (hubRadius + bellRadius + barLength) / 2, barRadius * 2);
-            float angle = (360f / (float)numBells) * (float)i;
+            float angle = (360f / numBells) * i;
             bar.transform.rotation = Quaternion.Euler(90, angle, 0);
             bar.transform.Translate(0, (hubRadius + bellRadius + barLength) / 2, 0);
             bar.GetComponent<Renderer>().material = Skins.instance.metalMat;
@@ -261,7 +257,7 @@ public class HabPartBarbell : HabPart {
         for ( int j = 0; j < numBells; ++j ) {
             GameObject bell = CreateBell(interiorMat, hubColor);
             bell.name = "bell " + j;
-            float angle = (360f / (float)numBells) * (float)j;
+            float angle = (360f / numBells) * j;
             bell.transform.rotation = Quaternion.Euler(90, angle, 0);
             bell.transform.Translate(0, hubRadius + bellRadius + barLength, 0);
         }
@@ -276,7 +272,7 @@ public class HabPartBarbell : HabPart {
         }
         if ( lighting == Lighting.Windows ) {
             GameObject prefab = (GameObject)Resources.Load("Prefabs/SecondaryMirrors");
-            GameObject mirrorGobj = (GameObject)GameObject.Instantiate(prefab);
+            GameObject mirrorGobj = GameObject.Instantiate(prefab);
             mirrorGobj.transform.SetParent(this.transform, false);
             secondaryMirror = mirrorGobj.GetComponent<SecondaryMirror>();
             secondaryMirror.radius = hubRadius + barLength / 2;
@@ -378,7 +374,7 @@ public class HabPartBarbell : HabPart {
         float shieldDensity = TotalShieldDensity();
         Vector3 hollowI = Geometry.SpheroidShellI(bellRadius, shieldThickness, bellRadius, shieldDensity, AirDensity());
         // add shell mass to final I values
-        float shellDensity = Geometry.SphereVolume(bellRadius) * shieldDensity - Geometry.SphereVolume(bellRadius - shieldThickness) * (shieldDensity - AirDensity()); // a bell's mass: shell plus air
+        float bellMass = Geometry.SphereVolume(bellRadius) * shieldDensity - Geometry.SphereVolume(bellRadius - shieldThickness) * (shieldDensity - AirDensity()); // a bell's mass: shell plus air
 
         Vector3 totalI = Vector3.zero;
         for ( int i = 0; i < numBells; ++i ) {
@@ -387,7 +383,7 @@ public class HabPartBarbell : HabPart {
             float xx = new Vector3(0, r.y, r.z).sqrMagnitude;
             float yy = new Vector3(r.x, 0, r.z).sqrMagnitude;
             float zz = new Vector3(r.x, r.y, 0).sqrMagnitude;
-            Vector3 I = new Vector3(hollowI.x + xx * shellDensity, hollowI.y + yy * shellDensity, hollowI.z + zz * shellDensity);
+            Vector3 I = new Vector3(hollowI.x + xx * bellMass, hollowI.y + yy * bellMass, hollowI.z + zz * bellMass);
             totalI += I;
         }
 

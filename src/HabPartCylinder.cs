@@ -40,8 +40,6 @@ public class HabPartCylinder : HabPart {
 
 	#region implementation
 
-	static System.EventHandler ex;
-	
 	protected override void CreateGeometry (Material mat) {
 		GameObject o = new GameObject();
 		o.name = "Cylinder";
@@ -245,17 +243,16 @@ public class HabPartCylinder : HabPart {
 	
 	public override float SurfaceArea () {
 		float sa = Geometry.CylinderArea(cylinder.radius, cylinder.length);
-		float ePolarRad;
+		float endcapArea;
 		if (endcapScale > -0.01 && endcapScale < 0.01)
-			ePolarRad = 2f * Geometry.CircleArea(cylinder.radius);	// no endcap: two flat ends
+			endcapArea = 2f * Geometry.CircleArea(cylinder.radius);	// no endcap: two flat ends
 		else
-			ePolarRad = Geometry.SpheroidArea(cylinder.radius, Mathf.Abs(cylinder.radius * endcapScale));		
-		return sa + ePolarRad;
+			endcapArea = Geometry.SpheroidArea(cylinder.radius, Mathf.Abs(cylinder.radius * endcapScale));		
+		return sa + endcapArea;
 	}
 
 	public override float PressureShellThickness () {
-		Materials.Info mat = Materials.Get(shellMaterial);
-		return mat.PressureShellThickness(atmospheres, cylinder.radius);
+		return Materials.Get(shellMaterial).PressureShellThickness(atmospheres, cylinder.radius);
 	}
 
 
@@ -285,7 +282,7 @@ public class HabPartCylinder : HabPart {
 		float st = TotalShieldThickness();
 		float sd = TotalShieldDensity();
 		Vector3 imat = Geometry.CylinderShellI(cylinder.radius, st, cylinder.length, sd, AirDensity());
-		Vector3 ehalf = Geometry.SpheroidShellI (cylinder.radius, st, cylinder.radius * Mathf.Abs (endcapScale), sd, AirDensity());
+		Vector3 endcapsI = Geometry.SpheroidShellI (cylinder.radius, st, cylinder.radius * Mathf.Abs (endcapScale), sd, AirDensity());
 		// add the shifted part in the axial directions
 		float shellLoc = 0.375f * (cylinder.radius * endcapScale);	// center of mass is this distance from the center line
 		float endCenter = cylinder.length * 0.5f + shellLoc;
@@ -293,10 +290,10 @@ public class HabPartCylinder : HabPart {
 			- Geometry.SpheroidVolume (cylinder.radius - st, cylinder.radius * endcapScale - st);
 		shellMass *= sd;
 		float ishft = shellMass * endCenter * endCenter;
-		ehalf.x += ishft;
-		ehalf.z += ishft;
+		endcapsI.x += ishft;
+		endcapsI.z += ishft;
 
-		return imat + ehalf;	// ehalf already holds both ends: a whole spheroid shell, and its whole mass shifted
+		return imat + endcapsI;	// endcapsI already holds both ends: a whole spheroid shell, and its whole mass shifted
 	}
 
 	public override void UpdateLightLevel (HabDesign design, Orbit orbit) {
@@ -340,9 +337,9 @@ public class HabPartCylinder : HabPart {
 	protected override void AddSaveData (GRFON.GrfonCollection data) {
 		base.AddSaveData (data);
 		
-		data["radius"] = (GRFON.GrfonNode) cylinder.radius;
-		data["length"] = (GRFON.GrfonNode) cylinder.length;
-		data["endcapScale"] = (GRFON.GrfonNode) endcapScale;
+		data["radius"] = cylinder.radius;
+		data["length"] = cylinder.length;
+		data["endcapScale"] = endcapScale;
 	}
 	
 	protected override void ApplySaveData (GRFON.GrfonCollection data) {

@@ -11,8 +11,8 @@ public class HabPartDocks : HabExternalPart {
 	public override string TypeName { get { return "Docking Ports"; } }
 
 	protected override void CreateGeometry (Material mat) {
-		GameObject m = Resources.Load<GameObject> ("Prefabs/DockingPorts");
-		GameObject model = GameObject.Instantiate (m) as GameObject;
+		GameObject prefab = Resources.Load<GameObject> ("Prefabs/DockingPorts");
+		GameObject model = GameObject.Instantiate (prefab);
 		model.transform.parent = transform;
 	}
 	
@@ -38,8 +38,7 @@ public class HabPartDocks : HabExternalPart {
 	}
 	
 	public override float PressureShellThickness () {
-		Materials.Info mat = Materials.Get(shellMaterial);
-		return mat.PressureShellThickness(atmospheres, radius);
+		return Materials.Get(shellMaterial).PressureShellThickness(atmospheres, radius);
 	}
 
 	public override float Mass () {

@@ -10,8 +10,8 @@ public class HabPartFusionPlant : HabExternalPart {
 	public override string TypeName { get { return "Fusion Plant"; } }
 
 	protected override void CreateGeometry (Material mat) {
-		GameObject m = Resources.Load<GameObject> ("Prefabs/FusionPlant");
-		GameObject model = GameObject.Instantiate (m) as GameObject;
+		GameObject prefab = Resources.Load<GameObject> ("Prefabs/FusionPlant");
+		GameObject model = GameObject.Instantiate (prefab);
 		model.transform.parent = transform;
 	}
 	
@@ -34,8 +34,7 @@ public class HabPartFusionPlant : HabExternalPart {
 	}
 	
 	public override float PressureShellThickness () {
-		Materials.Info mat = Materials.Get(shellMaterial);
-		return mat.PressureShellThickness(atmospheres, radius);
+		return Materials.Get(shellMaterial).PressureShellThickness(atmospheres, radius);
 	}
 
 	public override float Mass () {
@@ -51,7 +50,7 @@ public class HabPartFusionPlant : HabExternalPart {
 	public override bool ActsAsBearing () { return true; }
 
 	public override Vector3 MomentsOfInertia () {
-		return Geometry.CylinderI(4f, height, 8000f);
+		return Geometry.CylinderI(radius, height, 8000f);
 	}
 
 	// override the operations budget

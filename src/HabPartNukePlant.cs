@@ -11,8 +11,8 @@ public class HabPartNukePlant : HabExternalPart {
 	public override string TypeName { get { return "Nuclear Plant"; } }
 
 	protected override void CreateGeometry (Material mat) {
-		GameObject m = Resources.Load<GameObject> ("Prefabs/NukePlant");
-		GameObject model = GameObject.Instantiate (m) as GameObject;
+		GameObject prefab = Resources.Load<GameObject> ("Prefabs/NukePlant");
+		GameObject model = GameObject.Instantiate (prefab);
 		model.transform.parent = transform;
 	}
 	
@@ -34,8 +34,7 @@ public class HabPartNukePlant : HabExternalPart {
 	}
 	
 	public override float PressureShellThickness () {
-		Materials.Info mat = Materials.Get(shellMaterial);
-		return mat.PressureShellThickness(atmospheres, radius);
+		return Materials.Get(shellMaterial).PressureShellThickness(atmospheres, radius);
 	}
 
 	public override float Mass () {
@@ -52,7 +51,7 @@ public class HabPartNukePlant : HabExternalPart {
 	public override bool ActsAsBearing () { return true; }
 
 	public override Vector3 MomentsOfInertia () {
-		return Geometry.CylinderI(10f, height, 8000f);
+		return Geometry.CylinderI(radius, height, 8000f);
 	}
 	
 	// override the operations budget

@@ -195,8 +195,8 @@ public class HabPartSphere : HabPart
         if (g > maxG)
         {
             // Zero G is at the center, but livable area ends at maxG.
-            float maxGuard2Radius = RadiusAtG(maxG);
-            xMin = Geometry.XAtSphereRadius (livableRadius, maxGuard2Radius);
+            float maxGRadius = RadiusAtG(maxG);
+            xMin = Geometry.XAtSphereRadius (livableRadius, maxGRadius);
         }
 
         if (xMin > xMax)
@@ -229,8 +229,7 @@ public class HabPartSphere : HabPart
 
     public override Vector3 MomentsOfInertia()
     {
-        Vector3 moments = Geometry.SpheroidShellI(radius, TotalShieldThickness(), radius, TotalShieldDensity(), AirDensity());
-        return moments;
+        return Geometry.SpheroidShellI(radius, TotalShieldThickness(), radius, TotalShieldDensity(), AirDensity());
     }
 
     public override void UpdateLightLevel(HabDesign design, Orbit orbit)
