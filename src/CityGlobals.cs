@@ -520,8 +520,8 @@ public class CityGlobals : MonoBehaviour {
         // Scales risk with population: Lerp clamps residents/500, so the factor runs from 0.04 to
         // 0.2. With 250 residents it is 0.12, and an overlay value of 0.5 gives a 6% chance.
         float fraction = Mathf.Lerp(0.04f, 0.2f, manageSceneGlobals.colony.residents / 500f);
-        float x = overlayCalc[overlay].GetValue(mapPos) * fraction;
-        if (UnityEngine.Random.value > x) {
+        float chance = overlayCalc[overlay].GetValue(mapPos) * fraction;
+        if (UnityEngine.Random.value > chance) {
             return false;
         }
 
@@ -592,9 +592,9 @@ public class CityGlobals : MonoBehaviour {
     /// </summary>
     public void FixRotation(Transform transform) {
         Vector3 pos = transform.position;
-        Vector3 up = transform.forward;
+        Vector3 oldForward = transform.forward;
         Vector3 downhill = new Vector3(-pos.x, 0, -pos.z);
-        Vector3 forward = MathUtils.ProjectVectorOnPlane(downhill, up);
+        Vector3 forward = MathUtils.ProjectVectorOnPlane(downhill, oldForward);
         transform.rotation = Quaternion.LookRotation(forward, downhill);
     }
 
@@ -913,9 +913,9 @@ public class CityGlobals : MonoBehaviour {
         // Prefab "CallBeacon" plus the type name; it is parented under this object without keeping
         // world position, then moved onto the ground and stood upright.
         GameObject newObj = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/CallBeacon"+type.ToString())) as GameObject;
-        Vector3 px = MapToGroundPoint(mapPos);
+        Vector3 groundPos = MapToGroundPoint(mapPos);
         newObj.transform.SetParent(this.transform, false);
-        newObj.transform.position = px;
+        newObj.transform.position = groundPos;
         FixRotation(newObj.transform);
         callBeacons.Add(newObj.GetComponent<CallBeacon>());
     }
@@ -1205,12 +1205,12 @@ public class CityGlobals : MonoBehaviour {
     /// path offers a site of that zone, density and size.
     /// </summary>
     BuildingSite FindBuildingSite(BuildingMod bm) {
-        float area = bm.CollisionRadius(20);    // 20 m^2 extra per building to account for paths
+        float radius = bm.CollisionRadius(20);    // 20 m^2 extra per building to account for paths
         ZoneType zone = bm.zone;
         int density = bm.density;
         CityPartPath[] paths = CityPartContainer().GetComponentsInChildren<CityPartPath>();
         foreach (CityPartPath path in paths) {
-            foreach (BuildingSite site in path.BuildingSites(area, zone, density)) {
+            foreach (BuildingSite site in path.BuildingSites(radius, zone, density)) {
                 return site;
             }
         }
@@ -2392,16 +2392,16 @@ public class CityGlobals : MonoBehaviour {
         }
 
         Texture2D tex = overlayTextures[OverlayType.Zones];
-        Color zone = tex.GetPixel((int)(uv.x * tex.width), (int)(uv.y * tex.height));
+        Color pixel = tex.GetPixel((int)(uv.x * tex.width), (int)(uv.y * tex.height));
         // Alpha 0.667 gives (int)2.47 = 2, alpha 1.0 gives 3.
-        density = (int)(zone.a / 0.27f);
-        if (zone.r > zone.g && zone.r > zone.b) {
-            return zone.r > 0.1f ? ZoneType.Commercial : ZoneType.None;
+        density = (int)(pixel.a / 0.27f);
+        if (pixel.r > pixel.g && pixel.r > pixel.b) {
+            return pixel.r > 0.1f ? ZoneType.Commercial : ZoneType.None;
         }
-        else if (zone.g > zone.b) {
-            return zone.g > 0.1f ? ZoneType.Agricultural : ZoneType.None;
+        else if (pixel.g > pixel.b) {
+            return pixel.g > 0.1f ? ZoneType.Agricultural : ZoneType.None;
         }
         else
-            return zone.b > 0.1f ? ZoneType.Residential : ZoneType.None;
+            return pixel.b > 0.1f ? ZoneType.Residential : ZoneType.None;
     }
 }
