@@ -372,7 +372,7 @@ public class CityGlobals : MonoBehaviour {
         // EventPointerBreach for a breach.
         string prefabName = "EventPointer" + type.ToString();
         GameObject originalPointer = Resources.Load("Prefabs/" + prefabName) as GameObject;
-        GameObject pointer = UnityEngine.Object.Instantiate(originalPointer) as GameObject;
+        GameObject pointer = UnityEngine.Object.Instantiate(originalPointer);
         EventPointer ep = pointer.GetComponent<EventPointer>();
         ep.mapPos = mapPos;
         pointer.transform.SetParent(eventPointerContainer);
@@ -1611,7 +1611,7 @@ public class CityGlobals : MonoBehaviour {
     /// </summary>
     void MakePotential(GameObject gob) {
         // Change colliders to ignore raycast and make them semi-transparent
-        LayerMask layer = (LayerMask)LayerMask.NameToLayer("Ignore Raycast");
+        LayerMask layer = LayerMask.NameToLayer("Ignore Raycast");
         Shader shader = Shader.Find("Transparent/Diffuse");
         Color color = new Color(1f, 0, 0, 0.5f);
         potentialPlacementValid = false;    // Until there's an actual position determined by mouse movement, it can't be placed
@@ -1809,8 +1809,7 @@ public class CityGlobals : MonoBehaviour {
         weights.Add(Mathf.Pow(1 - resHaveWeight / need, 2));
         weights.Add(Mathf.Pow(1 - jobsHaveWeight / need, 2));
         weights.Add(Mathf.Pow(1 - resHaveWeight / need, 2));
-        ZoneType type = types[ListUtils.WeightedRandomIndex(weights)];
-        return type;
+        return types[ListUtils.WeightedRandomIndex(weights)];
     }
 
 
@@ -2168,7 +2167,7 @@ public class CityGlobals : MonoBehaviour {
         ray.origin = dimensionMap.RandomWorldPoint();
         ray.direction = new Vector3(ray.origin.x, 0, ray.origin.z).normalized;
         ray.origin += ray.origin * -10f;
-        LayerMask layerMask = (LayerMask)(-5); // i.e., everything except the Ignore Raycast layer
+        LayerMask layerMask = -5; // i.e., everything except the Ignore Raycast layer
         RaycastHit hit;
         if (!Physics.Raycast(ray, out hit, float.PositiveInfinity, layerMask)) {
             // this should never happen because there's terrain all the way in that direction
