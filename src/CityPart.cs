@@ -278,11 +278,11 @@ public abstract class CityPart : MonoBehaviour
 	}
 
 	public virtual string GetDisplayName() {
-		string why = GetType().Name.Replace("CityPart", string.Empty);
+		string displayName = GetType().Name.Replace("CityPart", string.Empty);
 		if (nonfunctional) {
-			why = whyNonfunctional + " " + why;
+			displayName = whyNonfunctional + " " + displayName;
 		}
-		return why;
+		return displayName;
 	}
 	
 	public virtual int GetDestroyCost() {

@@ -143,14 +143,14 @@ public class CityPartBuilding : CityPart {
 	}
 
 	public void StartConstruction() {
-		Transform buildingPrefab = transform.GetChild(0);
+		Transform buildingModel = transform.GetChild(0);
 		nonfunctional = true;
 		whyNonfunctional = "Under Construction";
 
 		UnityEngine.Object buildingPrinter = Resources.Load("Prefabs/BuildingPrinter");
 		GameObject printerObj = UnityEngine.Object.Instantiate(buildingPrinter, transform.position, transform.rotation) as GameObject;
 		BuildingPrinter printer = printerObj.GetComponent<BuildingPrinter>();
-		printer.building = buildingPrefab;
+		printer.building = buildingModel;
 		printer.onBuildComplete = ConstructionComplete;
 		printerObj.transform.SetParent(transform);
 		printer.Go(3.0f);

@@ -123,7 +123,7 @@ public class CityPartPath : CityPart {
 	// find building sites along both sides of the path and around its ends,
 	// keeping only those that match the requested zone and density
 	public List<BuildingSite> BuildingSites(float radius, CityGlobals.ZoneType zone, int density) {
-		List<BuildingSite> points = new List<BuildingSite>();
+		List<BuildingSite> sites = new List<BuildingSite>();
 		float pointSeparator = Mathf.Round(radius / 4);
 		if (pointSeparator < 5) {
 			pointSeparator = 5;
@@ -131,7 +131,7 @@ public class CityPartPath : CityPart {
 		float distance = radius + width / 2 + 0.2f;	// some epsilon just so the points are not quite sitting on the road
 		CityGlobals globe = CityGlobals.instance;
 		if (globe == null) {	// can't do this in a unit test
-			return points;
+			return sites;
 		}
 		for (int n = 0; n < this.points.Count - 1; n++) {
 			Vector3 fromPos = globe.MapToGroundPoint(this.points[n]);
@@ -147,8 +147,8 @@ public class CityPartPath : CityPart {
 				Vector3 lineToEdge = new Vector3(-curPointLine.x, 0, -curPointLine.z).normalized;
 				// lineToEdge x unitDiff == diff to side
 				Vector3 edgeAdd = Vector3.Cross(lineToEdge, (nextPoint - curPointLine).normalized);
-				AddSiteIfValid(points, globe.GroundAtPosition(curPointLine + edgeAdd * distance), curPointLine, radius, zone, density);
-				AddSiteIfValid(points, globe.GroundAtPosition(curPointLine - edgeAdd * distance), curPointLine, radius, zone, density);
+				AddSiteIfValid(sites, globe.GroundAtPosition(curPointLine + edgeAdd * distance), curPointLine, radius, zone, density);
+				AddSiteIfValid(sites, globe.GroundAtPosition(curPointLine - edgeAdd * distance), curPointLine, radius, zone, density);
 
 				pos += pointSeparator;
 			}
@@ -156,28 +156,28 @@ public class CityPartPath : CityPart {
 			if (n == 0) {
 				Vector3 lineToEdge = new Vector3(-fromPos.x, 0, -fromPos.z).normalized;
 				Vector3 edgeAdd = Vector3.Cross(lineToEdge, unitDiff);
-				AddSiteIfValid(points, 
+				AddSiteIfValid(sites, 
 				               globe.GroundAtPosition(fromPos - unitDiff * distance),
 				               fromPos, radius, zone, density);
-				AddSiteIfValid(points, 
+				AddSiteIfValid(sites, 
 				               globe.GroundAtPosition(fromPos - (unitDiff * 0.7f + edgeAdd * 0.7f).normalized * distance),
 				               fromPos, radius, zone, density);
-				AddSiteIfValid(points, 
+				AddSiteIfValid(sites, 
 				               globe.GroundAtPosition(fromPos - (unitDiff * 0.7f - edgeAdd * 0.7f).normalized * distance),
 				               fromPos, radius, zone, density);
 			}
 			if (n == this.points.Count - 2) {
 				Vector3 lineToEdge = new Vector3(-toPos.x, 0, -toPos.z).normalized;
 				Vector3 edgeAdd = Vector3.Cross(lineToEdge, unitDiff);
-				AddSiteIfValid(points, globe.GroundAtPosition(toPos + unitDiff * distance),
+				AddSiteIfValid(sites, globe.GroundAtPosition(toPos + unitDiff * distance),
 				               toPos, radius, zone, density);
-				AddSiteIfValid(points, globe.GroundAtPosition(toPos + (unitDiff * 0.7f + edgeAdd * 0.7f).normalized * distance),
+				AddSiteIfValid(sites, globe.GroundAtPosition(toPos + (unitDiff * 0.7f + edgeAdd * 0.7f).normalized * distance),
 				               toPos, radius, zone, density);
-				AddSiteIfValid(points, globe.GroundAtPosition(toPos + (unitDiff * 0.7f - edgeAdd * 0.7f).normalized * distance),
+				AddSiteIfValid(sites, globe.GroundAtPosition(toPos + (unitDiff * 0.7f - edgeAdd * 0.7f).normalized * distance),
 				               toPos, radius, zone, density);
 			}
 		}
-		return points;
+		return sites;
 	}
 
 	// looks for a point on the path, in mapPos terms, closer to mapPos than bestDist; returns true if one was found

@@ -137,12 +137,12 @@ public class CityPartTree : CityPart {
 
     public static CityPartTree NewRandomTree()
     {
-        GrfonCollection d = new GrfonCollection();
-        d["class"] = typeof(CityPartTree).Name;
+        GrfonCollection data = new GrfonCollection();
+        data["class"] = typeof(CityPartTree).Name;
         int treeType = Random.Range(1, 5);
-        d["treeType"] = treeType;
-        d["prefab"] = "trees/tree0" + treeType;
-        return CityPart.CreateFromSaveData(d) as CityPartTree;
+        data["treeType"] = treeType;
+        data["prefab"] = "trees/tree0" + treeType;
+        return CityPart.CreateFromSaveData(data) as CityPartTree;
     }
 
 	#region Private Methods
@@ -151,9 +151,9 @@ public class CityPartTree : CityPart {
     {
         float angle = 0f;
         while (angle < 90f) {
-            float dang = 90f * Time.deltaTime / 0.5f;
-            angle += dang;
-            transform.Rotate(Vector3.right * dang);
+            float deltaAngle = 90f * Time.deltaTime / 0.5f;
+            angle += deltaAngle;
+            transform.Rotate(Vector3.right * deltaAngle);
             yield return null;
         }
     }
