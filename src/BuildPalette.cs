@@ -29,8 +29,7 @@ public class BuildPalette : PaletteContent
 			bool wasOn = title == selButtonTitle;
 			var isOn = GUIUtils.Toggle(btnRect, wasOn, new GUIContent(title), btnStyle);
 			if (isOn) {
-				Rect btnRectScreen;
-				btnRectScreen = new Rect();
+				Rect btnRectScreen = new Rect();
 				btnRectScreen.min = GUIUtility.GUIToScreenPoint(btnRect.min);
 				btnRectScreen.size = btnRect.size;
 				buildPopup.AdjustPosition(btnRectScreen);

@@ -196,7 +196,7 @@ public abstract class CityPart : MonoBehaviour
 			if (waterIconPrefab == null) {
 				waterIconPrefab = Resources.Load<GameObject>("Prefabs/NoWaterIcon");
 			}
-			waterIcon = GameObject.Instantiate(waterIconPrefab) as GameObject;
+			waterIcon = GameObject.Instantiate(waterIconPrefab);
 			waterIcon.transform.position = transform.position + transform.up * (Height() + 4);
 			waterIcon.transform.SetParent(transform, true);
 		}

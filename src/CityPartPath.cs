@@ -64,8 +64,7 @@ public class CityPartPath : CityPart {
 	}
 
 	protected override List<string> GetInfoLines() {
-		List<string> list = base.GetInfoLines();
-		return list;
+		return base.GetInfoLines();
 	}
 
 	protected override string GetPrefabName() {

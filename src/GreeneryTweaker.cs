@@ -36,8 +36,7 @@ public class GreeneryTweaker : MonoBehaviour {
 		// Expect that 2.8 kg/m2 or more watering is perfectly healthy, drops off steeply from there
 		// greenshoot daylength = 20.6 - .0016 * exp(0.103*waterperday)  kg/sqm/day of water
 
-		var temp = colony.temperature;
-		var tempBlend = Mathf.Clamp01(temp / 10f); // Plants don't grow below zero degrees C
+		var tempBlend = Mathf.Clamp01(colony.temperature / 10f); // Plants don't grow below zero degrees C
 
 		// Tease apart the trees (toward brown) vs the grass (toward dead)
 		var treeColor = GlobalProperties.instance.brownGreeneryTint;

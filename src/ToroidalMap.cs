@@ -16,7 +16,6 @@ public class ToroidalMap : DimensionMap
     public override Vector2 MapPos(Vector3 worldPos)
     {
         float xAngle = Mathf.Atan2(worldPos.z, worldPos.x);
-        float distFromCenter = new Vector2(worldPos.x, worldPos.z).magnitude - majorRadius;
         float xMapPos = (majorRadius + minorRadius) * xAngle;
         return new Vector2(xMapPos, worldPos.y);
     }
