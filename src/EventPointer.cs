@@ -63,11 +63,11 @@ public class EventPointer : MonoBehaviour
 
         // Viewport space runs from 0 to 1 across the screen. A negative z means the point is
         // behind the camera, so it counts as off screen even if x and y fall inside the range.
-        Vector3 mapVec = Camera.main.WorldToViewportPoint(worldPos);
+        Vector3 vpPos = Camera.main.WorldToViewportPoint(worldPos);
         // Off screen, this becomes the direction from the screen centre to the edge point plus 90
         // degrees; for example, the right-edge midpoint (1, 0.5) gives 90.
         float imageAngle = 0f;
-        if (mapVec.z < 0 || mapVec.x < 0 || mapVec.x > 1 || mapVec.y < 0 || mapVec.y > 1)
+        if (vpPos.z < 0 || vpPos.x < 0 || vpPos.x > 1 || vpPos.y < 0 || vpPos.y > 1)
         {
             // The destination is outside the bounds of the screen.
             // Find the perimeter of the screen pointing at the target in a smooth
@@ -96,7 +96,7 @@ public class EventPointer : MonoBehaviour
 
             Vector3 oldVpPos = new Vector3(0.5f, 0.5f, 0);
             // The walk starts from the screen centre, so the first step is judged from there.
-            mapVec = oldVpPos;
+            vpPos = oldVpPos;
             Vector3 oldWorldPos = fromWorldPos;
             // The loop allows at most 1000 steps, which is 5000 map units. If no crossing is
             // found, the last projected step is used as it is.
@@ -109,13 +109,13 @@ public class EventPointer : MonoBehaviour
 
                 // Keeps the previous viewport point, so the crossing can be interpolated between
                 // the two.
-                oldVpPos = mapVec;
-                mapVec = Camera.main.WorldToViewportPoint(testWorldPos);
+                oldVpPos = vpPos;
+                vpPos = Camera.main.WorldToViewportPoint(testWorldPos);
                 // Shows the walk in the Scene view for one frame, visible through geometry.
                 Debug.DrawLine(oldWorldPos, testWorldPos, Color.yellow, 0, false);
                 oldWorldPos = testWorldPos;
 
-                if (mapVec.z < 0)
+                if (vpPos.z < 0)
                 {
                     // We're now behind the camera, so keep stepping in order to wrap around and
                     // head towards the target from the correct direction
@@ -128,33 +128,33 @@ public class EventPointer : MonoBehaviour
                 bool foundEdge = false;
                 // Example: old x 0.2 and new x -0.2 give t = 0.2 / 0.4 = 0.5, so y lands halfway
                 // between the two y values.
-                if (mapVec.x < 0.0)
+                if (vpPos.x < 0.0)
                 {
                     // Back up to the edge of the screen
-                    mapVec.y = Mathf.Lerp(oldVpPos.y, mapVec.y, oldVpPos.x / (oldVpPos.x - mapVec.x));
-                    mapVec.x = 0;
+                    vpPos.y = Mathf.Lerp(oldVpPos.y, vpPos.y, oldVpPos.x / (oldVpPos.x - vpPos.x));
+                    vpPos.x = 0;
                     foundEdge = true;
                 }
                 // Same interpolation, against the line x = 1.
-                if (mapVec.x > 1.0)
+                if (vpPos.x > 1.0)
                 {
                     // Back up to the edge of the screen
-                    mapVec.y = Mathf.Lerp(oldVpPos.y, mapVec.y, (1-oldVpPos.x) / (mapVec.x - oldVpPos.x));
-                    mapVec.x = 1;
+                    vpPos.y = Mathf.Lerp(oldVpPos.y, vpPos.y, (1-oldVpPos.x) / (vpPos.x - oldVpPos.x));
+                    vpPos.x = 1;
                     foundEdge = true;
                 }
                 // A corner crossing can pass both an x test and a y test; the y test then works
                 // from the already clamped point.
-                if (mapVec.y < 0.0)
+                if (vpPos.y < 0.0)
                 {
-                    mapVec.x = Mathf.Lerp(oldVpPos.x, mapVec.x, oldVpPos.y / (oldVpPos.y - mapVec.y));
-                    mapVec.y = 0;
+                    vpPos.x = Mathf.Lerp(oldVpPos.x, vpPos.x, oldVpPos.y / (oldVpPos.y - vpPos.y));
+                    vpPos.y = 0;
                     foundEdge = true;
                 }
-                if (mapVec.y > 1.0)
+                if (vpPos.y > 1.0)
                 {
-                    mapVec.x = Mathf.Lerp(oldVpPos.x, mapVec.x, (1-oldVpPos.y) / (mapVec.y - oldVpPos.y));
-                    mapVec.y = 1;
+                    vpPos.x = Mathf.Lerp(oldVpPos.x, vpPos.x, (1-oldVpPos.y) / (vpPos.y - oldVpPos.y));
+                    vpPos.y = 1;
                     foundEdge = true;
                 }
                 if (foundEdge)
@@ -163,12 +163,12 @@ public class EventPointer : MonoBehaviour
             }
 
             // Make the image point away from the point where we hit the edge
-            imageAngle = Mathf.Atan2(mapVec.y - 0.5f, mapVec.x - 0.5f) * Mathf.Rad2Deg + 90.0f;
+            imageAngle = Mathf.Atan2(vpPos.y - 0.5f, vpPos.x - 0.5f) * Mathf.Rad2Deg + 90.0f;
         }
 
         // The conversion drops z. The viewport point, clamped to the edge when the target is off
         // screen, becomes both anchors.
-        Vector2 perimPoint = mapVec;
+        Vector2 perimPoint = vpPos;
         RectTransform rt = transform as RectTransform;
         // With equal anchors and a zero anchored position, the pivot sits exactly at that fraction
         // of the parent rect.

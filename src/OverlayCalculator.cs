@@ -141,7 +141,7 @@ public class OverlayCalculator
 			return;
 		}
 
-		float quarterRadius = radius / 2;
+		float halfRadius = radius / 2;
 
 		// Get affected portion of total & texture arrays
 		Rect mapRange = dmap.MapRange();
@@ -192,7 +192,7 @@ public class OverlayCalculator
 					// pos should now represent the center of this specific total/pixel in the overall world
 					float distance = Vector2.Distance(pos, center);
 
-					totals[x, z] += delta * MathUtils.GaussFalloff(distance - quarterRadius, radius - quarterRadius);
+					totals[x, z] += delta * MathUtils.GaussFalloff(distance - halfRadius, radius - halfRadius);
 					
 					float newTotal = totals[x, z];
 					Color color;

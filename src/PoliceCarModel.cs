@@ -34,11 +34,11 @@ public class PoliceCarModel : MonoBehaviour {
 		// Expects Root to hold a "Roll" child per name, containing a "Pivot", containing a
 		// "Rotor"; a missing child returns null and the next FindChild throws.
 		var root = transform.FindChild("Root");
-		string[] bits = "Rear Left,Rear Right,Front Right,Front Left".Split(',');
+		string[] rotorNames = "Rear Left,Rear Right,Front Right,Front Left".Split(',');
 		for (int i = 0; i < 4; i++) {
-			rollHinge [i] = root.FindChild(bits[i] + " Roll");
-			pitchHinge	[i] = rollHinge	[i].FindChild(bits[i] + " Pivot");
-			rotors		[i] = pitchHinge[i].FindChild(bits[i] + " Rotor");
+			rollHinge [i] = root.FindChild(rotorNames[i] + " Roll");
+			pitchHinge	[i] = rollHinge	[i].FindChild(rotorNames[i] + " Pivot");
+			rotors		[i] = pitchHinge[i].FindChild(rotorNames[i] + " Rotor");
 		}
 		audio = GetComponent<AudioSource>();
 	}

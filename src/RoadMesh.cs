@@ -73,10 +73,10 @@ public class RoadMesh : MeshGeometry {
 
         for (int i = 0; i < points.Count - 1; i++) {
             Vector2 start = points[i];
-            Vector2 end = points[i+1] - points[i];
+            Vector2 segment = points[i+1] - points[i];
 
-            float totalMag = end.magnitude;
-            Vector2 step = end * stepLength / totalMag;
+            float totalMag = segment.magnitude;
+            Vector2 step = segment * stepLength / totalMag;
 
             Vector2 normDown = new Vector2(
                 points[i].y - points[i + 1].y,
@@ -123,8 +123,8 @@ public class RoadMesh : MeshGeometry {
     }
 
     public override void UpdateTriangles() {
-        int quads = steps * 2;
-        int trioEntries = quads * 3;
+        int triangleCount = steps * 2;
+        int trioEntries = triangleCount * 3;
 
         int[] triangles = new int[trioEntries];
         int ti = 0;
