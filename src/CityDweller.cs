@@ -71,7 +71,7 @@ public class CityDweller : MonoBehaviour
         Quaternion heightTilt = Quaternion.Euler(45, 0, 0);
         transform.rotation = lookRot * heightTilt;
         float relativeHeading = VectorExtensions.SignedAngleTo(heading, toCam, up);
-        int angleIndex = (Mathf.RoundToInt((180 - relativeHeading) / 45) + 4) % 8;
+        int angleIndex = (Mathf.RoundToInt((180 - relativeHeading) / 45) + 4) % kNumAngles;
         spriteRenderer.sprite = sprites[baseFrameNum + angleIndex * qtyAnimFrames + animFrameNum];
     }
 
@@ -85,7 +85,7 @@ public class CityDweller : MonoBehaviour
         cityDweller.facingTarget = Camera.main.transform;
         cityDweller.heading = Vector3.Cross(cityDweller.up, UnityEngine.Random.onUnitSphere);
         cityDweller.baseFrameNum = 32 * UnityEngine.Random.Range(0, 16); // 0, 32, ..., 480
-        cityDweller.animFrameNum = UnityEngine.Random.Range(0, 4);
+        cityDweller.animFrameNum = UnityEngine.Random.Range(0, cityDweller.qtyAnimFrames);
         cityDweller.moveSpeed = UnityEngine.Random.Range(.8f, 1.1f);
         cityDweller.rightOfCenter = UnityEngine.Random.Range(.25f, 1.25f);
         cityDweller.UpdatePosition();
