@@ -25,9 +25,9 @@ public class TransportGraphTest : MonoBehaviour {
 		origin = new Vector2(Screen.width/2, Screen.height/2);
 
 		float circumference = 200;
-		// The height is the circumference over pi, about 63.66 for 200.
-		float height = circumference/Mathf.PI;
-		DimensionMap map = new CylindricalMap(height, circumference);
+		// The radius is the circumference over pi, about 63.66 for 200.
+		float radius = circumference/Mathf.PI;
+		DimensionMap map = new CylindricalMap(radius, circumference);
 		
 		Rect r = map.MapRange();
 		Debug.Log("Map range: "+r);
