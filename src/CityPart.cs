@@ -196,7 +196,7 @@ public abstract class CityPart : MonoBehaviour
 			if (waterIconPrefab == null) {
 				waterIconPrefab = Resources.Load<GameObject>("Prefabs/NoWaterIcon");
 			}
-			waterIcon = GameObject.Instantiate(waterIconPrefab) as GameObject;
+			waterIcon = GameObject.Instantiate(waterIconPrefab);
 			waterIcon.transform.position = transform.position + transform.up * (Height() + 4);
 			waterIcon.transform.SetParent(transform, true);
 		}
@@ -278,11 +278,11 @@ public abstract class CityPart : MonoBehaviour
 	}
 
 	public virtual string GetDisplayName() {
-		string why = GetType().Name.Replace("CityPart", string.Empty);
+		string displayName = GetType().Name.Replace("CityPart", string.Empty);
 		if (nonfunctional) {
-			why = whyNonfunctional + " " + why;
+			displayName = whyNonfunctional + " " + displayName;
 		}
-		return why;
+		return displayName;
 	}
 	
 	public virtual int GetDestroyCost() {
