@@ -9,7 +9,7 @@ public class AmbientNoise: MonoBehaviour {
 	public AudioClip[] sounds;
 	float nextPlayTime;
 	AudioSource audioSource;
-	ManageSceneGlobals msg;
+	ManageSceneGlobals manageSceneGlobals;
 	CityGlobals cg;
 
 	void Start() {
@@ -26,14 +26,14 @@ public class AmbientNoise: MonoBehaviour {
 
 	protected virtual bool AllowPlay() {
 		if (airSensitivity <= 0) return true;
-		if (msg == null) {
+		if (manageSceneGlobals == null) {
 			var go = GameObject.Find("ManageSceneGlobals");
 			if (go == null) return true;
-			msg = go.GetComponent<ManageSceneGlobals>();
+			manageSceneGlobals = go.GetComponent<ManageSceneGlobals>();
 			cg = go.GetComponent<CityGlobals>();
-			if (msg == null) return true;
+			if (manageSceneGlobals == null) return true;
 		}
-		var colony = msg.colony;
+		var colony = manageSceneGlobals.colony;
 		var pco2 = colony.percentCO2;
 		var hp = cg ? cg.GetHabPart() : null;
 		var pressure = hp ? hp.atmospheres : 1;
