@@ -1077,12 +1077,12 @@ public class CityGlobals : MonoBehaviour {
     /// <summary>
     /// Removes the part from the data and the overlay calculators before its animated destruction,
     /// then recomputes colony services. Removing a path also rebuilds the transport graph so
-    /// nothing routes over it.
+    /// nothing routes over it. Returns whether there was a part to clear.
     /// </summary>
-    void Bulldoze(GameObject objectClicked) {
+    bool Bulldoze(GameObject objectClicked) {
         CityPart part = FindPartToBulldoze(objectClicked);
         if (part == null) {
-            return;
+            return false;
         }
 
         RemoveCityPart(part);
@@ -1095,6 +1095,7 @@ public class CityGlobals : MonoBehaviour {
         if (part is CityPartPath) {
             UpdateTransportGraph();
         }
+        return true;
     }
 
 
@@ -1348,8 +1349,7 @@ public class CityGlobals : MonoBehaviour {
                 break;
             case ClickMode.Bulldoze:
                 // Only a click on a city part clears anything, so only that is charged.
-                if (FindPartToBulldoze(objectClicked) != null) {
-                    Bulldoze(objectClicked);
+                if (Bulldoze(objectClicked)) {
                     Charge(potentialActionCost);
                 }
                 break;
@@ -1452,8 +1452,7 @@ public class CityGlobals : MonoBehaviour {
     void HandleHold(Vector2 mapPos, Vector3 worldPos, GameObject objectClicked) {
         switch (clickMode) {
             case ClickMode.Bulldoze:
-                if (FindPartToBulldoze(objectClicked) != null) {
-                    Bulldoze(objectClicked);
+                if (Bulldoze(objectClicked)) {
                     Charge(potentialActionCost);
                 }
                 break;
