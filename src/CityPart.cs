@@ -89,9 +89,7 @@ public abstract class CityPart : MonoBehaviour
 		}
 
 		// copy saved data into the script
-		if (part) {
-			part.InitFromSaveData(saveData);
-		}
+		part.InitFromSaveData(saveData);
 		obj.transform.position = saveData.GetVector3("position");
 		obj.transform.rotation = Quaternion.Euler(saveData.GetVector3("rotation"));
 		obj.transform.localScale = saveData.GetVector3("scale", Vector3.one);
