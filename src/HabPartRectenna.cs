@@ -73,11 +73,8 @@ public class HabPartRectenna : HabExternalPart
             supports[i].name = "Support " + i;
 
             Transform suppsTform = supports[i].transform;
-            suppsTform.position = new Vector3(Mathf.Sin (_45degInRadians * i) * (radius/4), -offset/2, Mathf.Cos (_45degInRadians * i) * (radius/4));
-            suppsTform.localScale = new Vector3(4f, Mathf.Sqrt((radius/2 * (radius/2)) + (offset * offset))/2, 4f);
-            suppsTform.eulerAngles = new Vector3(Mathf.Atan (radius/2/offset) * Mathf.Rad2Deg, 45 * i, 0f);
-
             suppsTform.SetParent (model.transform);
+            PlaceSupport(suppsTform, i);
         }
 
         model.transform.eulerAngles = new Vector3(90f, 150f, 0f);
@@ -104,15 +101,20 @@ public class HabPartRectenna : HabExternalPart
             tform.localScale = new Vector3(4f, radius, 4f); //thickness of 4 for! aesthetics!
         }
 
-        // the support poles follow the radius as CreateGeometry placed them, within the model
+        // the support poles follow the radius
         for (int i = 0; i < supports.Length; i++)
         {
-            Transform tform = supports[i].transform;
-            tform.localPosition = new Vector3(Mathf.Sin (_45degInRadians * i) * (radius/4), -offset/2, Mathf.Cos (_45degInRadians * i) * (radius/4));
-            tform.localScale = new Vector3(4f, Mathf.Sqrt((radius/2 * (radius/2)) + (offset * offset))/2, 4f);
-            tform.localEulerAngles = new Vector3(Mathf.Atan (radius/2/offset) * Mathf.Rad2Deg, 45 * i, 0f);
+            PlaceSupport(supports[i].transform, i);
         }
         UpdateAttachmentsFromGeometry();
+    }
+
+    // Places support pole i within the model, for the current radius and offset.
+    void PlaceSupport(Transform tform, int i)
+    {
+        tform.localPosition = new Vector3(Mathf.Sin (_45degInRadians * i) * (radius/4), -offset/2, Mathf.Cos (_45degInRadians * i) * (radius/4));
+        tform.localScale = new Vector3(4f, Mathf.Sqrt((radius/2 * (radius/2)) + (offset * offset))/2, 4f);
+        tform.localEulerAngles = new Vector3(Mathf.Atan (radius/2/offset) * Mathf.Rad2Deg, 45 * i, 0f);
     }
 
     protected override Material DefaultMaterial()
